@@ -1,0 +1,46 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace QuaroNor
+{
+    public class ActionQueue
+    {
+        private List<GeneralAction> actions = new List<GeneralAction>();
+
+        /// <summary>
+        /// new action will be added to queue
+        /// then run each action in the batch by order of queue
+        /// </summary>
+        public void enqueue(GeneralAction action)
+        {
+            actions.Insert(0, action);
+            if(actions.Count == 1)
+            {
+                action.start(() =>
+                {
+                    onActionCompleted();
+                });
+            }
+        }
+
+        private void onActionCompleted()
+        {
+            actions.RemoveAt(actions.Count - 1);
+            if (actions.Count > 0)
+            {
+                actions[actions.Count - 1].start(() =>
+                {
+                    onActionCompleted();
+                });
+            }
+        }
+
+        /// <summary>
+        /// Remove all action in the queue
+        /// </summary>
+        public void clear()
+        {
+            actions.Clear();
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace QuaroNor.Parse {
+	public class AchievementStatus {
+		public int p;
+		public bool s;
+	}
+}

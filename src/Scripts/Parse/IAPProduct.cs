@@ -1,0 +1,7 @@
+using System.Collections.Generic;
+
+namespace QuaroNor.Parse {
+	public class IAPProductResponse{
+		public List<IAPProduct> result;
+	}
+}
