@@ -1,0 +1,7 @@
+namespace QuaroNor
+{
+    public interface BackPressListener
+    {
+        bool onBackPress();
+    }
+}

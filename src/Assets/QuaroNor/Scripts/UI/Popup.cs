@@ -1,0 +1,5 @@
+using UnityEngine.Events;
+
+public interface Popup {
+    void show(UnityAction onDismiss);
+}

@@ -1,0 +1,7 @@
+namespace QuaroNor
+{
+    public interface GeneralAction
+    {
+        void start(System.Action onComplete);
+    }
+}

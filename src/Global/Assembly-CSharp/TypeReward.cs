@@ -1,0 +1,7 @@
+namespace Evvezo.Utils
+{
+    public enum TypeReward
+    {
+        Ruby
+    }
+}

@@ -1,0 +1,48 @@
+// Stand-in for the Chartboost Unity SDK (ad network not available here): ChartboostSDK.Chartboost.showInterstitial, shouldDisplayInterstitial, CBLocation.
+// Nothing is fetched: standInFill decides. A shown interstitial is displayed at the end of the frame, after asking shouldDisplayInterstitial.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace ChartboostSDK
+{
+    public class CBLocation
+    {
+        public static readonly CBLocation HomeScreen = new CBLocation("Home Screen");
+        readonly string name;
+
+        CBLocation(string name)
+        {
+            this.name = name;
+        }
+
+        public override string ToString()
+        {
+            return name;
+        }
+    }
+
+    public static class Chartboost
+    {
+        // Stand-in only (host or test): an interstitial is available.
+        public static bool standInFill = true;
+        // Stand-in only: locations where an interstitial was displayed, in order.
+        public static readonly List<string> standInShown = new List<string>();
+
+        public static event Func<CBLocation, bool> shouldDisplayInterstitial;
+
+        public static void showInterstitial(CBLocation location)
+        {
+            if (!standInFill)
+                return;
+            Action display = null;
+            display = () =>
+            {
+                EngineHost.afterFrame -= display;
+                if (shouldDisplayInterstitial == null || shouldDisplayInterstitial(location))
+                    standInShown.Add(location.ToString());
+            };
+            EngineHost.afterFrame += display;
+        }
+    }
+}

@@ -1,0 +1,194 @@
+// Stand-in for Unity's UnityEngine.Physics, Collider, BoxCollider, SphereCollider and RaycastHit (engine not available here): rays and trigger overlaps against world-space boxes and spheres.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Collider : Component
+    {
+        public bool isTrigger;
+        public bool enabled = true;
+        public Collider() { Physics.Touch(); }
+        void Awake() { Physics.Touch(); }
+
+        // World volume: a box (axes and half sizes) or, when radius >= 0, a sphere.
+        internal virtual void World(out Vector3 c, out Quaternion q, out Vector3 h, out float radius) { c = transform.position; q = transform.rotation; h = Vector3.zero; radius = -1; }
+
+        public Bounds bounds
+        {
+            get
+            {
+                World(out Vector3 c, out Quaternion q, out Vector3 h, out float r);
+                return r >= 0 ? new Bounds(c, Vector3.one * 2 * r) : Bounds.OBB(c, q, h);
+            }
+        }
+    }
+
+    public class BoxCollider : Collider
+    {
+        public Vector3 center = Vector3.zero, size = Vector3.one;
+        internal override void World(out Vector3 c, out Quaternion q, out Vector3 h, out float radius)
+        {
+            Vector3 s = transform.lossyScale;
+            c = transform.TransformPoint(center); q = transform.rotation; radius = -1;
+            h = new Vector3(Math.Abs(s.x * size.x), Math.Abs(s.y * size.y), Math.Abs(s.z * size.z)) * 0.5f;
+        }
+    }
+
+    public class SphereCollider : Collider
+    {
+        public Vector3 center = Vector3.zero;
+        public float radius = 0.5f;
+        internal override void World(out Vector3 c, out Quaternion q, out Vector3 h, out float r)
+        {
+            Vector3 s = transform.lossyScale;
+            c = transform.TransformPoint(center); q = transform.rotation; h = Vector3.zero;
+            r = radius * Math.Max(Math.Abs(s.x), Math.Max(Math.Abs(s.y), Math.Abs(s.z)));
+        }
+    }
+
+    public struct RaycastHit
+    {
+        public Vector3 point, normal;
+        public float distance;
+        public Collider collider;
+        public Transform transform => collider != null ? collider.transform : null;
+    }
+
+    public static class Physics
+    {
+        static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
+
+        static Physics() { EngineHost.afterFrame += Step; }
+        internal static void Touch() { }
+
+        static List<Collider> Active()
+        {
+            var list = new List<Collider>();
+            foreach (Collider c in Object.FindObjectsOfType<Collider>())
+                if (c.enabled && c.gameObject.activeInHierarchy) list.Add(c);
+            return list;
+        }
+
+        // Rays starting inside a volume don't hit it, as in Unity.
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity)
+        {
+            hitInfo = default;
+            bool any = false;
+            foreach (RaycastHit h in RaycastAll(origin, direction, maxDistance))
+                if (!any || h.distance < hitInfo.distance) { hitInfo = h; any = true; }
+            return any;
+        }
+
+        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity) => Raycast(origin, direction, out _, maxDistance);
+
+        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity)
+        {
+            var hits = new List<RaycastHit>();
+            Vector3 d = direction.normalized;
+            if (d == Vector3.zero) return hits.ToArray();
+            foreach (Collider col in Active())
+            {
+                col.World(out Vector3 c, out Quaternion q, out Vector3 h, out float r);
+                float t; Vector3 n;
+                if (r >= 0)
+                {
+                    Vector3 m = origin - c;
+                    float b = Vector3.Dot(m, d), cc = m.sqrMagnitude - r * r, disc = b * b - cc;
+                    if (cc <= 0 || b > 0 || disc < 0) continue;
+                    t = -b - (float)Math.Sqrt(disc);
+                    n = (origin + d * t - c).normalized;
+                }
+                else
+                {
+                    Quaternion inv = Quaternion.Inverse(q);
+                    Vector3 o = inv * (origin - c), ld = inv * d;
+                    float tin = float.NegativeInfinity, tout = float.PositiveInfinity;
+                    int axis = 0;
+                    bool miss = false;
+                    for (int i = 0; i < 3 && !miss; i++)
+                    {
+                        if (Math.Abs(ld[i]) < 1e-8f) { miss = Math.Abs(o[i]) > h[i]; continue; }
+                        float t1 = (-h[i] - o[i]) / ld[i], t2 = (h[i] - o[i]) / ld[i];
+                        if (t1 > t2) (t1, t2) = (t2, t1);
+                        if (t1 > tin) { tin = t1; axis = i; }
+                        tout = Math.Min(tout, t2);
+                        miss = tin > tout;
+                    }
+                    if (miss || tin < 0) continue;
+                    t = tin;
+                    Vector3 ln = Vector3.zero;
+                    ln[axis] = ld[axis] > 0 ? -1 : 1;
+                    n = q * ln;
+                }
+                if (t <= maxDistance) hits.Add(new RaycastHit { point = origin + d * t, normal = n, distance = t, collider = col });
+            }
+            return hits.ToArray();
+        }
+
+        // Each frame: OnTriggerEnter to both objects of every pair, one a trigger, whose volumes start to overlap.
+        static void Step()
+        {
+            List<Collider> all = Active();
+            var now = new HashSet<(Collider, Collider)>();
+            var entered = new List<(Collider, Collider)>();
+            foreach (Collider a in all)
+            {
+                if (!a.isTrigger) continue;
+                foreach (Collider b in all)
+                {
+                    if (a == b || a.gameObject == b.gameObject || (b.isTrigger && b.GetInstanceID() < a.GetInstanceID())) continue;
+                    if (!Overlap(a, b)) continue;
+                    now.Add((a, b));
+                    if (!touching.Contains((a, b))) entered.Add((a, b));
+                }
+            }
+            touching = now;
+            foreach (var (a, b) in entered)
+            {
+                if (a != null && b != null && a.gameObject.activeInHierarchy) a.gameObject.SendMessage("OnTriggerEnter", b, SendMessageOptions.DontRequireReceiver);
+                if (a != null && b != null && b.gameObject.activeInHierarchy) b.gameObject.SendMessage("OnTriggerEnter", a, SendMessageOptions.DontRequireReceiver);
+            }
+        }
+
+        static bool Overlap(Collider a, Collider b)
+        {
+            a.World(out Vector3 ca, out Quaternion qa, out Vector3 ha, out float ra);
+            b.World(out Vector3 cb, out Quaternion qb, out Vector3 hb, out float rb);
+            if (ra >= 0 && rb >= 0) return (ca - cb).sqrMagnitude <= (ra + rb) * (ra + rb);
+            if (ra >= 0) return SphereBox(ca, ra, cb, qb, hb);
+            if (rb >= 0) return SphereBox(cb, rb, ca, qa, ha);
+            return BoxBox(ca, qa, ha, cb, qb, hb);
+        }
+
+        static bool SphereBox(Vector3 s, float r, Vector3 c, Quaternion q, Vector3 h)
+        {
+            Vector3 p = Quaternion.Inverse(q) * (s - c);
+            Vector3 d = p - new Vector3(Mathf.Clamp(p.x, -h.x, h.x), Mathf.Clamp(p.y, -h.y, h.y), Mathf.Clamp(p.z, -h.z, h.z));
+            return d.sqrMagnitude <= r * r;
+        }
+
+        // Separating-axis test of two oriented boxes (15 axes).
+        static bool BoxBox(Vector3 ca, Quaternion qa, Vector3 ha, Vector3 cb, Quaternion qb, Vector3 hb)
+        {
+            Vector3[] A = { qa * Vector3.right, qa * Vector3.up, qa * Vector3.forward };
+            Vector3[] B = { qb * Vector3.right, qb * Vector3.up, qb * Vector3.forward };
+            var axes = new List<Vector3>(A);
+            axes.AddRange(B);
+            foreach (Vector3 u in A)
+                foreach (Vector3 v in B)
+                {
+                    Vector3 x = Vector3.Cross(u, v);
+                    if (x.sqrMagnitude > 1e-6f) axes.Add(x.normalized);
+                }
+            Vector3 t = cb - ca;
+            foreach (Vector3 l in axes)
+            {
+                float pa = 0, pb = 0;
+                for (int i = 0; i < 3; i++) { pa += ha[i] * Math.Abs(Vector3.Dot(A[i], l)); pb += hb[i] * Math.Abs(Vector3.Dot(B[i], l)); }
+                if (Math.Abs(Vector3.Dot(t, l)) > pa + pb + 1e-5f) return false;
+            }
+            return true;
+        }
+    }
+}
