@@ -157,6 +157,7 @@ namespace QuaroNor
 
         void playNoteOn(int noteId, float volume)
         {
+            audioSource.PlayOneShot(audioClips[noteId], volume);
         }
 
         public void cancelPlayingDelayedNotes()

@@ -1,5 +1,3 @@
-using QuaroNor.DailyTask;
-using QuaroNor.Event;
 using System;
 using UnityEngine;
 using UnityEngine.UI;

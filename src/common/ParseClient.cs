@@ -9,6 +9,7 @@ using UnityEngine;
 public class ParseClient
 {
     public delegate void Callback(int code);
+    public delegate void Callback<T>(T value);
 
     public const int CODE_PARSE_CLOUD_ERROR = 141;
     public const int CODE_PARSE_CLOUD_SUCCESS = 200;
@@ -433,7 +434,7 @@ public class ParseClient
         sendingQueue.enqueue(action);
     }
 
-    public static void updateUserAchievement(string id, int progress, bool isClaimed)
+    public static void updateUserAchievement(string id, int progress, bool isClaimed = false)
     {
         if (!User.main.isSignedIn()) return;
         var action = new DelegateAction().delegateStart(onComplete =>
@@ -656,6 +657,6 @@ public class ParseClient
 
     public static void tryToExecuteATTLs()
     {
-
+        if (unupdatedDiamonds != 0) updateUserDiamond(0);
     }
 }

@@ -31,6 +31,14 @@ namespace ChartboostSDK
 
         public static event Func<CBLocation, bool> shouldDisplayInterstitial;
 
+        // Stand-in only: fill on, nothing shown, no listeners left by earlier scenes.
+        public static void standInReset()
+        {
+            standInFill = true;
+            standInShown.Clear();
+            shouldDisplayInterstitial = null;
+        }
+
         public static void showInterstitial(CBLocation location)
         {
             if (!standInFill)

@@ -22,10 +22,12 @@ public class IronSource
     bool interstitialLoaded;
     readonly string advertiserId = Guid.NewGuid().ToString();
 
-    // Stand-in only: back to a fresh start (not initialised, nothing loaded, fill on, video completes, nothing shown).
+    // Stand-in only: back to a fresh start (not initialised, nothing loaded, fill on, video completes, nothing shown,
+    // no ready listeners left by earlier scenes). Call it before building the scenes.
     public static void standInReset()
     {
         Agent.initialized = Agent.interstitialLoaded = false;
+        IronSourceEvents.clearReadyListeners();
         standInFill = standInVideoCompletes = true;
         standInShown.Clear();
     }
@@ -93,6 +95,7 @@ public static class IronSourceEvents
     public static event Action<IronSourceError> onRewardedVideoAdShowFailedEvent;
 
     internal static void interstitialReady() { onInterstitialAdReadyEvent?.Invoke(); }
+    internal static void clearReadyListeners() { onInterstitialAdReadyEvent = null; }
     internal static void interstitialShowFailed(IronSourceError error) { onInterstitialAdShowFailedEvent?.Invoke(error); }
     internal static void rewardedVideoShowFailed(IronSourceError error) { onRewardedVideoAdShowFailedEvent?.Invoke(error); }
 

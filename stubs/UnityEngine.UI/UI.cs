@@ -37,7 +37,7 @@ namespace UnityEngine.UI
 
         public Material material
         {
-            get { return mat ?? (mat = new Material((Shader)null)); }
+            get { return mat ?? (mat = new Material()); }
             set { mat = value; }
         }
     }

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using QuaroNor.HotGround;
 using UnityEngine;
 
 namespace QuaroNor.EasterEgg {

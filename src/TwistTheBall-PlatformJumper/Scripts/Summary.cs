@@ -6,7 +6,6 @@ using DG.Tweening;
 using Firebase.Analytics;
 using Lean.Localization;
 using QuaroNor.UI;
-using QuaroNor.Utils;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;

@@ -87,6 +87,7 @@ namespace UnityEngine
             foreach (Component c in ComponentsSnapshot()) if (type.IsInstanceOfType(c) && !c.destroyed) return c;
             return null;
         }
+        public T[] GetComponents<T>() { return ComponentsSnapshot().Where(c => !c.destroyed).OfType<T>().ToArray(); }
         public T GetComponentInChildren<T>(bool includeInactive = false)
         {
             return GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
@@ -116,12 +117,13 @@ namespace UnityEngine
 
         public static GameObject Find(string name)
         {
+            bool rooted = name.StartsWith("/");
             string[] parts = name.TrimStart('/').Split(new[] { '/' }, 2);
             foreach (GameObject go in EngineHost.LiveObjects())
             {
                 if (go.name != parts[0] || !go.activeInHierarchy) continue;
                 if (parts.Length == 1) return go;
-                if (go.tr.parent != null) continue;
+                if (rooted && go.tr.parent != null) continue;
                 Transform found = go.tr.Find(parts[1]);
                 if (found != null && found.go.activeInHierarchy) return found.go;
             }

@@ -11,7 +11,7 @@ namespace UnityEngine
     public class Object
     {
         static int lastId;
-        readonly int id = Interlocked.Increment(ref lastId);
+        int id = Interlocked.Increment(ref lastId);
         string objName;
         internal bool destroyed;
 
@@ -88,6 +88,7 @@ namespace UnityEngine
             if (srcGo == null)
             {
                 Object copy = (Object)original.MemberwiseClone();
+                copy.id = Interlocked.Increment(ref lastId);
                 copy.SetName(original.name + "(Clone)");
                 return copy;
             }
@@ -171,17 +172,13 @@ namespace UnityEngine
                 for (int i = 0; i < na.Length; i++) na.SetValue(CopyValue(a.GetValue(i), map), i);
                 return na;
             }
-            if (type.IsGenericType && (type.GetGenericTypeDefinition() == typeof(List<>) || type.GetGenericTypeDefinition() == typeof(Dictionary<,>)))
+            Type def = type.IsGenericType ? type.GetGenericTypeDefinition() : null;
+            if (def == typeof(List<>) || def == typeof(Dictionary<,>))
             {
-                var src = (IEnumerable)v;
                 object nc = Activator.CreateInstance(type);
                 map[v] = nc;
-                if (nc is IList list) foreach (object e in src) list.Add(CopyValue(e, map));
-                else foreach (object e in src)
-                    {
-                        Type et = e.GetType();
-                        ((IDictionary)nc)[CopyValue(et.GetProperty("Key").GetValue(e), map)] = CopyValue(et.GetProperty("Value").GetValue(e), map);
-                    }
+                if (v is IList src) foreach (object e in src) ((IList)nc).Add(CopyValue(e, map));
+                else foreach (DictionaryEntry e in (IDictionary)v) ((IDictionary)nc)[CopyValue(e.Key, map)] = CopyValue(e.Value, map);
                 return nc;
             }
             if (type.IsSerializable || v is Events.UnityEventBase)

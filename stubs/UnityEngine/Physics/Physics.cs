@@ -9,19 +9,11 @@ namespace UnityEngine
         public bool isTrigger;
         public bool enabled = true;
         public Collider() { Physics.Touch(); }
-        void Awake() { Physics.Touch(); }
 
         // World volume: a box (axes and half sizes) or, when radius >= 0, a sphere.
         internal virtual void World(out Vector3 c, out Quaternion q, out Vector3 h, out float radius) { c = transform.position; q = transform.rotation; h = Vector3.zero; radius = -1; }
 
-        public Bounds bounds
-        {
-            get
-            {
-                World(out Vector3 c, out Quaternion q, out Vector3 h, out float r);
-                return r >= 0 ? new Bounds(c, Vector3.one * 2 * r) : Bounds.OBB(c, q, h);
-            }
-        }
+        public Bounds bounds => new Vol(this).box;
     }
 
     public class BoxCollider : Collider
@@ -55,6 +47,16 @@ namespace UnityEngine
         public Transform transform => collider != null ? collider.transform : null;
     }
 
+    struct Vol
+    {
+        public Collider col;
+        public Vector3 c, h;
+        public Quaternion q;
+        public float r;
+        public Bounds box;
+        public Vol(Collider k) { col = k; k.World(out c, out q, out h, out r); box = r >= 0 ? new Bounds(c, Vector3.one * 2 * r) : Bounds.OBB(c, q, h); }
+    }
+
     public static class Physics
     {
         static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
@@ -62,11 +64,11 @@ namespace UnityEngine
         static Physics() { EngineHost.afterFrame += Step; }
         internal static void Touch() { }
 
-        static List<Collider> Active()
+        static List<Vol> Active()
         {
-            var list = new List<Collider>();
+            var list = new List<Vol>();
             foreach (Collider c in Object.FindObjectsOfType<Collider>())
-                if (c.enabled && c.gameObject.activeInHierarchy) list.Add(c);
+                if (c.enabled && c.gameObject.activeInHierarchy) list.Add(new Vol(c));
             return list;
         }
 
@@ -80,17 +82,17 @@ namespace UnityEngine
             return any;
         }
 
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity) => Raycast(origin, direction, out _, maxDistance);
-
         public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity)
         {
             var hits = new List<RaycastHit>();
             Vector3 d = direction.normalized;
             if (d == Vector3.zero) return hits.ToArray();
-            foreach (Collider col in Active())
+            foreach (Vol v in Active())
             {
-                col.World(out Vector3 c, out Quaternion q, out Vector3 h, out float r);
-                float t; Vector3 n;
+                Vector3 c = v.c, h = v.h;
+                Quaternion q = v.q;
+                float r = v.r, t;
+                Vector3 n;
                 if (r >= 0)
                 {
                     Vector3 m = origin - c;
@@ -121,7 +123,7 @@ namespace UnityEngine
                     ln[axis] = ld[axis] > 0 ? -1 : 1;
                     n = q * ln;
                 }
-                if (t <= maxDistance) hits.Add(new RaycastHit { point = origin + d * t, normal = n, distance = t, collider = col });
+                if (t <= maxDistance) hits.Add(new RaycastHit { point = origin + d * t, normal = n, distance = t, collider = v.col });
             }
             return hits.ToArray();
         }
@@ -129,16 +131,18 @@ namespace UnityEngine
         // Each frame: OnTriggerEnter to both objects of every pair, one a trigger, whose volumes start to overlap.
         static void Step()
         {
-            List<Collider> all = Active();
+            List<Vol> all = Active();
             var now = new HashSet<(Collider, Collider)>();
             var entered = new List<(Collider, Collider)>();
-            foreach (Collider a in all)
+            foreach (Vol va in all)
             {
+                Collider a = va.col;
                 if (!a.isTrigger) continue;
-                foreach (Collider b in all)
+                foreach (Vol vb in all)
                 {
+                    Collider b = vb.col;
                     if (a == b || a.gameObject == b.gameObject || (b.isTrigger && b.GetInstanceID() < a.GetInstanceID())) continue;
-                    if (!Overlap(a, b)) continue;
+                    if (!va.box.Intersects(vb.box) || !Overlap(va, vb)) continue;
                     now.Add((a, b));
                     if (!touching.Contains((a, b))) entered.Add((a, b));
                 }
@@ -151,14 +155,12 @@ namespace UnityEngine
             }
         }
 
-        static bool Overlap(Collider a, Collider b)
+        static bool Overlap(Vol a, Vol b)
         {
-            a.World(out Vector3 ca, out Quaternion qa, out Vector3 ha, out float ra);
-            b.World(out Vector3 cb, out Quaternion qb, out Vector3 hb, out float rb);
-            if (ra >= 0 && rb >= 0) return (ca - cb).sqrMagnitude <= (ra + rb) * (ra + rb);
-            if (ra >= 0) return SphereBox(ca, ra, cb, qb, hb);
-            if (rb >= 0) return SphereBox(cb, rb, ca, qa, ha);
-            return BoxBox(ca, qa, ha, cb, qb, hb);
+            if (a.r >= 0 && b.r >= 0) return (a.c - b.c).sqrMagnitude <= (a.r + b.r) * (a.r + b.r);
+            if (a.r >= 0) return SphereBox(a.c, a.r, b.c, b.q, b.h);
+            if (b.r >= 0) return SphereBox(b.c, b.r, a.c, a.q, a.h);
+            return BoxBox(a.c, a.q, a.h, b.c, b.q, b.h);
         }
 
         static bool SphereBox(Vector3 s, float r, Vector3 c, Quaternion q, Vector3 h)

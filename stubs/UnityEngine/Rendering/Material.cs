@@ -1,5 +1,6 @@
 // Stand-in for Unity's UnityEngine.Material, Shader, Mesh, Texture, Texture2D, Sprite and ScreenCapture (engine not available here): values only; PNGs are real but blank.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 
@@ -13,16 +14,19 @@ namespace UnityEngine
     public class Material : Object
     {
         internal Renderer owner;
+        Dictionary<string, Color> colors = new Dictionary<string, Color> { ["_Color"] = Color.white };
         public Shader shader;
-        public Color color = Color.white;
         public Texture mainTexture;
         public Material() { }
         public Material(Shader shader) { this.shader = shader; }
         public Material(Material source)
         {
             if (source == null) return;
-            shader = source.shader; color = source.color; mainTexture = source.mainTexture; name = source.name + " (Instance)";
+            shader = source.shader; colors = new Dictionary<string, Color>(source.colors); mainTexture = source.mainTexture; name = source.name + " (Instance)";
         }
+        public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
+        public void SetColor(string name, Color value) { colors[name] = value; }
+        public Color GetColor(string name) => colors.TryGetValue(name, out Color c) ? c : default;
     }
 
     public class Mesh : Object
@@ -95,6 +99,7 @@ namespace UnityEngine
     {
         public Texture2D texture;
         public Rect rect = new Rect(0, 0, 100, 100);
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture, rect = rect };
     }
 
     public static class ScreenCapture

@@ -31,7 +31,7 @@ namespace UnityEngine
 
     public class TrailRenderer : Renderer
     {
-        public float widthMultiplier = 1f, time = 5f;
+        public float widthMultiplier = 1f;
         public Color startColor = Color.white, endColor = Color.white;
     }
 

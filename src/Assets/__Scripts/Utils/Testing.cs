@@ -6,9 +6,6 @@ using QuaroNor;
 using UnityEngine.SceneManagement;
 using System;
 using DG.Tweening;
-using QuaroNor.Loading;
-using QuaroNor.Ads;
-using QuaroNor.IO;
 
 [System.Serializable]
 public class Testing: MonoBehaviour

@@ -61,6 +61,7 @@ public abstract class SongHolderGeneral : MonoBehaviour {
                 SongPreviewer.instance.play(previewData);
                 discRotateOverTime.enabled = true;
                 previewProgress.SetActive(true);
+                previewProgress.GetComponentInChildren<PreviewProgressDirector>()?.initialize(onPreviewSeek);
             });
         }
     }

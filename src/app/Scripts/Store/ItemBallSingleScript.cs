@@ -3,7 +3,6 @@ using Lean.Localization;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
-using UnityEngine.Profiling;
 using QuaroNor.EasterEgg;
 using Evvezo.Utils;
 

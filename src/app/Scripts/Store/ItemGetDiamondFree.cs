@@ -24,7 +24,7 @@ namespace QuaroNor.UI
                 Diamond.updateUserDiamond(diamondReward);
                 if (FindObjectOfType<DialogDiamondStoreScript>() != null)
                 {
-                    FindObjectOfType<DialogDiamondStoreScript>().runEffectCollectingDiamond(DialogDiamondStoreScript.COLLECT_ANIMATION_TYPE.TYPE_4);
+                    FindObjectOfType<DialogDiamondStoreScript>().runEffectCollectingDiamond(0);
                 }
                 else if (FindObjectOfType<FreeShop>() != null)
                 {
@@ -42,7 +42,7 @@ namespace QuaroNor.UI
                         if (FindObjectOfType<DialogDiamondStoreScript>() != null)
                         {
                             FindObjectOfType<DialogDiamondStoreScript>().runEffectCollectingDiamond(
-                                DialogDiamondStoreScript.COLLECT_ANIMATION_TYPE.TYPE_4);
+                                0);
                         }
                         else if (FindObjectOfType<FreeShop>() != null)
                         {

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading;
 using DG.Tweening;
 using QuaroNor.EasterEgg;
-using QuaroNor.Tutorial;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Pathfinding.Serialization.JsonFx;

@@ -99,7 +99,7 @@ public class IAPDiaMondManager : IStoreListener
 
     internal void restorePurchasesIOS(OnComplete onComplete)
     {
-       
+        extensions.GetExtension<IAppleExtensions>().RestoreTransactions(result => onComplete(result));
     }
 
 

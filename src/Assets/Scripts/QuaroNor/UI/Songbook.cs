@@ -1,13 +1,11 @@
 using System;
 using System.Collections.Generic;
 using DG.Tweening;
-using ContentReader;
 using Lean.Localization;
 using QuaroNor.EasterEgg;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using Stores;
 
 namespace QuaroNor.UI
 {

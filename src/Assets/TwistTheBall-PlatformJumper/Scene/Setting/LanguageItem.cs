@@ -30,4 +30,22 @@ namespace QuaroNor.UI {
 		}
 	}
 
+	public class LanguageItem : MonoBehaviour {
+		public Image flag;
+		public Text languageName;
+		public GameObject selectedMark;
+
+		public LanguageItemData data;
+
+		public void setData(LanguageItemData data) {
+			this.data = data;
+			flag.sprite = Resources.Load<Sprite> (data.flag);
+			languageName.text = data.name;
+		}
+
+		public void setSelected(bool isSelected) {
+			selectedMark.SetActive (isSelected);
+		}
+	}
+
 }	

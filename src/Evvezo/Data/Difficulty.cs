@@ -1,0 +1,8 @@
+namespace Evvezo.Data
+{
+    public enum Difficulty
+    {
+        Normal,
+        KHO
+    }
+}

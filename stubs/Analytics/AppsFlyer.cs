@@ -1,0 +1,33 @@
+// Stand-in for the AppsFlyer SDK: keeps its settings, records and logs rich events; nothing leaves the machine.
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+public static class AppsFlyer
+{
+    public static readonly List<KeyValuePair<string, IDictionary<string, object>>> loggedEvents = new List<KeyValuePair<string, IDictionary<string, object>>>();
+    public static bool isDebug { get; private set; }
+    public static string appID { get; private set; }
+    public static string devKey { get; private set; }
+
+    public static void setIsDebug(bool shouldEnable)
+    {
+        isDebug = shouldEnable;
+    }
+
+    public static void setAppID(string appId)
+    {
+        appID = appId;
+    }
+
+    public static void init(string key)
+    {
+        devKey = key;
+        Debug.Log("AppsFlyer: init " + appID);
+    }
+
+    public static void trackRichEvent(string eventName, Dictionary<string, string> eventValues)
+    {
+        SdkStandIn.record(loggedEvents, "AppsFlyer", eventName, eventValues.ToDictionary(p => p.Key, p => (object)p.Value));
+    }
+}

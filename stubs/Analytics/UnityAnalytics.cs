@@ -1,0 +1,18 @@
+// Stand-in for Unity Analytics (UnityEngine.Analytics): custom events are recorded and logged; nothing leaves the machine.
+using System.Collections.Generic;
+
+namespace UnityEngine.Analytics
+{
+    public enum AnalyticsResult { Ok }
+
+    public static class Analytics
+    {
+        public static readonly List<KeyValuePair<string, IDictionary<string, object>>> loggedEvents = new List<KeyValuePair<string, IDictionary<string, object>>>();
+
+        public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData)
+        {
+            SdkStandIn.record(loggedEvents, "UnityAnalytics", customEventName, eventData);
+            return AnalyticsResult.Ok;
+        }
+    }
+}
