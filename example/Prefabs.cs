@@ -78,7 +78,7 @@ namespace Host
             emitter.prefab = make("Seed", typeof(RectTransform));
             Kit.make("Light", emitter.prefab.transform, typeof(RectTransform), typeof(Image));
             emitter.color1 = Color.white;
-            emitter.color2 = Color.yellow;
+            emitter.color2 = new Color(1f, 0.9f, 0.5f);
             return go;
         }
 

@@ -18,8 +18,8 @@ namespace Host
             dialog.textReward = label("Text", ui("Reward", panel).transform);
             dialog.iconDiamond = image("Icon Diamond", panel).gameObject;
             dialog.description = label("Description", panel);
-            var button = button("Button", panel, dialog.onClickButton);
-            dialog.buttonLabel = label("Label", button.transform);
+            var claim = button("Button", panel, dialog.onClickButton);
+            dialog.buttonLabel = label("Label", claim.transform);
 
             var egg = ui("Item Egg", panel, typeof(CanvasGroup)).AddComponent<ItemDialogEgg>();
             egg.canvasGroupEgg = egg.GetComponent<CanvasGroup>();

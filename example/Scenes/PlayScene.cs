@@ -36,7 +36,7 @@ namespace Host
                 new GradientColor(new Color(0.3f, 0f, 0f), new Color(0.8f, 0.1f, 0.1f)),
             });
             manager.colorsGuideLightNomal = Color.white;
-            manager.colorsGuideLightActive = Color.yellow;
+            manager.colorsGuideLightActive = new Color(1f, 0.9f, 0.2f);
             Kit.set(manager, "platformMaterial", material);
             Kit.set(manager, "platformPrefab", Prefabs.platform(material));
             manager.cameraMenu = cameraMenu;
@@ -48,7 +48,7 @@ namespace Host
             var parent = Kit.make("PlayerParent", null, typeof(MoveForward), typeof(GalaxyBackGround2));
             var camera = Kit.make("Main Camera", parent.transform, typeof(Camera));
             camera.tag = "MainCamera";
-            camera.transform.localPosition = Vector3.back * CAMERA_DISTANCE;
+            camera.transform.localPosition = new Vector3(0f, 0f, -CAMERA_DISTANCE);
             var player = Kit.make<Player>("Player", parent.transform);
             player.transform.localPosition = Vector3.up * Player.startupPosY;
             var sphere = Kit.make<SphereCollider>("Sphere", player.transform);

@@ -391,6 +391,7 @@ public class ParseClient
 
             if (req.songIds.Count == 0)
             {
+                onComplete.Invoke();
                 return;
             }
 
@@ -542,6 +543,7 @@ public class ParseClient
                         Debug.Log("updateAchievementsFromLocalToServer: reason = " + reason + ", error = " + error);
                     });
             }
+            else onComplete.Invoke();
         });
         sendingQueue.enqueue(action);
     }

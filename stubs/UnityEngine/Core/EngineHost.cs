@@ -121,8 +121,9 @@ namespace UnityEngine
             Coroutines.RunAll(false);
             SendAll(objects, "LateUpdate");
             Coroutines.RunAll(true);
-            try { afterFrame?.Invoke(); }
-            catch (Exception ex) { Debug.LogException(ex); }
+            foreach (Action hook in afterFrame?.GetInvocationList() ?? new Delegate[0])
+                try { hook(); }
+                catch (Exception ex) { Debug.LogException(ex); }
             ProcessDestroys();
             if (quitRequested && !quitSent)
             {

@@ -181,7 +181,7 @@ namespace UnityEngine
                 else foreach (DictionaryEntry e in (IDictionary)v) ((IDictionary)nc)[CopyValue(e.Key, map)] = CopyValue(e.Value, map);
                 return nc;
             }
-            if (type.IsSerializable || v is Events.UnityEventBase)
+            if (type.IsDefined(typeof(SerializableAttribute), false) || v is Events.UnityEventBase)
             {
                 object copy = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(v, null);
                 map[v] = copy;

@@ -50,7 +50,6 @@ namespace UnityEngine
             return new Vector3(Div(q.x, localScl.x), Div(q.y, localScl.y), Div(q.z, localScl.z));
         }
         public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-        public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
         public void Translate(Vector3 translation) { position = position + TransformDirection(translation); }
 
         public Transform parent { get { return parentRaw; } set { SetParent(value, true); } }

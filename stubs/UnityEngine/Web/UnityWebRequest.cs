@@ -30,7 +30,7 @@ namespace UnityEngine.Networking
         public static UnityWebRequest Post(string uri, Dictionary<string, string> formFields)
         {
             var parts = new List<string>();
-            foreach (var f in formFields) parts.Add(WebUtility.UrlEncode(f.Key) + "=" + WebUtility.UrlEncode(f.Value));
+            if (formFields != null) foreach (var f in formFields) parts.Add(WebUtility.UrlEncode(f.Key) + "=" + WebUtility.UrlEncode(f.Value));
             return new UnityWebRequest(uri, string.Join("&", parts));
         }
 

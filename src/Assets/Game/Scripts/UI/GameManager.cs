@@ -485,7 +485,7 @@ namespace QuaroNor.UI
 			cameraMain.localPosition = pos;
 		}
 
-		public void startAppearanceEffect(TweenCallback onComplete)
+		public void startAppearanceEffect(TweenCallback onComplete = null)
 		{
 			setDisappeared();
 			moveIn(onComplete);

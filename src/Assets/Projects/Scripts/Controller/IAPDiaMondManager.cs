@@ -36,7 +36,7 @@ public class IAPDiaMondManager : IStoreListener
         products.Add(new IAPProduct(Constant.ANDROID_APP_ID + ".diamondpack.1000",1000));
     }
 
-    public void init(Action onInitialized, Action onInitializeFailed, Action onProcessPurchaseDone)
+    public void init(Action onInitialized, Action onInitializeFailed, Action onProcessPurchaseDone = null)
     {
         var builder = ConfigurationBuilder.Instance(StandardPurchasingModule.Instance());
         for (int i = 0; i < products.Count; i++)

@@ -6,18 +6,12 @@ namespace QuaroNor.UI
 {
     public class AvatarUIData
     {
-        const string FACEBOOK_AVATAR_URL = "https://graph.facebook.com/{0}/picture?type=large";
-
         public string url;
 
+        // the user keeps no picture address of its sign-in account, so the placeholder stays
         public static AvatarUIData fromUser(User user)
         {
-            AvatarUIData data = new AvatarUIData();
-            if (user.isFacebookUser())
-            {
-                data.url = string.Format(FACEBOOK_AVATAR_URL, user.providerUid);
-            }
-            return data;
+            return new AvatarUIData();
         }
     }
 
