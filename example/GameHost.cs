@@ -1,10 +1,14 @@
 // Unity's part of the game, no more: the Parse stand-in, remote config, the scenes and prefabs, the boot and the loop.
 using System;
 using System.IO;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using Firebase.RemoteConfig;
 using ParseServer;
 using QuaroNor;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 namespace Host
 {
@@ -18,6 +22,9 @@ namespace Host
         public static void setUp()
         {
             EngineHost.Reset();
+            resetGameStatics();
+            IronSource.standInReset();
+            ChartboostSDK.Chartboost.standInReset();
             EngineHost.persistentDataPath = Directory.CreateTempSubdirectory("twisttheball").FullName;
             if (server == null)
             {
@@ -31,16 +38,55 @@ namespace Host
             Registrations.registerAll();
         }
 
+        // each Unity play session starts in a fresh domain: the game's static fields go back to their first values
+        static Dictionary<FieldInfo, object> firstStatics;
+
+        static void resetGameStatics()
+        {
+            const BindingFlags STATICS = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+            if (firstStatics == null)
+            {
+                firstStatics = new Dictionary<FieldInfo, object>();
+                foreach (var type in typeof(GameSystem).Assembly.GetTypes())
+                {
+                    if (type.ContainsGenericParameters) continue;
+                    RuntimeHelpers.RunClassConstructor(type.TypeHandle);
+                    foreach (var field in type.GetFields(STATICS))
+                        if (!field.IsLiteral && !field.IsInitOnly) firstStatics[field] = copy(field.GetValue(null), new Dictionary<object, object>(ReferenceEqualityComparer.Instance));
+                }
+                return;
+            }
+            foreach (var entry in firstStatics)
+                entry.Key.SetValue(null, copy(entry.Value, new Dictionary<object, object>(ReferenceEqualityComparer.Instance)));
+        }
+
+        static readonly MethodInfo MEMBERWISE_CLONE = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
+
+        static object copy(object value, Dictionary<object, object> copies)
+        {
+            if (value == null || value is string || value is Delegate || value is Type || value is UnityEngine.Object || value.GetType().IsValueType) return value;
+            if (copies.TryGetValue(value, out var done)) return done;
+            if (value is Array array)
+            {
+                var arrayCopy = (Array)array.Clone();
+                copies[value] = arrayCopy;
+                if (!array.GetType().GetElementType().IsValueType)
+                    for (int i = 0; i < array.Length; i++) arrayCopy.SetValue(copy(array.GetValue(i), copies), i);
+                return arrayCopy;
+            }
+            var result = MEMBERWISE_CLONE.Invoke(value, null);
+            copies[value] = result;
+            for (var type = value.GetType(); type != null; type = type.BaseType)
+                foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    field.SetValue(result, copy(field.GetValue(result), copies));
+            return result;
+        }
+
         // builds the boot scene and runs the loop until the song book is up
         public static bool boot()
         {
-            SceneManagerLoad(BootScene.NAME);
+            SceneManager.LoadScene(BootScene.NAME);
             return EngineHost.RunUntil(() => UnityEngine.Object.FindObjectOfType<QuaroNor.UI.Songbook>() != null, BOOT_TIMEOUT);
-        }
-
-        static void SceneManagerLoad(string name)
-        {
-            UnityEngine.SceneManagement.SceneManager.LoadScene(name);
         }
     }
 }

@@ -11,7 +11,8 @@ namespace Host
     public static class PlayScene
     {
         public const string NAME = "TwistTheBall-PlatformJumper/Scene/PlatformJumper";
-        const float START_LENGTH = 12f, CAMERA_DISTANCE = 6f, PROGRESS_WIDTH = 600f;
+        // the ball starts near the back of the start platform: the run to the first note leaves time for the tutorial's count-down
+        const float START_LENGTH = 20f, START_BEHIND_BALL = 2f, CAMERA_DISTANCE = 6f, PROGRESS_WIDTH = 600f;
         const int CHECKPOINTS = 3;
 
         public static void build()
@@ -42,6 +43,7 @@ namespace Host
             manager.cameraMenu = cameraMenu;
 
             var start = Kit.make("CubeStart", null, typeof(AnimationCube)).transform;
+            start.position = new Vector3(0f, 0f, START_LENGTH / 2 - START_BEHIND_BALL);
             Prefabs.platformBody(start, material).localScale = new Vector3(Prefabs.PLATFORM_WIDTH, Prefabs.PLATFORM_HEIGHT, START_LENGTH);
 
             // the ball's parent moves forward and twists; the camera twists with it
