@@ -12,8 +12,7 @@ namespace Host
 
         public static void build()
         {
-            var panel = Kit.make<ExpansionSettings>("ExpansionSettings", null);
-            panel.gameObject.AddComponent<Canvas>();
+            var panel = Kit.make("ExpansionSettings", null, typeof(Canvas), typeof(ExpansionSettings)).GetComponent<ExpansionSettings>();
             var root = panel.root = Kit.make("Root", panel.transform, typeof(RectTransform), typeof(CanvasGroup)).transform;
 
             panel.sliderHeadLength = slider(root, "HeadLength", 0, MAX_LENGTH, out panel.textHeadLength, panel.onHeadLengthChanged);

@@ -22,12 +22,11 @@ namespace Host
             ui(cameraMenu.transform);
 
             var manager = Kit.make("GameManager", null, typeof(GameManager), typeof(ItemManager), typeof(InputTouch)).GetComponent<GameManager>();
-            Kit.set(manager, "colorNomals", new[] { new Color(0.2f, 0.8f, 1f), new Color(1f, 0.45f, 0.7f), new Color(0.5f, 1f, 0.5f) });
+            Kit.set(manager, "colorNomals", new[] { new Color(0.2f, 0.8f, 1f), new Color(1f, 0.45f, 0.7f) });
             Kit.set(manager, "backgroundNomalColors", new List<GradientColor>
             {
                 new GradientColor(new Color(0.02f, 0.1f, 0.3f), new Color(0.1f, 0.45f, 0.6f)),
                 new GradientColor(new Color(0.25f, 0.03f, 0.2f), new Color(0.6f, 0.2f, 0.4f)),
-                new GradientColor(new Color(0.03f, 0.2f, 0.1f), new Color(0.2f, 0.55f, 0.3f)),
             });
             manager.colorsCombo = new[] { new Color(1f, 0.85f, 0.2f), new Color(1f, 0.55f, 0.1f), new Color(1f, 0.2f, 0.2f) };
             Kit.set(manager, "backgroundComboColors", new List<GradientColor>
@@ -36,8 +35,6 @@ namespace Host
                 new GradientColor(new Color(0.3f, 0.1f, 0f), new Color(0.8f, 0.4f, 0.1f)),
                 new GradientColor(new Color(0.3f, 0f, 0f), new Color(0.8f, 0.1f, 0.1f)),
             });
-            manager.colorsGuideLightNomal = Color.white;
-            manager.colorsGuideLightActive = new Color(1f, 0.9f, 0.2f);
             Kit.set(manager, "platformMaterial", material);
             Kit.set(manager, "platformPrefab", Prefabs.platform(material));
             manager.cameraMenu = cameraMenu;
@@ -68,8 +65,7 @@ namespace Host
 
         static void ui(Transform cameraMenu)
         {
-            var canvas = Kit.make<CanvasManager>("Canvas", cameraMenu);
-            canvas.gameObject.AddComponent<Canvas>();
+            var canvas = Kit.make("Canvas", cameraMenu, typeof(Canvas), typeof(CanvasManager)).GetComponent<CanvasManager>();
             var root = canvas.transform;
             canvas.menu = Kit.make("Menu", root, typeof(CanvasGroup));
             Kit.set(canvas, "textStart", Kit.text("TextStart", canvas.menu.transform, "TAP TO START"));
