@@ -22,10 +22,10 @@ namespace Host
         public static void setUp()
         {
             EngineHost.Reset();
+            EngineHost.persistentDataPath = Directory.CreateTempSubdirectory("twisttheball").FullName;
             resetGameStatics();
             IronSource.standInReset();
             ChartboostSDK.Chartboost.standInReset();
-            EngineHost.persistentDataPath = Directory.CreateTempSubdirectory("twisttheball").FullName;
             if (server == null)
             {
                 server = new ParseServerStandIn();

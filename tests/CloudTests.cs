@@ -105,8 +105,9 @@ namespace Tests
         public void serverSongsReplaceOlderServerSongsAndTheListIsSortedByStars()
         {
             PlayerPrefs.SetString("song_list_from_server", "{\"result\":[{\"songId\":\"old_song\",\"title\":\"Old\",\"urlTrack\":\"old.mid\",\"urlAudio\":\"old.wav\",\"starsToUnlock\":1,\"type\":\"stars\",\"revision\":1}]}");
-            boot();
+            SongData.buildSongList();
             Assert.Contains(SongData.songList, s => s.songId == "old_song");
+            boot();
             runUntil(() => SongData.songList.Any(s => s.songId == "server_song_1"));
 
             Assert.DoesNotContain(SongData.songList, s => s.songId == "old_song" || s.songId == "server_song_2");

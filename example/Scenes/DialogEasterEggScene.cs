@@ -1,4 +1,5 @@
 // Scene "DialogEasterEgg": the easter-egg event's eggs, collected or not, and its reward (DialogEasterEgg, ItemDialogEgg).
+using Lean.Localization;
 using QuaroNor.EasterEgg;
 using UnityEngine;
 using static Host.DialogScene;
@@ -19,7 +20,7 @@ namespace Host
             dialog.iconDiamond = image("Icon Diamond", panel).gameObject;
             dialog.description = label("Description", panel);
             var claim = button("Button", panel, dialog.onClickButton);
-            dialog.buttonLabel = label("Label", claim.transform);
+            dialog.buttonLabel = label("Label", claim.transform, LeanLocalization.GetTranslationText("close"));
 
             var egg = ui("Item Egg", panel, typeof(CanvasGroup)).AddComponent<ItemDialogEgg>();
             egg.canvasGroupEgg = egg.GetComponent<CanvasGroup>();

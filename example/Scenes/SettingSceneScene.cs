@@ -1,5 +1,6 @@
 // Scene "SettingScene": language, sound effects, tutorial reset, restore purchases, rate, feedback and credits (SettingScene, LanguageItem).
 using System.Collections.Generic;
+using Lean.Localization;
 using QuaroNor.UI;
 using UnityEngine;
 using UnityEngine.UI;
@@ -22,7 +23,7 @@ namespace Host
             scene.bottomLine = (RectTransform)image("Bottom Line", root).transform;
             scene.bottomLine.sizeDelta = LINE_SIZE;
             var title = ui("Title", root, typeof(CanvasGroup));
-            scene.sceneTitle = label("Text", title.transform);
+            scene.sceneTitle = label("Text", title.transform, LeanLocalization.GetTranslationText("settings"));
             scene.fadingObjects = new List<CanvasGroup> { title.GetComponent<CanvasGroup>() };
             scene.iconGroup = ui("Icon Group", root, typeof(CanvasGroup)).GetComponent<CanvasGroup>();
             scene.buttonBack = button("Button Back", root, null).transform;

@@ -50,8 +50,7 @@ namespace Host
             label("Text", price);
             s.btnContinueDiamond = byDiamond.gameObject;
             s.btnNoThanks = button("Button No Thanks", state1, s.onClickBtnNoThanks).gameObject;
-            // not the diamond button: setupFirstState hides the list, then reads the price Text under the diamond button (active only)
-            s.continueButtons = new List<GameObject> { s.btnContinueAds, s.btnNoThanks };
+            s.continueButtons = new List<GameObject> { s.btnContinueAds, s.btnContinueDiamond, s.btnNoThanks };
             var ring = ui("Circle Progress Bar", state1).AddComponent<CircleProgressBar>();
             ring.progressLabel = label("Count", ring.transform);
             ring.groupProgressBar = ui("Bars", ring.transform);

@@ -217,7 +217,7 @@ namespace QuaroNor.TwistTheBall
             }
 
             circleProgressBar.SetActive(false);
-            Text diamondText = btnContinueDiamond.transform.GetChild(1).GetComponentInChildren<Text>();
+            Text diamondText = btnContinueDiamond.transform.GetChild(1).GetComponentInChildren<Text>(true);
             diamondText.text = "-" + Diamond.diamondNeedToContinue;
             encourageText.text = getEncourageString(); // Go ahead! Keep playing. You're close!
 
@@ -420,6 +420,7 @@ namespace QuaroNor.TwistTheBall
 
             isNewScore = canvasManager.getPoint() > Score.loadBestScore(songData.file)
                 && gameManager.getCheckpoint() > 0;
+            calculateBonus();
 
             showInterstitialIfNeed();
 

@@ -1,0 +1,161 @@
+// Jobs 2 (song book), 3 (song preview), 13 (daily reward popup), 27 (new songs unlocked popup), and the rules they rest on.
+using System;
+using System.Linq;
+using Host;
+using DailyRewardScene = QuaroNor.UI.DailyRewardScene;
+using QuaroNor;
+using QuaroNor.UI;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests
+{
+    public class SongbookTests : GameTest
+    {
+        const string FIRST_SONG = "encrypted/Emotional EDM";
+
+        // the player earned these stars on the first song, and has claimed today's reward unless a test wants the popup
+        static void earned(int stars, bool dailyClaimed = true)
+        {
+            Score.saveBestStars(FIRST_SONG, stars);
+            Score.checkToSaveScore(FIRST_SONG, 1000);
+            PlayerPrefs.SetInt("user_stars", stars);
+            if (dailyClaimed) PlayerPrefs.SetString("daily_reward_last_claimed_date", DateTime.Now.ToString("yyyyMMdd"));
+        }
+
+        // the song book up, with the server's songs listed (their arrival rebuilds the list)
+        static void songbook()
+        {
+            boot();
+            runUntil(() => SongData.songList.Any(s => s.songId == "server_song_1") && find<SongHolder>() != null && !find<Songbook>().isAnimating);
+            EngineHost.Run(1f);
+        }
+
+        static SongHolder holder(string title)
+        {
+            return UnityEngine.Object.FindObjectsOfType<SongHolder>().Single(h => h.title.text == title);
+        }
+
+        static void click(GameObject go)
+        {
+            go.GetComponent<Button>().onClick.Invoke();
+        }
+
+        [Fact]
+        public void songBookLocksSongsByStarsOrAdsAndAWatchedVideoUnlocksOne()
+        {
+            earned(3);
+            songbook();
+            Assert.True(holder("EDM Party").buttonPlay.activeSelf);
+            Assert.True(holder("Server Song").buttonPlay.activeSelf);
+            var byStars = holder("Make Them Move");
+            Assert.True(byStars.lockedGroup.activeSelf && !byStars.buttonPlay.activeSelf && !byStars.btnWatchAds.activeSelf);
+            var byAds = holder("Epic Dubstep Sport");
+            Assert.True(byAds.btnWatchAds.activeSelf && !byAds.buttonPlay.activeSelf);
+            Assert.Equal("EDM Party", find<ItemNextSong>().title.text);
+            Assert.True(find<ItemLogin>().gameObject.activeSelf);
+            Assert.Equal(find<Songbook>().lastItem.GetSiblingIndex() - 1, find<ItemRate>().transform.GetSiblingIndex());
+            click(find<ItemRate>().transform.Find("Button Rate").gameObject);
+            Assert.Contains("Application.OpenURL: " + Constant.ANDROIDURL, EngineHost.log);
+            click(find<ItemLogin>().transform.Find("Button Login").gameObject);
+            runUntil(() => EngineHost.loadedScenes.Contains(DialogLoginScene.NAME));
+
+            click(byAds.btnWatchAds);
+            runUntil(() => find<GameManager>() != null);
+            Assert.Equal(new[] { IronSource.REWARDED_VIDEO }, IronSource.standInShown);
+            Assert.True(SongHelper.isUnlockedByWatchingAds("Epic Dubstep Sport"));
+            Assert.Equal("Epic Dubstep Sport", GameManager.songData.title);
+        }
+
+        [Fact]
+        public void anAdsSongStaysLockedWhenTheVideoIsClosedEarly()
+        {
+            earned(3);
+            songbook();
+            IronSource.standInVideoCompletes = false;
+            var byAds = holder("Epic Dubstep Sport");
+            click(byAds.btnWatchAds);
+            EngineHost.Run(2f);
+            Assert.Equal(new[] { IronSource.REWARDED_VIDEO }, IronSource.standInShown);
+            Assert.False(SongHelper.isUnlockedByWatchingAds("Epic Dubstep Sport"));
+            Assert.True(byAds.btnWatchAds.activeSelf && !byAds.buttonPlay.activeSelf);
+            Assert.Null(find<GameManager>());
+        }
+
+        [Theory]
+        [InlineData(4, true)]
+        [InlineData(3, false)]
+        public void aSongUnlocksExactlyAtItsStarsToUnlock(int stars, bool unlocked)
+        {
+            earned(stars);
+            songbook();
+            Assert.Equal(unlocked, holder("Make Them Move").buttonPlay.activeSelf);
+        }
+
+        [Fact]
+        public void theDiscPreviewsTheSongWithProgressSeekAndStop()
+        {
+            earned(3);
+            songbook();
+            var song = holder("EDM Party");
+            click(song.discRotateOverTime.gameObject);
+            EngineHost.Run(1f);
+            Assert.Equal("EDM Party", SongPreviewer.instance.previewData.songData.title);
+            var progress = song.previewProgress.GetComponent<Image>();
+            Assert.True(song.previewProgress.activeSelf && song.discRotateOverTime.enabled);
+            Assert.InRange(progress.fillAmount, 0.02f, 0.05f);
+
+            var seek = song.previewProgress.GetComponentInChildren<PreviewProgressDirector>().onSeek;
+            seek("began", 0);
+            seek("ended", 0.5f);
+            EngineHost.Run(0.5f);
+            Assert.InRange(progress.fillAmount, 0.5f, 0.55f);
+            Assert.Contains(find<SoundManager>().gameObject.GetComponents<AudioSource>(), a => a.isPlaying && a.time >= 15f);
+
+            click(song.discRotateOverTime.gameObject);
+            EngineHost.Frame();
+            Assert.Null(SongPreviewer.instance.previewData);
+            Assert.False(song.previewProgress.activeSelf || song.discRotateOverTime.enabled);
+        }
+
+        [Fact]
+        public void theDailyRewardPopupGivesTheDaysDiamondsOnce()
+        {
+            earned(3, false);
+            boot();
+            runUntil(() => find<DailyRewardScene>() != null);
+            EngineHost.Run(1f);
+            var reward = find<DailyRewardScene>();
+            Assert.Equal("+10", reward.rewardText.text);
+            Assert.Equal("1", find<DailyRewardNotification>().GetComponentInChildren<Text>().text);
+            int diamonds = User.main.diamonds;
+            reward.claimReward();
+            runUntil(() => find<DailyRewardScene>() == null);
+            Assert.Equal(diamonds + 10, User.main.diamonds);
+            Assert.False(DailyRewardScene.hasDailyReward());
+
+            find<Songbook>().openDailyReward();
+            runUntil(() => find<DailyRewardScene>() != null);
+            EngineHost.Run(1f);
+            find<DailyRewardScene>().claimReward();
+            runUntil(() => find<DailyRewardScene>() == null);
+            Assert.Equal(diamonds + 10, User.main.diamonds);
+            Assert.Equal(0, DailyRewardScene.countUnclaimedReward());
+        }
+
+        [Fact]
+        public void starsRisingPastASongShowItInTheNewSongsPopupAfterTheDailyReward()
+        {
+            Songbook.lastStars = 2;
+            earned(4, false);
+            boot();
+            runUntil(() => find<DailyRewardScene>() != null);
+            EngineHost.Run(2f);
+            Assert.Null(find<UnlockedSongScene>());
+            find<DailyRewardScene>().claimReward();
+            runUntil(() => find<UnlockedSongHolder>() != null);
+            Assert.Equal("Make Them Move", Assert.Single(UnityEngine.Object.FindObjectsOfType<UnlockedSongHolder>()).textSongTitle.text);
+        }
+    }
+}
