@@ -1,5 +1,4 @@
 // Scene "FreeShop": free diamonds by a video, the balls free by a video and the songs unlocked by ads (FreeShop).
-using System.Reflection;
 using QuaroNor.UI;
 using UnityEngine;
 using UnityEngine.UI;
@@ -32,7 +31,7 @@ namespace Host
             label("Title", ui("Category Songs", list).transform);
 
             shop.ballItemPrefab = EngineHost.Prefab(ShopScene.itemBall);
-            shop.songItemPrefab = EngineHost.Prefab(() => (GameObject)typeof(SongbookScene).GetMethod("songItem", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { null }));
+            shop.songItemPrefab = EngineHost.Prefab(() => SongbookScene.songItem(null));
         }
     }
 }

@@ -68,7 +68,7 @@ namespace Host
             holder.previewProgress.SetActive(false);
         }
 
-        static GameObject songItem(Transform parent)
+        internal static GameObject songItem(Transform parent)
         {
             var holder = ui("Item Song", parent).AddComponent<SongHolder>();
             var t = holder.transform;

@@ -100,7 +100,7 @@ namespace UnityEngine
         }
         void Collect<T>(Transform t, List<T> list, bool includeInactive)
         {
-            if (!includeInactive && !t.go.activeInHierarchy) return;
+            if (!includeInactive && !t.go.activeSelf && t != transform) return; // the object itself is searched even when inactive, as Unity does
             foreach (Component c in t.go.ComponentsSnapshot()) if (c is T x && !c.destroyed) list.Add(x);
             foreach (Transform child in t) Collect(child, list, includeInactive);
         }
