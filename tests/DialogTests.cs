@@ -29,13 +29,13 @@ namespace Tests
             return dialog;
         }
 
-        // taps a button of the dialog on screen and waits until the dialog's scene is gone
+        // taps a button of the dialog on screen and waits until the dialog is gone
         static void tap(int buttons, int index)
         {
             var dialog = shown(buttons);
             var group = new[] { dialog.group1Button, dialog.group2Buttons, dialog.group3Buttons }[buttons - 1];
             group.transform.GetChild(index).GetComponent<Button>().onClick.Invoke();
-            runUntil(() => !EngineHost.loadedScenes.Contains(DialogScene.NAME));
+            runUntil(() => dialog == null);
         }
 
         [Theory]
@@ -53,7 +53,7 @@ namespace Tests
             Assert.Equal("Title", shown(buttons).dialogTitle.text);
             tap(buttons, index);
             Assert.Equal(called, done);
-            Assert.Contains(EngineHost.loadedScenes, name => name.EndsWith("Songbook"));
+            Assert.DoesNotContain("Dialog", EngineHost.loadedScenes);
         }
 
         [Fact]
@@ -79,15 +79,15 @@ namespace Tests
             EngineHost.PressBack();
             shown(2);
             EngineHost.PressBack();
-            runUntil(() => !EngineHost.loadedScenes.Contains(DialogScene.NAME));
+            runUntil(() => !EngineHost.loadedScenes.Contains("Dialog"));
             Assert.DoesNotContain("Application.Quit", EngineHost.log);
             Assert.NotNull(find<Songbook>());
 
             find<Songbook>().openSettingScene();
-            runUntil(() => EngineHost.loadedScenes.Contains(SettingSceneScene.NAME));
+            runUntil(() => EngineHost.loadedScenes.Contains("SettingScene"));
             EngineHost.Run(2f);
             EngineHost.PressBack();
-            runUntil(() => !EngineHost.loadedScenes.Contains(SettingSceneScene.NAME));
+            runUntil(() => !EngineHost.loadedScenes.Contains("SettingScene"));
             EngineHost.Run(1f);
             Assert.Null(find<DialogSampleScript>());
         }
@@ -95,6 +95,15 @@ namespace Tests
         const string NEED_SHOW_RATE_DIALOG = "NEED_SHOW_RATE_DIALOG";
         const float RATE_DELAY = 120f;
         const int PLAYS = 5;
+
+        // the player idles in the song book (long frames: nothing moves meanwhile)
+        static void idle(float seconds)
+        {
+            float frame = EngineHost.frameTime;
+            EngineHost.frameTime = 1f;
+            try { EngineHost.Run(seconds); }
+            finally { EngineHost.frameTime = frame; }
+        }
 
         static RateUsManager rateDue()
         {
@@ -109,7 +118,7 @@ namespace Tests
             songbook();
             var rate = rateDue();
             Assert.False(rate.needShowRateDialog());
-            EngineHost.Run(RATE_DELAY);
+            idle(RATE_DELAY);
             Assert.True(rate.needShowRateDialog());
             PopupQueue.enqueue(rate);
             tap(2, 1);
@@ -128,12 +137,12 @@ namespace Tests
             PlayerPrefs.SetInt("NEED_SHOW_YES_NO_DIALOG", 0);
             songbook();
             var rate = rateDue();
-            EngineHost.Run(RATE_DELAY);
+            idle(RATE_DELAY);
             PopupQueue.enqueue(rate);
             tap(3, button);
             Assert.Equal(stillAsking, PlayerPrefs.GetInt(NEED_SHOW_RATE_DIALOG, 1));
             Assert.False(rateDue().needShowRateDialog());
-            EngineHost.Run(RATE_DELAY);
+            idle(RATE_DELAY);
             Assert.Equal(stillAsking == 1, rate.needShowRateDialog());
         }
     }

@@ -13,14 +13,20 @@ namespace Tests
 {
     public class SongbookTests : GameTest
     {
-        const string FIRST_SONG = "encrypted/Emotional EDM";
+        const int MAX_STARS = 3;
 
-        // the player earned these stars on the first song, and has claimed today's reward unless a test wants the popup
-        static void earned(int stars, bool dailyClaimed = true)
+        // the player earned these stars (the first song, then the second), and has claimed today's reward unless a test wants the popup
+        static void earned(int total, bool dailyClaimed = true)
         {
-            Score.saveBestStars(FIRST_SONG, stars);
-            Score.checkToSaveScore(FIRST_SONG, 1000);
-            PlayerPrefs.SetInt("user_stars", stars);
+            int stars = total;
+            foreach (var song in new[] { "encrypted/Emotional EDM", "encrypted/EDM Party" })
+            {
+                if (stars <= 0) break;
+                Score.saveBestStars(song, Math.Min(stars, MAX_STARS));
+                Score.checkToSaveScore(song, 1000);
+                stars -= MAX_STARS;
+            }
+            PlayerPrefs.SetInt("user_stars", total);
             if (dailyClaimed) PlayerPrefs.SetString("daily_reward_last_claimed_date", DateTime.Now.ToString("yyyyMMdd"));
         }
 
@@ -59,7 +65,7 @@ namespace Tests
             click(find<ItemRate>().transform.Find("Button Rate").gameObject);
             Assert.Contains("Application.OpenURL: " + Constant.ANDROIDURL, EngineHost.log);
             click(find<ItemLogin>().transform.Find("Button Login").gameObject);
-            runUntil(() => EngineHost.loadedScenes.Contains(DialogLoginScene.NAME));
+            runUntil(() => EngineHost.loadedScenes.Contains("DialogLogin"));
 
             click(byAds.btnWatchAds);
             runUntil(() => find<GameManager>() != null);
@@ -156,6 +162,7 @@ namespace Tests
             find<DailyRewardScene>().claimReward();
             runUntil(() => find<UnlockedSongHolder>() != null);
             Assert.Equal("Make Them Move", Assert.Single(UnityEngine.Object.FindObjectsOfType<UnlockedSongHolder>()).textSongTitle.text);
+            Assert.Equal("Make Them Move", SongPreviewer.instance.previewData.songData.title);
         }
     }
 }

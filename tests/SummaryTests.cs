@@ -6,6 +6,7 @@ using QuaroNor;
 using QuaroNor.TwistTheBall;
 using QuaroNor.UI;
 using UnityEngine;
+using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Xunit;
 
@@ -37,7 +38,7 @@ namespace Tests
             button.onClick.Invoke();
         }
 
-        // the featured song from the song book, started by one tap; the game's autoplay plays it, or stops turning after the first checkpoint (a fall)
+        // the featured song from the song book, started by one tap; the game's autoplay plays it, or the ball stops jumping after the first checkpoint (a fall)
         internal static GameManager featuredSong(bool fallAfterFirstCheckpoint = false)
         {
             GameSystem.isAutoplay = true;
@@ -49,7 +50,7 @@ namespace Tests
             if (fallAfterFirstCheckpoint)
             {
                 Assert.True(EngineHost.RunUntil(() => game.getCheckpoint() == 1, 120));
-                Object.FindObjectOfType<Player>().freePlay = false;
+                Object.FindObjectOfType<Player>().lockTouch();
             }
             Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<Summary>() != null, 120), "the song did not end");
             return game;
@@ -87,8 +88,8 @@ namespace Tests
             var user = Play.signedIn(30);
             boot();
             var game = Play.featuredSong(fallAfterFirstCheckpoint: true);
-            runUntil(() => find<Summary>().uiState1.activeSelf && find<Summary>().btnContinueDiamond.activeInHierarchy);
             Assert.Equal(1, game.getCheckpoint());
+            runUntil(() => find<Summary>().uiState1.activeSelf && find<Summary>().btnContinueDiamond.activeInHierarchy);
             int diamonds = User.main.diamonds;
             Assert.Equal("-" + Diamond.diamondNeedToContinue, find<Summary>().btnContinueDiamond.transform.Find("Price/Text").GetComponent<Text>().text);
 
@@ -100,7 +101,6 @@ namespace Tests
             runUntil(() => user.diamonds == diamonds - 10);
             EngineHost.Run(3f);
             EngineHost.Tap(new Vector2(Screen.width / 2, Screen.height / 2));
-            for (int i = 0; i < 10 && !GameManager.isPlaying; i++) { EngineHost.Run(0.5f); System.Console.WriteLine("DBG " + GameManager.isPlaying + " " + Kit.get(game, "isWaitingForContinueGame") + " " + Kit.get(find<CanvasManager>(), "isReadyToTap") + " " + find<Player>().isStarted); }
             runUntil(() => GameManager.isPlaying, 5);
         }
 
@@ -127,6 +127,46 @@ namespace Tests
             runUntil(() => find<Summary>() == null);
             Assert.Equal(0, game.getCheckpoint());
             Assert.Equal(before + 2 * bonus, User.main.diamonds);
+        }
+
+        [Fact]
+        public void aReplayBelowTheRecordKeepsTheBestsAndGivesOnlyTheStarDiamonds()
+        {
+            var user = Play.signedIn(0);
+            boot();
+            var file = ((SongData)Kit.get(find<ItemNextSong>(), "songData")).file;
+            Score.saveBestStars(file, 3);
+            Score.checkToSaveScore(file, 100000);
+            User.main.stars = 3;
+            Play.featuredSong(fallAfterFirstCheckpoint: true);
+            int before = User.main.diamonds;
+            Play.click("Button No Thanks");
+            runUntil(() => find<Summary>().buttonHome.gameObject.activeInHierarchy && find<Summary>().textCompletion.text.EndsWith("%"));
+            EngineHost.Run(3f);
+
+            Assert.Equal(before + 1, User.main.diamonds);
+            Assert.Equal((3, 3, 100000), (User.main.stars, Score.loadBestStars(file), Score.loadBestScore(file)));
+            runUntil(() => user.diamonds == before + 1);
+            Assert.Empty(GameHost.server.records(user.objectId));
+        }
+
+        [Fact]
+        public void withoutTheContinuePriceTheStoreOpensAndAnApprovedPackPaysTheContinue()
+        {
+            PlayerPrefs.SetInt("user_diamonds", 5);
+            boot();
+            var game = Play.featuredSong(fallAfterFirstCheckpoint: true);
+            int diamonds = User.main.diamonds;
+            Play.click("Button Continue Diamond");
+            runUntil(() => find<ItemBuyDiamond>() != null);
+            Assert.Equal(diamonds, User.main.diamonds);
+            Assert.True(DialogDiamondStoreScript.openOnContinue);
+
+            StandInStore.approve(Constant.ANDROID_APP_ID + ".diamondpack.100");
+            find<ItemBuyDiamond>().GetComponentInChildren<Button>().onClick.Invoke();
+            runUntil(() => find<Summary>() == null && find<DialogDiamondStoreScript>() == null);
+            Assert.Equal(diamonds + 100 - 10, User.main.diamonds);
+            Assert.Equal((1, 20), (game.timeContinue, Diamond.diamondNeedToContinue));
         }
     }
 }

@@ -26,9 +26,10 @@ namespace QuaroNor.UI
         static DialogListener show(Action<DialogSampleScript, DialogListener> onLoaded)
         {
             DialogListener listener = new DialogListener();
+            DialogSampleScript[] closing = GameObject.FindObjectsOfType<DialogSampleScript>();
             SceneManager.LoadSceneAsync(DIALOG_SCENE, LoadSceneMode.Additive).completed += operation =>
             {
-                onLoaded(GameObject.FindObjectOfType<DialogSampleScript>(), listener);
+                onLoaded(Array.Find(GameObject.FindObjectsOfType<DialogSampleScript>(), dialog => Array.IndexOf(closing, dialog) < 0), listener);
             };
             return listener;
         }

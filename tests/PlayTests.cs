@@ -1,0 +1,202 @@
+using System;
+using System.Linq;
+using Host;
+using QuaroNor;
+using QuaroNor.TwistTheBall;
+using QuaroNor.UI;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests
+{
+    public class PlayTests : GameTest
+    {
+        const string SONG = "encrypted/Emotional EDM";
+        static readonly Vector2 CENTER = new Vector2(Screen.width / 2, Screen.height / 2);
+
+        static GameManager gameManager => find<GameManager>();
+        static int score => find<CanvasManager>().getPoint();
+
+        // the featured song's play button, then the tap that starts the ball
+        internal static GameManager playFeaturedSong(bool autoplay)
+        {
+            GameSystem.isAutoplay = autoplay;
+            find<ItemNextSong>().buttonPlay.GetComponent<Button>().onClick.Invoke();
+            return startPlay();
+        }
+
+        static GameManager startPlay()
+        {
+            runUntil(() => gameManager != null);
+            EngineHost.Run(1f);
+            EngineHost.Tap(CENTER);
+            return gameManager;
+        }
+
+        // a player's thumb: one tap per platform, when the ground just ahead of the ball ends
+        internal static bool tapUntil(Func<bool> until, float seconds)
+        {
+            const float LOOK_AHEAD = 0.5f, REACH = 10f;
+            var player = find<Player>();
+            int tappedOn = -1;
+            return EngineHost.RunUntil(() =>
+            {
+                var ball = player.transform;
+                int on = player.getCurrentPlatformIndex();
+                if (player.isStarted && on != tappedOn && !(bool)Kit.get(player, "isJumping")
+                    && Physics.RaycastAll(ball.position + Vector3.forward * LOOK_AHEAD, ball.TransformDirection(Vector3.down), REACH).Length == 0)
+                {
+                    tappedOn = on;
+                    EngineHost.Tap(CENTER);
+                }
+                return until();
+            }, seconds);
+        }
+
+        static Summary summary => find<Summary>();
+
+        static void click(GameObject button) => button.GetComponent<Button>().onClick.Invoke();
+
+        [Fact]
+        public void autoplayedSongBuildsPlatformsScoresCombosAndCheckpointsThenSavesStarsAndBest()
+        {
+            boot();
+            var manager = playFeaturedSong(true);
+            manager.RATIO_DIAMOND = 100f;
+            int topCombo = 0, diamondsInPlay = 0;
+            runUntil(() =>
+            {
+                topCombo = Math.Max(topCombo, manager.comboLevel);
+                diamondsInPlay = User.main.diamonds;
+                return summary != null;
+            }, 60f);
+            int final = score;
+            EngineHost.Run(5f);
+
+            Assert.True(manager.platformNoteMapping.Count > manager.mainTrack.notes.Count / 2, "platforms from the notes");
+            Assert.Equal(3, manager.getCheckpoint());
+            Assert.Equal(3, topCombo);
+            Assert.True(final > manager.mainTrack.notes.Count * 2, "perfect landings score more than one point a jump: " + final);
+            Assert.True(diamondsInPlay > 0, "diamonds collected in play");
+            Assert.Equal(3, Score.loadBestStars(SONG));
+            Assert.Equal(final, Score.loadBestScore(SONG));
+            Assert.Equal(3, User.main.stars);
+            Assert.Equal(diamondsInPlay + 3 + 1 + 1, User.main.diamonds);
+            Assert.Equal(summary.score.text, final.ToString());
+        }
+
+        [Fact]
+        public void withoutTapsTheBallFallsAtTheEndOfTheFirstPlatformAndTheGameEnds()
+        {
+            boot();
+            var manager = playFeaturedSong(false);
+            runUntil(() => summary != null, 20f);
+            EngineHost.Run(3f);
+
+            Assert.False(GameManager.isPlaying);
+            Assert.Equal(0, manager.getCheckpoint());
+            Assert.True(summary.uiState2.activeSelf, "no checkpoint: straight to the result");
+            Assert.Equal(0, Score.loadBestStars(SONG));
+            Assert.Equal(0, User.main.stars);
+        }
+
+        [Fact]
+        public void endlessModeRunsOnTheEndlessSongsUntilAFallThenKeepsTheBestScore()
+        {
+            boot();
+            find<SongHolderEndless>().GetComponentInChildren<Button>().onClick.Invoke();
+            var manager = startPlay();
+            Assert.False(tapUntil(() => summary != null, 14f), "the ball fell while the player tapped");
+            int platforms = (int)Kit.get(manager, "spawnCount"), reached = score;
+            runUntil(() => summary != null, 10f);
+            EngineHost.Run(3f);
+
+            Assert.Equal(GameManager.MODE_ENDLESS, GameManager.getGameMode());
+            Assert.Contains(manager.mainTrack, manager.song.tracks);
+            Assert.True(platforms > 15, "platforms kept coming: " + platforms);
+            Assert.True(reached > 0);
+            Assert.Equal("Game Over", summary.songTitle.text);
+            Assert.Equal(score, Score.loadBestScore(SongData.END_LESS));
+            Assert.True(summary.endlessModeUi.newRecord.activeSelf);
+        }
+
+        [Fact]
+        public void theFirstSongShowsTheTutorialOnceThenMarksItSeen()
+        {
+            boot();
+            Assert.True(Utils.isPlayInTheFirstTime());
+            playFeaturedSong(true);
+            Assert.False(Utils.isPlayInTheFirstTime());
+            runUntil(() => find<TutorialController>() != null, 10f);
+            Assert.Equal(find<CanvasManager>().transform, find<TutorialController>().transform.parent);
+            runUntil(TutorialController.launchedTutorial, 15f);
+            EngineHost.Run(3f);
+            Assert.Null(find<TutorialController>());
+        }
+
+        [Fact]
+        public void expansionSettingsTuneTheGameAndKeepTheirValues()
+        {
+            boot();
+            GameSystem.isAutoplay = false;
+            find<ItemNextSong>().buttonPlay.GetComponent<Button>().onClick.Invoke();
+            runUntil(() => gameManager != null);
+            var manager = gameManager;
+            SceneManager.LoadSceneAsync(ExpansionSettingsScene.NAME, LoadSceneMode.Additive);
+            runUntil(() => find<ExpansionSettings>() != null);
+            EngineHost.Run(1f);
+            var panel = find<ExpansionSettings>();
+            Assert.Equal("1.0", panel.textHeadLength.text);
+
+            panel.sliderHeadLength.value = 2.5f;
+            panel.sliderBasicLength.value = 0.5f;
+            panel.toggleDecrementByTimeTail.isOn = true;
+            float ballBefore = find<Player>().getBallSize();
+            panel.sliderBallSize.value = 50f;
+            Assert.Equal((2.5f, 0.5f, false), (manager.headLength, manager.basicLength, manager.tailExpansionDecreaseByPlatform));
+            Assert.True(find<Player>().getBallSize() > ballBefore, "a bigger ball");
+            Assert.Equal("2.5", panel.textHeadLength.text);
+
+            click(panel.transform.Find("Root/ButtonClose").gameObject);
+            runUntil(() => find<ExpansionSettings>() == null);
+            Assert.Equal(2.5f, PlayerPrefs.GetFloat("headLength"));
+            Assert.Equal(1, PlayerPrefs.GetInt("tailExpansionDecreaseByPlatform"));
+
+            SceneManager.LoadSceneAsync(ExpansionSettingsScene.NAME, LoadSceneMode.Additive);
+            runUntil(() => find<ExpansionSettings>() != null);
+            EngineHost.Run(1f);
+            panel = find<ExpansionSettings>();
+            Assert.Equal((2.5f, 50f, true, false), (panel.sliderHeadLength.value, panel.sliderBallSize.value, panel.toggleDecrementByTimeTail.isOn, panel.toggleDecrementByPlatformTail.isOn));
+        }
+
+        [Fact]
+        public void backgroundEffectsLiveAndMove()
+        {
+            boot();
+            var gradient = GradientController.instance;
+            Assert.InRange(gradient.starlightGroup.childCount, 10, 19);
+            var blinker = find<StarBlinker>().transform;
+            var disc = find<ItemNextSong>().disc;
+            Vector3 blinkerScale = blinker.localScale, discAngles = disc.eulerAngles;
+            runUntil(() => gradient.meteorGroup.childCount > 0, 21f);
+            var tail = gradient.meteorGroup.GetChild(0).GetChild(0);
+            runUntil(() => tail == null || tail.localPosition.x < 0, 21f);
+            Assert.NotEqual(blinkerScale, blinker.localScale);
+            if (find<ItemNextSong>().discRotateOverTime.enabled) Assert.NotEqual(discAngles, disc.eulerAngles);
+
+            var top = gradient.gameBackground.material.GetColor("_TopColor");
+            playFeaturedSong(false);
+            EngineHost.Run(1f);
+            Assert.NotEqual(top, gradient.gameBackground.material.GetColor("_TopColor"));
+            var cubes = GameObject.Find("BgCubeGroup").transform;
+            Assert.True(cubes.childCount > GameManager.bgCubeNumber, "galaxy cubes");
+            var parent = find<Player>().transform.parent;
+            Assert.All(Enumerable.Range(0, cubes.childCount).Select(cubes.GetChild), cube => Assert.InRange(cube.position.z - parent.position.z, 15f, 60f));
+            float z = parent.position.z;
+            EngineHost.Run(2f);
+            Assert.True(parent.position.z > z + 5f, "the ball runs through them");
+        }
+    }
+}
