@@ -4,6 +4,7 @@ using System.IO;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Threading;
 using Firebase.RemoteConfig;
 using ParseServer;
 using QuaroNor;
@@ -82,11 +83,12 @@ namespace Host
             return result;
         }
 
-        // builds the boot scene and runs the loop until the song book is up
+        // builds the boot scene and runs the loop until the song book is up; remote config answers on a pool thread
+        // that simulated time can outrun on a busy machine, so each boot frame gives it a millisecond
         public static bool boot()
         {
             SceneManager.LoadScene(BootScene.NAME);
-            return EngineHost.RunUntil(() => UnityEngine.Object.FindObjectOfType<QuaroNor.UI.Songbook>() != null, BOOT_TIMEOUT);
+            return EngineHost.RunUntil(() => { Thread.Sleep(1); return UnityEngine.Object.FindObjectOfType<QuaroNor.UI.Songbook>() != null; }, BOOT_TIMEOUT);
         }
     }
 }

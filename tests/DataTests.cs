@@ -36,8 +36,9 @@ namespace Tests
         {
             new GameObject("Samples").AddComponent<Samples>();
             runUntil(() => EngineHost.errors.Any(e => e.Contains("nodeID")));
-            var notes = JsonConvert.DeserializeObject<List<NoteData>>(EngineHost.errors.First(e => e.Contains("nodeID")));
-            Assert.Contains(notes.Count.ToString(), EngineHost.errors);
+            string json = EngineHost.errors.First(e => e.Contains("nodeID"));
+            var notes = JsonConvert.DeserializeObject<List<NoteData>>(json.Substring(json.IndexOf('[')));
+            Assert.Contains(EngineHost.errors, e => e.EndsWith(" " + notes.Count));
             Assert.True(notes.Count > 10);
             Assert.All(notes, n => Assert.InRange(n.nodeID, 0, 127));
             Assert.Equal(notes.OrderBy(n => n.timeAppear).Select(n => n.timeAppear), notes.Select(n => n.timeAppear));

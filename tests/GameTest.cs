@@ -1,9 +1,7 @@
 // Every test starts from a clean engine, PlayerPrefs and game state, with the host's scenes registered; tests share the engine, so none runs in parallel.
 using System;
-using System.Threading;
 using Host;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -24,9 +22,7 @@ namespace Tests
 
         protected static void boot()
         {
-            // remote config answers on a pool thread that simulated time can outrun on a busy machine: each boot frame gives it a millisecond
-            SceneManager.LoadScene(BootScene.NAME);
-            Assert.True(EngineHost.RunUntil(() => { Thread.Sleep(1); return find<QuaroNor.UI.Songbook>() != null; }, GameHost.BOOT_TIMEOUT), "the song book did not come up: " + string.Join("\n", EngineHost.errors));
+            Assert.True(GameHost.boot(), "the song book did not come up: " + string.Join("\n", EngineHost.errors));
         }
 
         protected static void runUntil(Func<bool> condition, float seconds = 30f)

@@ -20,16 +20,18 @@ namespace Tests
         static int score => find<CanvasManager>().getPoint();
 
         // the featured song's play button, then the tap that starts the ball
-        internal static GameManager playFeaturedSong(bool autoplay)
+        internal static GameManager playFeaturedSong(bool autoplay, float diamondRatio = 0f)
         {
             GameSystem.isAutoplay = autoplay;
             find<ItemNextSong>().buttonPlay.GetComponent<Button>().onClick.Invoke();
-            return startPlay();
+            return startPlay(diamondRatio);
         }
 
-        static GameManager startPlay()
+        // diamonds on the platforms come by chance: the test sets the chance before the first platform
+        static GameManager startPlay(float diamondRatio = 0f)
         {
             runUntil(() => gameManager != null);
+            gameManager.RATIO_DIAMOND = diamondRatio;
             EngineHost.Run(1f);
             EngineHost.Tap(CENTER);
             return gameManager;
@@ -63,8 +65,7 @@ namespace Tests
         public void autoplayedSongBuildsPlatformsScoresCombosAndCheckpointsThenSavesStarsAndBest()
         {
             boot();
-            var manager = playFeaturedSong(true);
-            manager.RATIO_DIAMOND = 100f;
+            var manager = playFeaturedSong(true, 100f);
             int topCombo = 0, diamondsInPlay = 0;
             runUntil(() =>
             {
@@ -75,10 +76,11 @@ namespace Tests
             int final = score;
             EngineHost.Run(5f);
 
-            Assert.True(manager.platformNoteMapping.Count > manager.mainTrack.notes.Count / 2, "platforms from the notes");
+            int notes = manager.mainTrack.notes.Count;
+            Assert.Equal(Enumerable.Range(0, notes), manager.platformNoteMapping.Values.Where(note => note < notes).Distinct().OrderBy(note => note));
             Assert.Equal(3, manager.getCheckpoint());
             Assert.Equal(3, topCombo);
-            Assert.True(final > manager.mainTrack.notes.Count * 2, "perfect landings score more than one point a jump: " + final);
+            Assert.True(final > notes * 2, "perfect landings score more than one point a jump: " + final);
             Assert.True(diamondsInPlay > 0, "diamonds collected in play");
             Assert.Equal(3, Score.loadBestStars(SONG));
             Assert.Equal(final, Score.loadBestScore(SONG));
@@ -114,7 +116,7 @@ namespace Tests
             EngineHost.Run(3f);
 
             Assert.Equal(GameManager.MODE_ENDLESS, GameManager.getGameMode());
-            Assert.Contains(manager.mainTrack, manager.song.tracks);
+            Assert.Equal(SongData.END_LESS, GameManager.songData.file);
             Assert.True(platforms > 15, "platforms kept coming: " + platforms);
             Assert.True(reached > 0);
             Assert.Equal("Game Over", summary.songTitle.text);
@@ -184,7 +186,7 @@ namespace Tests
             var tail = gradient.meteorGroup.GetChild(0).GetChild(0);
             runUntil(() => tail == null || tail.localPosition.x < 0, 21f);
             Assert.NotEqual(blinkerScale, blinker.localScale);
-            if (find<ItemNextSong>().discRotateOverTime.enabled) Assert.NotEqual(discAngles, disc.eulerAngles);
+            Assert.NotEqual(discAngles, disc.eulerAngles);
 
             var top = gradient.gameBackground.material.GetColor("_TopColor");
             playFeaturedSong(false);
@@ -197,6 +199,59 @@ namespace Tests
             float z = parent.position.z;
             EngineHost.Run(2f);
             Assert.True(parent.position.z > z + 5f, "the ball runs through them");
+        }
+
+        // taps until the first checkpoint, then none: the ball falls and the result screen offers to continue
+        static void fallAfterTheFirstCheckpoint()
+        {
+            playFeaturedSong(false);
+            Assert.True(tapUntil(() => gameManager.getCheckpoint() == 1, 30f), "the first checkpoint");
+            runUntil(() => summary != null && summary.uiState1.activeSelf, 15f);
+            EngineHost.Run(1f);
+        }
+
+        [Theory]
+        [InlineData(0, 0)]
+        [InlineData(2, 100000)]
+        public void starsAndBestScoreRiseOnlyWhenBeatenAndBonusDiamondsFollow(int bestStars, int bestScore)
+        {
+            Score.saveBestStars(SONG, bestStars);
+            PlayerPrefs.SetInt(Score.PREFS_BEST_SCORE + SONG, bestScore);
+            boot();
+            int diamonds = User.main.diamonds;
+            fallAfterTheFirstCheckpoint();
+            click(summary.btnNoThanks);
+            EngineHost.Run(5f);
+
+            int final = score;
+            Assert.True(final > 0);
+            Assert.Equal(Math.Max(bestStars, 1), Score.loadBestStars(SONG));
+            Assert.Equal(Math.Max(bestScore, final), Score.loadBestScore(SONG));
+            Assert.Equal(Math.Max(bestStars, 1), User.main.stars);
+            Assert.Equal(diamonds + 1 + (final > bestScore ? 1 : 0) + (bestStars < 1 ? 1 : 0), User.main.diamonds);
+        }
+
+        [Fact]
+        public void aContinueCostsDiamondsAndDoublesItsPriceUntilARestart()
+        {
+            PlayerPrefs.SetInt("user_diamonds", 100);
+            boot();
+            fallAfterTheFirstCheckpoint();
+            Assert.EndsWith("10", summary.btnContinueDiamond.GetComponentsInChildren<Text>().Last().text);
+            click(summary.btnContinueDiamond);
+            runUntil(() => summary == null, 10f);
+            Assert.Equal((90, 20), (User.main.diamonds, Diamond.diamondNeedToContinue));
+
+            EngineHost.Run(2f);
+            EngineHost.Tap(CENTER);
+            runUntil(() => summary != null && summary.uiState1.activeSelf, 30f);
+            EngineHost.Run(1f);
+            Assert.EndsWith("20", summary.btnContinueDiamond.GetComponentsInChildren<Text>().Last().text);
+            click(summary.btnNoThanks);
+            EngineHost.Run(3f);
+            click(summary.btnContinue.gameObject);
+            runUntil(() => summary == null, 10f);
+            Assert.Equal(10, Diamond.diamondNeedToContinue);
         }
     }
 }

@@ -34,5 +34,28 @@ namespace Tests
             Assert.Equal("server_song_1", GameManager.songData.songId);
             Assert.True(find<GameManager>().mainTrack.notes.Count > 10);
         }
+
+        // a song file already downloaded is used as is while its revision is the server's; an older one is downloaded again
+        [Theory]
+        [InlineData(1, false)]
+        [InlineData(0, true)]
+        public void downloadedSongIsReusedUntilItsRevisionChanges(int storedRevision, bool downloads)
+        {
+            boot();
+            runUntil(() => SongData.songList.Any(s => s.songId == "server_song_1"));
+            var song = SongData.songList.Single(s => s.songId == "server_song_1");
+            string track = Path.Combine(Application.persistentDataPath, song.file);
+            Directory.CreateDirectory(Path.GetDirectoryName(track));
+            File.WriteAllBytes(track, new byte[] { 1, 2, 3 });
+            PlayerPrefs.SetInt("revision_" + song.file, storedRevision);
+
+            bool loaded = false;
+            SongHelper.loadSong(song, () => loaded = true);
+            Assert.Equal(!downloads, loaded);
+            if (downloads) runUntil(() => find<LoadingProgress>() != null);
+            runUntil(() => loaded && find<LoadingProgress>() == null);
+            Assert.Equal(downloads ? new FileInfo(Path.Combine(GameHost.server.filesDir, "server_song_1.mid.encrypted")).Length : 3, new FileInfo(track).Length);
+            Assert.Equal(1, PlayerPrefs.GetInt("revision_" + song.file));
+        }
     }
 }
