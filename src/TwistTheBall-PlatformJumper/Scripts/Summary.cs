@@ -217,7 +217,7 @@ namespace QuaroNor.TwistTheBall
             }
 
             circleProgressBar.SetActive(false);
-            Text diamondText = btnContinueDiamond.transform.GetChild(1).GetComponentInChildren<Text>(true);
+            Text diamondText = btnContinueDiamond.transform.GetChild(1).GetComponentInChildren<Text>();
             diamondText.text = "-" + Diamond.diamondNeedToContinue;
             encourageText.text = getEncourageString(); // Go ahead! Keep playing. You're close!
 

@@ -52,7 +52,7 @@ namespace QuaroNor.UI
                 }
             }
 
-            btnBuy.GetComponentInChildren<Text>(true).text = ballData.diamondSpent.ToString();
+            btnBuy.GetComponentInChildren<Text>().text = ballData.diamondSpent.ToString();
             icon.sprite = Resources.Load<Sprite>("balls/preview/" + ballData.iconName);
 
             if (ballData.id == BallHelper.getCurrentBallId())
@@ -63,7 +63,7 @@ namespace QuaroNor.UI
             }
             else
             {
-                btnSelect.GetComponentInChildren<Text>(true).text = LeanLocalization.GetTranslationText("select");
+                btnSelect.GetComponentInChildren<Text>().text = LeanLocalization.GetTranslationText("select");
                 btnSelect.GetComponent<Button>().interactable = true;
                 removeLightEffect();
             }
