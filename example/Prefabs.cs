@@ -53,12 +53,12 @@ namespace Host
             var go = make("Tutorial", typeof(RectTransform), typeof(CanvasGroup), typeof(TutorialController));
             var tutorial = go.GetComponent<TutorialController>();
             var countDown = (tutorial.coundDownGroup = Kit.make("CountDown", go.transform)).transform;
-            tutorial.title = Kit.text("Title", countDown, "TAP");
-            tutorial.textIn = Kit.text("In", countDown, "IN");
-            tutorial.number = Kit.text("Number", countDown, "3");
-            tutorial.textSecond = Kit.text("Second", countDown, "SECONDS");
+            tutorial.title = Kit.label("Title", countDown, "TAP");
+            tutorial.textIn = Kit.label("In", countDown, "IN");
+            tutorial.number = Kit.label("Number", countDown, "3");
+            tutorial.textSecond = Kit.label("Second", countDown, "SECONDS");
             tutorial.line = Kit.make("Line", countDown, typeof(Image));
-            tutorial.textNow = Kit.text("Now", go.transform, "NOW").gameObject;
+            tutorial.textNow = Kit.label("Now", go.transform, "NOW").gameObject;
             tutorial.textNow.SetActive(false);
             return go;
         }

@@ -92,7 +92,7 @@ namespace Tests
             var message = Kit.make("Message", go.transform);
             Kit.set(sample, "loadingTab", loading);
             Kit.set(sample, "messageTab", message);
-            foreach (var field in new[] { "txtDiamondReward", "txtCappingTime", "txtInfo" }) Kit.set(sample, field, Kit.text(field, go.transform, ""));
+            foreach (var field in new[] { "txtDiamondReward", "txtCappingTime", "txtInfo" }) Kit.set(sample, field, Kit.label(field, go.transform, ""));
             go.SetActive(true);
             var text = (System.Func<string, string>)(field => ((Text)Kit.get(sample, field)).text);
 

@@ -1,6 +1,6 @@
 // Scene "DailyReward": the day's diamonds, claimable once a day (DailyRewardScene).
 using UnityEngine;
-using static Host.DialogScene;
+using static Host.Kit;
 
 namespace Host
 {

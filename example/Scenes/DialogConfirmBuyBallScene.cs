@@ -1,7 +1,7 @@
 // Scene "DialogConfirmBuyBall": after trying a ball, buy it with diamonds (DialogConfirmBuy).
 using QuaroNor.UI;
 using UnityEngine;
-using static Host.DialogScene;
+using static Host.Kit;
 
 namespace Host
 {

@@ -2,7 +2,7 @@
 using Lean.Localization;
 using QuaroNor.EasterEgg;
 using UnityEngine;
-using static Host.DialogScene;
+using static Host.Kit;
 
 namespace Host
 {

@@ -1,7 +1,7 @@
 // Scene "DialogLogin": sign in with Facebook or Google (DialogLoginScript).
 using QuaroNor.UI;
 using UnityEngine;
-using static Host.DialogScene;
+using static Host.Kit;
 
 namespace Host
 {

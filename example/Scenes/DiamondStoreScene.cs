@@ -1,7 +1,7 @@
 // Scene "DiamondStore": the diamond packs from the billing store and the free diamonds by a video (DialogDiamondStoreScript, ItemBuyDiamond, ItemGetDiamondFree).
 using QuaroNor.UI;
 using UnityEngine;
-using static Host.DialogScene;
+using static Host.Kit;
 
 namespace Host
 {

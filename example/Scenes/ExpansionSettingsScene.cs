@@ -40,7 +40,7 @@ namespace Host
             var slider = Kit.make<Slider>("Slider" + name, root);
             slider.maxValue = max;
             slider.minValue = min;
-            text = Kit.text("Text" + name, slider.transform);
+            text = Kit.label("Text" + name, slider.transform);
             slider.onValueChanged.AddListener(value => changed(slider));
             return slider;
         }

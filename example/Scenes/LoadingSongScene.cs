@@ -1,7 +1,7 @@
 // Scene "LoadingSong": the dialog shown while a server song downloads (LoadingProgress).
 using QuaroNor.UI;
 using UnityEngine;
-using static Host.DialogScene;
+using static Host.Kit;
 
 namespace Host
 {

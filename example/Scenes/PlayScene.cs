@@ -68,12 +68,12 @@ namespace Host
             var canvas = Kit.make("Canvas", cameraMenu, typeof(Canvas), typeof(CanvasManager)).GetComponent<CanvasManager>();
             var root = canvas.transform;
             canvas.menu = Kit.make("Menu", root, typeof(CanvasGroup));
-            Kit.set(canvas, "textStart", Kit.text("TextStart", canvas.menu.transform, "TAP TO START"));
-            Kit.set(canvas, "score", Kit.text("Score", root, "0"));
+            Kit.set(canvas, "textStart", Kit.label("TextStart", canvas.menu.transform, "TAP TO START"));
+            Kit.set(canvas, "score", Kit.label("Score", root, "0"));
 
             var diamond = Kit.make("Diamond", root, typeof(RectTransform), typeof(DiamondUIDirector));
             Kit.make("Icon", diamond.transform, typeof(Image));
-            Kit.text("Text", diamond.transform);
+            Kit.label("Text", diamond.transform);
             Kit.set(canvas, "diamond", diamond);
 
             var progress = Kit.make("CheckPointProgress", root).transform;
@@ -93,7 +93,7 @@ namespace Host
             // the egg letters: EasterEggDirector clones the template once per egg, in the eggs' order
             var eggs = Kit.make<EasterEggDirector>("EasterEggGroup", root);
             eggs.prefabItemEgg = Kit.make("ItemEgg", eggs.transform, typeof(CanvasGroup), typeof(ItemEasterEgg));
-            eggs.prefabItemEgg.GetComponent<ItemEasterEgg>().label = Kit.text("Label", eggs.prefabItemEgg.transform);
+            eggs.prefabItemEgg.GetComponent<ItemEasterEgg>().label = Kit.label("Label", eggs.prefabItemEgg.transform);
             eggs.prefabItemEgg.SetActive(false);
             canvas.easterEggGroup = eggs.transform;
         }
@@ -107,9 +107,9 @@ namespace Host
             combo.comboGreeting = Kit.make("ComboGreeting", t, typeof(Text), typeof(CanvasGroup)).GetComponent<Text>();
             combo.comboGreeting.gameObject.SetActive(false);
             combo.comboProgress = Kit.make("ComboProgress", t, typeof(RectTransform), typeof(Image)).GetComponent<Image>();
-            combo.label2x = Kit.text("2x", t, "x2").transform;
-            combo.label3x = Kit.text("3x", t, "x3").transform;
-            combo.label4x = Kit.text("4x", t, "x4").transform;
+            combo.label2x = Kit.label("2x", t, "x2").transform;
+            combo.label3x = Kit.label("3x", t, "x3").transform;
+            combo.label4x = Kit.label("4x", t, "x4").transform;
             return combo.gameObject;
         }
     }

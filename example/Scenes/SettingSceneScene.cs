@@ -4,7 +4,7 @@ using Lean.Localization;
 using QuaroNor.UI;
 using UnityEngine;
 using UnityEngine.UI;
-using static Host.DialogScene;
+using static Host.Kit;
 
 namespace Host
 {

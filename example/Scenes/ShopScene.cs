@@ -3,7 +3,7 @@ using QuaroNor.TwistTheBall;
 using QuaroNor.UI;
 using UnityEngine;
 using UnityEngine.UI;
-using static Host.DialogScene;
+using static Host.Kit;
 
 namespace Host
 {

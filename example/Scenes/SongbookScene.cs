@@ -2,7 +2,7 @@
 using QuaroNor.UI;
 using UnityEngine;
 using UnityEngine.UI;
-using static Host.DialogScene;
+using static Host.Kit;
 
 namespace Host
 {

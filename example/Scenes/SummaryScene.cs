@@ -4,7 +4,7 @@ using QuaroNor.TwistTheBall;
 using QuaroNor.UI;
 using UnityEngine;
 using UnityEngine.UI;
-using static Host.DialogScene;
+using static Host.Kit;
 
 namespace Host
 {
