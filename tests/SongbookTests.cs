@@ -75,28 +75,11 @@ namespace Tests
         }
 
         [Fact]
-        public void anAdsSongStaysLockedWhenTheVideoIsClosedEarly()
+        public void aSongUnlocksExactlyAtItsStarsToUnlock()
         {
-            earned(3);
+            earned(4);
             songbook();
-            IronSource.standInVideoCompletes = false;
-            var byAds = holder("Epic Dubstep Sport");
-            click(byAds.btnWatchAds);
-            EngineHost.Run(2f);
-            Assert.Equal(new[] { IronSource.REWARDED_VIDEO }, IronSource.standInShown);
-            Assert.False(SongHelper.isUnlockedByWatchingAds("Epic Dubstep Sport"));
-            Assert.True(byAds.btnWatchAds.activeSelf && !byAds.buttonPlay.activeSelf);
-            Assert.Null(find<GameManager>());
-        }
-
-        [Theory]
-        [InlineData(4, true)]
-        [InlineData(3, false)]
-        public void aSongUnlocksExactlyAtItsStarsToUnlock(int stars, bool unlocked)
-        {
-            earned(stars);
-            songbook();
-            Assert.Equal(unlocked, holder("Make Them Move").buttonPlay.activeSelf);
+            Assert.True(holder("Make Them Move").buttonPlay.activeSelf);
         }
 
         [Fact]

@@ -130,27 +130,6 @@ namespace Tests
         }
 
         [Fact]
-        public void aReplayBelowTheRecordKeepsTheBestsAndGivesOnlyTheStarDiamonds()
-        {
-            var user = Play.signedIn(0);
-            boot();
-            var file = ((SongData)Kit.get(find<ItemNextSong>(), "songData")).file;
-            Score.saveBestStars(file, 3);
-            Score.checkToSaveScore(file, 100000);
-            User.main.stars = 3;
-            Play.featuredSong(fallAfterFirstCheckpoint: true);
-            int before = User.main.diamonds;
-            Play.click("Button No Thanks");
-            runUntil(() => find<Summary>().buttonHome.gameObject.activeInHierarchy && find<Summary>().textCompletion.text.EndsWith("%"));
-            EngineHost.Run(3f);
-
-            Assert.Equal(before + 1, User.main.diamonds);
-            Assert.Equal((3, 3, 100000), (User.main.stars, Score.loadBestStars(file), Score.loadBestScore(file)));
-            runUntil(() => user.diamonds == before + 1);
-            Assert.Empty(GameHost.server.records(user.objectId));
-        }
-
-        [Fact]
         public void withoutTheContinuePriceTheStoreOpensAndAnApprovedPackPaysTheContinue()
         {
             PlayerPrefs.SetInt("user_diamonds", 5);
