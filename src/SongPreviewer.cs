@@ -89,11 +89,7 @@ namespace QuaroNor
         {
             elapsedTime = Mathf.Clamp(percent, 0, 1) * previewData.duration;
             previewData.time = elapsedTime;
-            if (previewData.isEncrypted)
-            {
-                soundManager.seekMp3To(elapsedTime);
-                return;
-            }
+            if (previewData.isEncrypted) { soundManager.seekMp3To(elapsedTime); return; }
             //change current index playing
             for (int i = 0; i < previewData.tracks.Count; i++)
             {

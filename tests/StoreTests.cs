@@ -74,6 +74,7 @@ namespace Tests
             Assert.Null(find<ItemRemoveAdsScript>());
             Assert.False(ads.canShowInterstitial());
             Assert.False(ads.canShowInterstitialOnFirstTime());
+            Assert.False(QuaroNor.Utils.needShowChartBoostInterstitial());
         }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the AppsFlyer SDK: keeps its settings, records and logs rich events; nothing leaves the machine.
+// Stand-in for the AppsFlyer SDK: logs its settings, records and logs rich events; nothing leaves the machine.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -6,13 +6,11 @@ using UnityEngine;
 public static class AppsFlyer
 {
     public static readonly List<KeyValuePair<string, IDictionary<string, object>>> loggedEvents = new List<KeyValuePair<string, IDictionary<string, object>>>();
-    public static bool isDebug { get; private set; }
-    public static string appID { get; private set; }
-    public static string devKey { get; private set; }
+    static string appID;
 
     public static void setIsDebug(bool shouldEnable)
     {
-        isDebug = shouldEnable;
+        Debug.Log("AppsFlyer: debug " + shouldEnable);
     }
 
     public static void setAppID(string appId)
@@ -22,7 +20,6 @@ public static class AppsFlyer
 
     public static void init(string key)
     {
-        devKey = key;
         Debug.Log("AppsFlyer: init " + appID);
     }
 

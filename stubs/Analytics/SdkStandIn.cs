@@ -29,6 +29,12 @@ internal static class SdkStandIn
         }
     }
 
+    // EngineHost.Reset drops the answers still due, so none reaches the next session.
+    internal static void clear()
+    {
+        lock (pending) pending.Clear();
+    }
+
     private static void run()
     {
         Action[] due;

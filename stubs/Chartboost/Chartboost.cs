@@ -1,5 +1,5 @@
 // Stand-in for the Chartboost Unity SDK (ad network not available here): ChartboostSDK.Chartboost.showInterstitial, shouldDisplayInterstitial, CBLocation.
-// Nothing is fetched: standInFill decides. A shown interstitial is displayed at the end of the frame, after asking shouldDisplayInterstitial.
+// Nothing is fetched: an interstitial is always available. A shown interstitial is displayed at the end of the frame, after asking shouldDisplayInterstitial.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -24,25 +24,20 @@ namespace ChartboostSDK
 
     public static class Chartboost
     {
-        // Stand-in only (host or test): an interstitial is available.
-        public static bool standInFill = true;
         // Stand-in only: locations where an interstitial was displayed, in order.
         public static readonly List<string> standInShown = new List<string>();
 
         public static event Func<CBLocation, bool> shouldDisplayInterstitial;
 
-        // Stand-in only: fill on, nothing shown, no listeners left by earlier scenes.
+        // Stand-in only: nothing shown, no listeners left by earlier scenes.
         public static void standInReset()
         {
-            standInFill = true;
             standInShown.Clear();
             shouldDisplayInterstitial = null;
         }
 
         public static void showInterstitial(CBLocation location)
         {
-            if (!standInFill)
-                return;
             Action display = null;
             display = () =>
             {

@@ -1,4 +1,4 @@
-// Stand-in for CloudOnce (game services): signing in succeeds only to the account that the host or a test set in Cloud.configuredAccount; achievements keep the game's local progress in PlayerPrefs and reach the service (Cloud.unlockedAchievements) only while signed in; leaderboard scores are recorded.
+// Stand-in for CloudOnce (game services): signing in succeeds only to the account that the host or a test set in Cloud.configuredAccount; achievements keep the game's local progress in PlayerPrefs and reach the service (Cloud.unlockedAchievements) only while signed in; leaderboard scores are logged.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -37,11 +37,7 @@ namespace CloudOnce.Internal
         public readonly string ID;
         private int maxLevel = 1;
 
-        public UnifiedAchievement(string id) : this(id, id)
-        {
-        }
-
-        public UnifiedAchievement(string id, string platformId)
+        public UnifiedAchievement(string id)
         {
             ID = id;
         }
@@ -79,21 +75,13 @@ namespace CloudOnce.Internal
         }
     }
 
+    // The game declares no leaderboard, so none is ever made; a score would be logged.
     public class UnifiedLeaderboard
     {
-        public static readonly List<KeyValuePair<string, long>> submittedScores = new List<KeyValuePair<string, long>>();
-        public readonly string ID;
-
-        public UnifiedLeaderboard(string id)
-        {
-            ID = id;
-        }
-
-        public void SubmitScore(long score, Action<bool> onComplete = null)
+        public void SubmitScore(long score, Action<bool> onComplete)
         {
             bool sent = Cloud.IsSignedIn;
-            if (sent) submittedScores.Add(new KeyValuePair<string, long>(ID, score));
-            Debug.Log("CloudOnce: score " + score + " to " + ID + (sent ? "" : " not sent, not signed in"));
+            Debug.Log("CloudOnce: score " + score + (sent ? " submitted" : " not sent, not signed in"));
             if (onComplete != null) SdkStandIn.later(() => onComplete(sent));
         }
     }

@@ -41,7 +41,7 @@ namespace DG.Tweening
         public Tweener SetId(object id) { this.id = id; return this; }
         public Tweener SetLoops(int loops, LoopType loopType = LoopType.Restart) { this.loops = loops; this.loopType = loopType; return this; }
         public Tweener SetRelative(bool isRelative = true) { relative = isRelative; return this; }
-        public Tweener SetSpeedBased(bool isSpeedBased = true) { speedBased = isSpeedBased; return this; }
+        public Tweener SetSpeedBased() { speedBased = true; return this; }
         public Tweener OnStart(TweenCallback action) { onStart = action; return this; }
         public Tweener OnComplete(TweenCallback action) { onComplete = action; return this; }
         public Tweener From() { return From(false); }
@@ -153,7 +153,7 @@ namespace DG.Tweening
             if (targetOrId == null) return n;
             foreach (var t in tweens.ToArray())
             {
-                if (t.dead || t.target != targetOrId && !targetOrId.Equals(t.id)) continue;
+                if (t.dead || t.target != targetOrId && (t.id == null || !targetOrId.Equals(t.id))) continue;
                 n++;
                 if (complete) t.Finish();
                 else t.dead = true;

@@ -54,7 +54,7 @@ namespace DG.Tweening
         }
 
         // Fast mode: Euler angles take the shortest way on each axis.
-        public static Tweener DORotate(this Transform t, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast)
+        public static Tweener DORotate(this Transform t, Vector3 endValue, float duration, RotateMode mode)
         {
             var tw = V3(t, () => t.eulerAngles, v => t.rotation = Quaternion.Euler(v), endValue, duration);
             tw.wrap = true;

@@ -8,14 +8,11 @@ namespace Facebook.Unity
 {
     public delegate void FacebookDelegate<T>(T result) where T : IResult;
 
-    public enum HttpMethod { GET, POST, DELETE }
+    public enum HttpMethod { GET }
 
     public interface IResult
     {
-        string Error { get; }
         IDictionary<string, object> ResultDictionary { get; }
-        string RawResult { get; }
-        bool Cancelled { get; }
     }
 
     public interface ILoginResult : IResult
@@ -26,19 +23,19 @@ namespace Facebook.Unity
     {
     }
 
+    // The parsed answer: the values, or {"error": message} as the SDK's answers hold.
     internal class Result : ILoginResult, IGraphResult
     {
-        public string Error { get; private set; }
         public IDictionary<string, object> ResultDictionary { get; private set; }
-        public string RawResult { get; private set; }
-        public bool Cancelled { get; private set; }
 
-        internal Result(IDictionary<string, object> values, string error, bool cancelled)
+        internal Result(IDictionary<string, object> values)
         {
             ResultDictionary = values;
-            Error = error;
-            Cancelled = cancelled;
-            RawResult = JsonConvert.SerializeObject(error == null ? values : new Dictionary<string, object> { { "error", error } });
+        }
+
+        public override string ToString()
+        {
+            return JsonConvert.SerializeObject(ResultDictionary);
         }
     }
 
@@ -49,7 +46,7 @@ namespace Facebook.Unity
         public static readonly List<KeyValuePair<string, IDictionary<string, object>>> loggedEvents = new List<KeyValuePair<string, IDictionary<string, object>>>();
         private static bool loggedIn;
 
-        public static bool IsLoggedIn
+        private static bool IsLoggedIn
         {
             get { return loggedIn && configuredAccount != null; }
         }
@@ -61,7 +58,7 @@ namespace Facebook.Unity
                 loggedIn = configuredAccount != null;
                 Debug.Log("FB: login " + (loggedIn ? "as " + configuredAccount["id"] : "cancelled, no account"));
                 var values = loggedIn ? new Dictionary<string, object> { { "user_id", configuredAccount["id"] } } : new Dictionary<string, object> { { "cancelled", true } };
-                if (callback != null) callback(new Result(values, null, !loggedIn));
+                if (callback != null) callback(new Result(values));
             });
         }
 
@@ -70,12 +67,17 @@ namespace Facebook.Unity
             SdkStandIn.later(() =>
             {
                 Result result;
-                if (!query.StartsWith("/me") || method != HttpMethod.GET) result = new Result(null, "Unsupported request: " + query, false);
-                else if (!IsLoggedIn) result = new Result(null, "An active access token must be used to query information about the current user.", false);
-                else result = new Result(profile(query), null, false);
-                Debug.Log("FB: API " + query + " -> " + result.RawResult);
+                if (!query.StartsWith("/me")) result = error("Unsupported request: " + query);
+                else if (!IsLoggedIn) result = error("An active access token must be used to query information about the current user.");
+                else result = new Result(profile(query));
+                Debug.Log("FB: API " + query + " -> " + result);
                 if (callback != null) callback(result);
             });
+        }
+
+        private static Result error(string message)
+        {
+            return new Result(new Dictionary<string, object> { { "error", message } });
         }
 
         private static Dictionary<string, object> profile(string query)

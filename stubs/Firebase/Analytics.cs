@@ -1,4 +1,4 @@
-// Stand-in for Firebase Analytics (Firebase.Analytics): records and logs events, user properties and the current screen; nothing leaves the machine.
+// Stand-in for Firebase Analytics (Firebase.Analytics): records and logs events; logs user properties and the current screen; nothing leaves the machine.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -25,18 +25,14 @@ namespace Firebase.Analytics
     public static class FirebaseAnalytics
     {
         public static readonly List<KeyValuePair<string, IDictionary<string, object>>> loggedEvents = new List<KeyValuePair<string, IDictionary<string, object>>>();
-        public static readonly Dictionary<string, string> userProperties = new Dictionary<string, string>();
-        public static string currentScreen;
 
         public static void SetUserProperty(string name, string property)
         {
-            userProperties[name] = property;
             Debug.Log("FirebaseAnalytics: user property " + name + "=" + property);
         }
 
         public static void SetCurrentScreen(string screenName, string screenClass)
         {
-            currentScreen = screenName;
             Debug.Log("FirebaseAnalytics: screen " + screenName + " (" + screenClass + ")");
         }
 

@@ -7,13 +7,6 @@ namespace Google
 {
     public enum GoogleSignInStatusCode { Canceled }
 
-    public class GoogleSignInConfiguration
-    {
-        public string WebClientId;
-        public bool RequestEmail;
-        public bool RequestIdToken;
-    }
-
     public class GoogleSignInUser
     {
         public string UserId { get; private set; }
@@ -33,7 +26,6 @@ namespace Google
     {
         // The stand-in's own (not Google's): the device's Google account (null: none).
         public static GoogleSignInUser configuredAccount;
-        public static GoogleSignInConfiguration Configuration { get; set; }
         public static GoogleSignIn DefaultInstance { get; } = new GoogleSignIn();
 
         public Task<GoogleSignInUser> SignIn()

@@ -120,7 +120,7 @@ public class IronSourceError
     readonly int code;
     readonly string description;
 
-    public IronSourceError(int code, string description)
+    internal IronSourceError(int code, string description)
     {
         this.code = code;
         this.description = description;
@@ -136,7 +136,7 @@ public class IronSourcePlacement
 {
     readonly string name;
 
-    public IronSourcePlacement(string name)
+    internal IronSourcePlacement(string name)
     {
         this.name = name;
     }

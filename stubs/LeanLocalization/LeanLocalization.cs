@@ -1,4 +1,4 @@
-// Stand-in for Lean Localization (Lean.Localization.LeanLocalization): the current language (kept in PlayerPrefs) and culture, and phrases by name per language, filled through AddPhrase by the game's LeanLocalizationLoader; a missing phrase gives the fallback, else its name.
+// Stand-in for Lean Localization (Lean.Localization.LeanLocalization): the current language (kept in PlayerPrefs), the culture (logged), and phrases by name per language, filled through AddPhrase by the game's LeanLocalizationLoader; a missing phrase gives the fallback, else its name.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -7,11 +7,9 @@ namespace Lean.Localization
 {
     public class LeanLocalization : MonoBehaviour
     {
-        public const string KEY_LANGUAGE = "LeanLocalization.CurrentLanguage";
-        public const string DEFAULT_LANGUAGE = "EN";
+        private const string KEY_LANGUAGE = "LeanLocalization.CurrentLanguage";
+        private const string DEFAULT_LANGUAGE = "EN";
         private static readonly Dictionary<string, Dictionary<string, string>> phrases = new Dictionary<string, Dictionary<string, string>>(StringComparer.OrdinalIgnoreCase);
-
-        public static string CurrentCulture { get; private set; }
 
         public static string CurrentLanguage
         {
@@ -30,7 +28,7 @@ namespace Lean.Localization
 
         public static void SetCurrentCulture(string cultureName)
         {
-            CurrentCulture = cultureName;
+            Debug.Log("LeanLocalization: culture " + cultureName);
         }
 
         public static string GetTranslationText(string phraseName, string fallback = null)
@@ -47,11 +45,6 @@ namespace Lean.Localization
             Dictionary<string, string> table;
             if (!phrases.TryGetValue(language, out table)) phrases[language] = table = new Dictionary<string, string>();
             table[phraseName] = text;
-        }
-
-        public static void ClearPhrases(string language)
-        {
-            phrases.Remove(language);
         }
     }
 }

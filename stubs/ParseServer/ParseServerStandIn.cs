@@ -30,7 +30,7 @@ namespace ParseServer
 
     public class ServerRecord { public string songId; public int score, stars; }
 
-    public class ParseError : Exception
+    class ParseError : Exception
     {
         public readonly int code;
         public readonly object error;
@@ -43,11 +43,11 @@ namespace ParseServer
 
     public class ParseServerStandIn
     {
-        public const int CODE_CLOUD_ERROR = 141, CODE_INVALID_LOGIN = 101, CODE_FIRST_LOGIN = 201, CODE_USER_EXISTED = 202, CODE_NOT_ENOUGH_DIAMOND = 1010;
+        const int CODE_CLOUD_ERROR = 141, CODE_INVALID_LOGIN = 101, CODE_FIRST_LOGIN = 201, CODE_USER_EXISTED = 202, CODE_NOT_ENOUGH_DIAMOND = 1010;
         const string FILES = "/files/", FUNCTIONS = "/functions/";
         static readonly string defaultDataDir = Path.Combine(AppContext.BaseDirectory, "ParseServer", "data");
 
-        public readonly JObject data;
+        readonly JObject data;
         public readonly string filesDir;
         public string baseUrl { get; private set; }
         public string appId { get { return (string)data["appId"]; } set { data["appId"] = value; } }
@@ -92,7 +92,6 @@ namespace ParseServer
 
         // --- state for the tests ---
         public List<string> calls { get { lock (sync) return new List<string>(callLog); } }
-        public List<ServerUser> users { get { lock (sync) return byId.Values.ToList(); } }
 
         public ServerUser getUser(string uidOrUsername)
         {
@@ -101,11 +100,6 @@ namespace ParseServer
                 ServerUser u;
                 return byId.TryGetValue(uidOrUsername ?? "", out u) ? u : byId.Values.FirstOrDefault(x => x.username == uidOrUsername);
             }
-        }
-
-        public void setAdmin(string uid, bool isAdmin = true)
-        {
-            lock (sync) getUser(uid).isAdmin = isAdmin;
         }
 
         public List<ServerRecord> records(string uid)

@@ -6,9 +6,9 @@ using System.Linq;
 namespace UnityEngine.Purchasing
 {
     public enum ProductType { Consumable, NonConsumable }
-    public enum InitializationFailureReason { PurchasingUnavailable }
+    public enum InitializationFailureReason { }
     public enum PurchaseFailureReason { UserCancelled }
-    public enum PurchaseProcessingResult { Complete, Pending }
+    public enum PurchaseProcessingResult { Complete }
 
     public interface IStoreListener
     {
@@ -37,13 +37,10 @@ namespace UnityEngine.Purchasing
     // The stand-in store's own surface (not Unity's), set by the host and the tests.
     public static class StandInStore
     {
-        public const decimal DEFAULT_PRICE = 0m;
-        public const string DEFAULT_PRICE_STRING = "$0.00";
+        const decimal DEFAULT_PRICE = 0m;
+        const string DEFAULT_PRICE_STRING = "$0.00";
         private static readonly Dictionary<string, KeyValuePair<decimal, string>> prices = new Dictionary<string, KeyValuePair<decimal, string>>();
         private static readonly List<string> approved = new List<string>();
-
-        // Initialize answers OnInitializeFailed(PurchasingUnavailable) while this is set.
-        public static bool failInitialization;
 
         public static void setPrice(string productId, decimal price, string priceString)
         {
@@ -90,7 +87,7 @@ namespace UnityEngine.Purchasing
         public ConfigurationBuilder AddProduct(string id, ProductType type)
         {
             definitions.RemoveAll(d => d.id == id);
-            definitions.Add(new ProductDefinition(id, type));
+            definitions.Add(new ProductDefinition(id));
             return this;
         }
     }
@@ -102,12 +99,6 @@ namespace UnityEngine.Purchasing
             Product[] products = builder.definitions.Select(d => new Product(d, StandInStore.metadata(d.id))).ToArray();
             SdkStandIn.later(() =>
             {
-                if (StandInStore.failInitialization)
-                {
-                    Debug.Log("IAP: initialization failed");
-                    listener.OnInitializeFailed(InitializationFailureReason.PurchasingUnavailable);
-                    return;
-                }
                 Debug.Log("IAP: initialized with " + products.Length + " products");
                 listener.OnInitialized(new StoreController(listener, products), new ExtensionProvider());
             });
@@ -117,12 +108,10 @@ namespace UnityEngine.Purchasing
     public class ProductDefinition
     {
         public string id { get; private set; }
-        public ProductType type { get; private set; }
 
-        internal ProductDefinition(string id, ProductType type)
+        internal ProductDefinition(string id)
         {
             this.id = id;
-            this.type = type;
         }
     }
 

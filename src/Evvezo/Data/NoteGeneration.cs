@@ -10,7 +10,7 @@ namespace Evvezo.Data
     public static class NoteGeneration
     {
         internal const string MAGIC = "EVZM";
-        internal const string KEY = "Evvezo.QuaroNor";
+        const string KEY = "Evvezo.QuaroNor";
         /// <summary>Normal drops a note starting closer than this (seconds) to the previous kept one.</summary>
         public const float NORMAL_MIN_GAP = 0.25f;
         /// <summary>MIDI's default tempo, microseconds per quarter note (120 bpm).</summary>

@@ -4,18 +4,15 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum AudioType { UNKNOWN = 0, MPEG = 13, OGGVORBIS = 14, WAV = 20 }
+    public enum AudioType { MPEG = 13 }
 
     public class AudioClip : Object
     {
-        public int samples { get; private set; }
-        public int channels { get; private set; } = 1;
-        public int frequency { get; private set; } = 44100;
+        int samples, frequency;
         public float length => frequency > 0 ? (float)samples / frequency : 0;
         public bool UnloadAudioData() => true;
 
-        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
-            new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
+        internal static AudioClip Create(string name, int lengthSamples, int frequency) => new AudioClip { name = name, samples = lengthSamples, frequency = frequency };
 
         // A clip from WAV bytes (length from the header) or MPEG audio (length from its frames); a blank clip otherwise.
         internal static AudioClip FromBytes(string name, byte[] b)
@@ -26,10 +23,10 @@ namespace UnityEngine
                 for (int i = 12; i + 8 <= b.Length; i += 8 + U32(b, i + 4) + (U32(b, i + 4) & 1))
                 {
                     if (b[i] == 'f' && b[i + 1] == 'm') { ch = b[i + 10]; rate = U32(b, i + 12); bits = b[i + 22]; }
-                    else if (b[i] == 'd' && b[i + 1] == 'a' && rate > 0) return Create(name, U32(b, i + 4) / Math.Max(1, ch * bits / 8), ch, rate, false);
+                    else if (b[i] == 'd' && b[i + 1] == 'a' && rate > 0) return Create(name, U32(b, i + 4) / Math.Max(1, ch * bits / 8), rate);
                 }
             }
-            return Mpeg(name, b ?? new byte[0]) ?? Create(name, 0, 1, 44100, false);
+            return Mpeg(name, b ?? new byte[0]) ?? Create(name, 0, 44100);
         }
 
         static int U32(byte[] b, int i) => b[i] | b[i + 1] << 8 | b[i + 2] << 16 | b[i + 3] << 24;
@@ -39,7 +36,7 @@ namespace UnityEngine
 
         static AudioClip Mpeg(string name, byte[] b)
         {
-            int i = 0, frames = 0, rate = 0, ch = 2, spf = 1152;
+            int i = 0, frames = 0, rate = 0, spf = 1152;
             if (b.Length > 10 && b[0] == 'I' && b[1] == 'D' && b[2] == '3') i = 10 + (b[6] << 21 | b[7] << 14 | b[8] << 7 | b[9]);
             while (i + 4 <= b.Length)
             {
@@ -47,11 +44,10 @@ namespace UnityEngine
                 if (b[i] != 0xFF || (b[i + 1] & 0xE0) != 0xE0 || ver == 1 || (b[i + 1] >> 1 & 3) != 1 || br == 0 || br == 15 || sr == 3) { i++; continue; }
                 rate = new[] { 44100, 48000, 32000 }[sr] >> (ver == 3 ? 0 : ver == 2 ? 1 : 2);
                 spf = ver == 3 ? 1152 : 576;
-                ch = b[i + 3] >> 6 == 3 ? 1 : 2;
                 i += spf / 8 * (ver == 3 ? Kbps1 : Kbps2)[br] * 1000 / rate + (b[i + 2] >> 1 & 1);
                 frames++;
             }
-            return frames > 0 ? Create(name, frames * spf, ch, rate, true) : null;
+            return frames > 0 ? Create(name, frames * spf, rate) : null;
         }
     }
 
@@ -61,8 +57,7 @@ namespace UnityEngine
         static AudioSource() { EngineHost.afterFrame += Advance; }
 
         public AudioClip clip;
-        public float volume = 1f, pitch = 1f;
-        public bool loop, mute, playOnAwake = true;
+        public bool playOnAwake = true;
         float t;
         public bool isPlaying { get; private set; }
         public float time { get => t; set => t = clip != null ? Mathf.Clamp(value, 0, clip.length) : 0; }
@@ -89,11 +84,8 @@ namespace UnityEngine
             {
                 if (s == null || !s.isPlaying) continue;
                 if (s.clip == null) { s.Stop(); continue; }
-                s.t += Time.deltaTime * Math.Abs(s.pitch);
-                float len = s.clip.length;
-                if (s.t < len) continue;
-                if (s.loop && len > 0) s.t %= len;
-                else s.Stop();
+                s.t += Time.deltaTime;
+                if (s.t >= s.clip.length) s.Stop();
             }
             playing.RemoveAll(s => s == null || !s.isPlaying);
         }

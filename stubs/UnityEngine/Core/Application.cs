@@ -6,7 +6,7 @@ namespace UnityEngine
 {
     public enum RuntimePlatform { WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11 }
 
-    public enum KeyCode { None = 0, Escape = 27 }
+    public enum KeyCode { Escape = 27 }
 
     public static class Application
     {
@@ -39,12 +39,11 @@ namespace UnityEngine
     public static class Input
     {
         internal static Vector2 mousePositionRaw;
-        internal static int downFrame = -1, upFrame = -1, escapeFrame = -1;
+        internal static int downFrame = -1, escapeFrame = -1;
 
-        public static Vector3 mousePosition { get { return mousePositionRaw; } }
+        public static Vector3 mousePosition { get { return new Vector3(mousePositionRaw.x, mousePositionRaw.y, 0); } }
         public static bool GetMouseButtonDown(int button) { return button == 0 && EngineHost.frameCount == downFrame; }
         public static bool GetMouseButton(int button) { return button == 0 && EngineHost.frameCount == downFrame; }
-        public static bool GetMouseButtonUp(int button) { return button == 0 && EngineHost.frameCount == upFrame; }
         public static bool GetKeyDown(KeyCode key) { return key == KeyCode.Escape && EngineHost.frameCount == escapeFrame; }
         public static bool anyKeyDown { get { return EngineHost.frameCount == escapeFrame || EngineHost.frameCount == downFrame; } }
     }
@@ -63,7 +62,6 @@ namespace UnityEngine
         }
 
         public static void Log(object message) { Write("", message, false); }
-        public static void Log(object message, Object context) { Write("", message, false); }
         public static void LogWarning(object message) { Write("Warning: ", message, false); }
         public static void LogError(object message) { Write("Error: ", message, true); }
         public static void LogException(Exception exception) { Write("Exception: ", exception, true); }

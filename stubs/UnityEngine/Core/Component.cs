@@ -18,11 +18,9 @@ namespace UnityEngine
         internal virtual bool enabledForMessages { get { return true; } }
 
         public T GetComponent<T>() { return go.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return go.GetComponent(type); }
         public T GetComponentInChildren<T>(bool includeInactive = false) { return go.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return go.GetComponentsInChildren<T>(includeInactive); }
         public T GetComponentInParent<T>() { return go.GetComponentInParent<T>(); }
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { go.SendMessage(methodName, value, options); }
     }
 
     public class Behaviour : Component
@@ -33,25 +31,20 @@ namespace UnityEngine
             get { return enabledRaw; }
             set { if (enabledRaw == value) return; enabledRaw = value; if (go != null) EngineHost.RefreshComponent(this); }
         }
-        public bool isActiveAndEnabled { get { return enabledRaw && go != null && go.activeInHierarchy; } }
+        internal bool isActiveAndEnabled { get { return enabledRaw && go != null && go.activeInHierarchy; } }
         internal override bool enabledForMessages { get { return enabledRaw; } }
     }
 
     public class MonoBehaviour : Behaviour
     {
-        public Coroutine StartCoroutine(IEnumerator routine) { return Coroutines.Start(this, routine, null); }
-        public Coroutine StartCoroutine(string methodName, object value = null)
-        {
-            object r = Messages.Call(this, methodName, value, true);
-            return r is IEnumerator e ? Coroutines.Start(this, e, methodName) : null;
-        }
-        public void StopCoroutine(IEnumerator routine) { Coroutines.Stop(this, r => r.root == routine); }
+        public Coroutine StartCoroutine(IEnumerator routine) { return Coroutines.Start(this, routine); }
         public void StopCoroutine(Coroutine routine) { Coroutines.Stop(this, r => r.handle == routine); }
-        public void StopCoroutine(string methodName) { Coroutines.Stop(this, r => r.methodName == methodName); }
+        // Only coroutines started by name stop by name, as in Unity; nothing here starts one by name.
+        public void StopCoroutine(string methodName) { }
         public void StopAllCoroutines() { Coroutines.Stop(this, r => !r.isInvoke); }
         public void InvokeRepeating(string methodName, float time, float repeatRate)
         {
-            Coroutine c = Coroutines.Start(this, Repeat(methodName, time, repeatRate), null);
+            Coroutine c = Coroutines.Start(this, Repeat(methodName, time, repeatRate));
             if (c != null) c.routine.isInvoke = true;
         }
 
@@ -60,7 +53,7 @@ namespace UnityEngine
             yield return new WaitForSeconds(time);
             while (true)
             {
-                Messages.Call(this, methodName, null, false);
+                Messages.Call(this, methodName, null);
                 yield return new WaitForSeconds(repeatRate);
             }
         }

@@ -15,8 +15,6 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
-
     public sealed class Coroutine : YieldInstruction
     {
         internal Coroutines.Routine routine;
@@ -34,13 +32,10 @@ namespace UnityEngine
                 if (done == value) return;
                 done = value;
                 if (!value) return;
-                progress = 1f;
                 try { onCompleted?.Invoke(this); }
                 catch (Exception ex) { Debug.LogException(ex); }
             }
         }
-        public float progress { get; internal set; }
-        public bool allowSceneActivation { get; set; } = true;
         public event Action<AsyncOperation> completed
         {
             add { if (done) value(this); else onCompleted += value; }
@@ -61,20 +56,17 @@ namespace UnityEngine
         internal sealed class Routine
         {
             public MonoBehaviour owner;
-            public IEnumerator root;
-            public string methodName;
             public Coroutine handle;
             public bool isInvoke, done;
             public readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
             public object wait;
             public int yieldFrame;
-            public bool yieldInEnd;
             public double waitUntil;
         }
 
         static readonly List<Routine> all = new List<Routine>();
 
-        internal static Coroutine Start(MonoBehaviour owner, IEnumerator e, string methodName)
+        internal static Coroutine Start(MonoBehaviour owner, IEnumerator e)
         {
             if (e == null) return null;
             if (!owner.gameObject.activeInHierarchy)
@@ -82,11 +74,11 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
                 return null;
             }
-            var r = new Routine { owner = owner, root = e, methodName = methodName, handle = new Coroutine() };
+            var r = new Routine { owner = owner, handle = new Coroutine() };
             r.handle.routine = r;
             r.stack.Push(e);
             lock (EngineHost.sync) all.Add(r);
-            Step(r, false);
+            Step(r);
             return r.handle;
         }
 
@@ -102,8 +94,8 @@ namespace UnityEngine
 
         internal static void Clear() { lock (EngineHost.sync) all.Clear(); }
 
-        // Runs every routine that is ready: the end-of-frame pass takes only those waiting for WaitForEndOfFrame.
-        internal static void RunAll(bool endOfFrame)
+        // Runs every routine that is ready.
+        internal static void RunAll()
         {
             Routine[] snapshot;
             lock (EngineHost.sync)
@@ -115,22 +107,21 @@ namespace UnityEngine
             {
                 if (r.done) continue;
                 if (r.owner.destroyed || !r.owner.go.isLive || !r.owner.go.activeInHierarchy) { r.done = true; continue; }
-                if (Ready(r, endOfFrame)) Step(r, endOfFrame);
+                if (Ready(r)) Step(r);
             }
         }
 
-        static bool Ready(Routine r, bool endOfFrame)
+        static bool Ready(Routine r)
         {
             object w = r.wait;
-            if (w is WaitForEndOfFrame) return endOfFrame && !(r.yieldInEnd && r.yieldFrame == EngineHost.frameCount);
-            if (endOfFrame || EngineHost.frameCount <= r.yieldFrame) return false;
+            if (EngineHost.frameCount <= r.yieldFrame) return false;
             if (w is WaitForSeconds) return EngineHost.now >= r.waitUntil - 1e-6;
             if (w is AsyncOperation op) return op.isDone;
             if (w is Coroutine c) return c.routine.done;
             return true;
         }
 
-        static void Step(Routine r, bool inEnd)
+        static void Step(Routine r)
         {
             while (!r.done)
             {
@@ -158,7 +149,6 @@ namespace UnityEngine
                 }
                 r.wait = y;
                 r.yieldFrame = EngineHost.frameCount;
-                r.yieldInEnd = inEnd;
                 if (y is WaitForSeconds ws) r.waitUntil = EngineHost.now + ws.seconds;
                 return;
             }
@@ -200,14 +190,10 @@ namespace UnityEngine
         }
 
         // Calls the named message on c (errors are logged, as Unity does); returns what the method returned.
-        internal static object Call(Component c, string name, object arg, bool required)
+        internal static object Call(Component c, string name, object arg)
         {
             MethodInfo m = Find(c.GetType(), name, arg);
-            if (m == null)
-            {
-                if (required) Debug.LogError("Method " + name + " not found on " + c.GetType().Name);
-                return null;
-            }
+            if (m == null) return null;
             try { return m.Invoke(c, m.GetParameters().Length == 0 ? null : new[] { arg }); }
             catch (TargetInvocationException ex)
             {
@@ -220,10 +206,8 @@ namespace UnityEngine
         internal static void Send(Component c, string name)
         {
             if (Find(c.GetType(), name, null) == null) return;
-            object r = Call(c, name, null, false);
+            object r = Call(c, name, null);
             if (r is IEnumerator e && c is MonoBehaviour mb) mb.StartCoroutine(e);
         }
-
-        internal static bool Has(Component c, string name) { return Find(c.GetType(), name, null) != null; }
     }
 }

@@ -82,7 +82,6 @@ namespace UnityEngine
         {
             Input.mousePositionRaw = screenPoint;
             Input.downFrame = frameCount + 1;
-            Input.upFrame = frameCount + 2;
         }
 
         public static void PressBack() { Input.escapeFrame = frameCount + 1; }
@@ -118,9 +117,8 @@ namespace UnityEngine
                         Messages.Send(c, "Start");
                     }
             SendAll(objects, "Update");
-            Coroutines.RunAll(false);
+            Coroutines.RunAll();
             SendAll(objects, "LateUpdate");
-            Coroutines.RunAll(true);
             foreach (Action hook in afterFrame?.GetInvocationList() ?? new Delegate[0])
                 try { hook(); }
                 catch (Exception ex) { Debug.LogException(ex); }
@@ -161,6 +159,7 @@ namespace UnityEngine
                 log.Clear();
             }
             Coroutines.Clear();
+            SdkStandIn.clear();
             Resources.ClearCache();
             untitled = new SceneData { name = "" };
             activeScene = building = null;
@@ -168,7 +167,7 @@ namespace UnityEngine
             frameCount = 0;
             now = 0;
             quitRequested = quitSent = false;
-            Input.downFrame = Input.upFrame = Input.escapeFrame = -1;
+            Input.downFrame = Input.escapeFrame = -1;
             PlayerPrefs.DeleteAll();
         }
 
@@ -306,9 +305,8 @@ namespace UnityEngine
             PendingLoad[] loads;
             lock (sync)
             {
-                loads = pendingLoads.Where(l => l.op.allowSceneActivation).ToArray();
-                pendingLoads.RemoveAll(l => loads.Contains(l));
-                foreach (PendingLoad l in pendingLoads) l.op.progress = 0.9f;
+                loads = pendingLoads.ToArray();
+                pendingLoads.Clear();
             }
             foreach (PendingLoad l in loads)
             {

@@ -13,8 +13,6 @@ namespace UnityEngine.Events
         internal List<Delegate> listeners = new List<Delegate>();
 
         protected void Add(Delegate d) { listeners.Add(d); }
-        protected void Remove(Delegate d) { listeners.Remove(d); }
-        public void RemoveAllListeners() { listeners.Clear(); }
         protected Delegate[] Snapshot() { return listeners.ToArray(); }
     }
 
@@ -22,7 +20,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) { Add(call); }
-        public void RemoveListener(UnityAction call) { Remove(call); }
         public void Invoke() { foreach (UnityAction a in Snapshot()) a(); }
     }
 
@@ -30,7 +27,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) { Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { Remove(call); }
         public void Invoke(T0 arg0) { foreach (UnityAction<T0> a in Snapshot()) a(arg0); }
     }
 }

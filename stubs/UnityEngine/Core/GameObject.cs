@@ -56,8 +56,7 @@ namespace UnityEngine
         public Component AddComponent(Type type)
         {
             foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (Type req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-                    if (req != null && GetComponent(req) == null) AddComponent(req);
+                if (GetComponent(rc.type) == null) AddComponent(rc.type);
             if (type == typeof(Transform)) return tr;
             if (type == typeof(RectTransform))
             {
@@ -104,7 +103,7 @@ namespace UnityEngine
             foreach (Component c in t.go.ComponentsSnapshot()) if (c is T x && !c.destroyed) list.Add(x);
             foreach (Transform child in t) Collect(child, list, includeInactive);
         }
-        public T GetComponentInParent<T>()
+        internal T GetComponentInParent<T>()
         {
             if (!activeInHierarchy) return default(T);
             for (Transform t = tr; t != null; t = t.parent)
@@ -138,7 +137,7 @@ namespace UnityEngine
                     if (!c.destroyed && Messages.Find(c.GetType(), methodName, value) != null)
                     {
                         received = true;
-                        Messages.Call(c, methodName, value, false);
+                        Messages.Call(c, methodName, value);
                     }
             if (!received && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");

@@ -18,7 +18,7 @@ namespace UnityEngine
         public string name { get { return GetName(); } set { SetName(value); } }
         internal virtual string GetName() { return objName; }
         internal virtual void SetName(string value) { objName = value; }
-        public int GetInstanceID() { return id; }
+        internal int GetInstanceID() { return id; }
         public override int GetHashCode() { return id; }
         public override string ToString() { return destroyed ? "null" : name + " (" + GetType().FullName + ")"; }
 
@@ -36,16 +36,9 @@ namespace UnityEngine
             return this == (Object)other;
         }
 
-        public static Object Instantiate(Object original) { return Clone(original, null, false, null, default(Quaternion)); }
-        public static Object Instantiate(Object original, Transform parent) { return Clone(original, parent, false, null, default(Quaternion)); }
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) { return Clone(original, parent, instantiateInWorldSpace, null, default(Quaternion)); }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Clone(original, null, false, position, rotation); }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) { return Clone(original, parent, false, position, rotation); }
-        public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
-        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Instantiate((Object)original, parent); }
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Instantiate((Object)original, parent, worldPositionStays); }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Instantiate((Object)original, position, rotation); }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Instantiate((Object)original, position, rotation, parent); }
+        public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, null, false); }
+        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Clone(original, parent, false); }
+        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Clone(original, parent, worldPositionStays); }
 
         public static void Destroy(Object obj) { Destroy(obj, 0f); }
         public static void Destroy(Object obj, float t)
@@ -67,7 +60,6 @@ namespace UnityEngine
         public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
         public static Object FindObjectOfType(Type type) { return FindAll(type).FirstOrDefault(); }
         public static T[] FindObjectsOfType<T>() where T : Object { return FindAll(typeof(T)).Cast<T>().ToArray(); }
-        public static Object[] FindObjectsOfType(Type type) { return FindAll(type).ToArray(); }
 
         static IEnumerable<Object> FindAll(Type type)
         {
@@ -81,7 +73,7 @@ namespace UnityEngine
         }
 
         // Cloning: hierarchy, components and fields; references into the original hierarchy are re-pointed.
-        static Object Clone(Object original, Transform parent, bool worldSpace, Vector3? position, Quaternion rotation)
+        static Object Clone(Object original, Transform parent, bool worldSpace)
         {
             if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
             GameObject srcGo = original as GameObject ?? (original as Component)?.gameObject;
@@ -101,13 +93,7 @@ namespace UnityEngine
                 clone = CloneTree(srcGo, map, pairs);
                 foreach (var p in pairs) CopyFields(p.Key, p.Value, map);
                 Transform t = clone.transform;
-                if (position.HasValue)
-                {
-                    t.SetParent(parent, false);
-                    t.position = position.Value;
-                    t.rotation = rotation;
-                }
-                else if (parent != null && !worldSpace)
+                if (parent != null && !worldSpace)
                 {
                     t.SetParent(parent, false);
                 }
@@ -211,9 +197,8 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
     public sealed class RequireComponent : Attribute
     {
-        public Type m_Type0, m_Type1, m_Type2;
-        public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
+        internal readonly Type type;
+        public RequireComponent(Type requiredComponent) { type = requiredComponent; }
     }
 
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }

@@ -3,8 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Runtime.CompilerServices;
 using System.Text;
 
 namespace UnityEngine
@@ -12,11 +10,9 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         readonly byte[] data;
-        public TextAsset(string text) { data = Encoding.UTF8.GetBytes(text); }
         internal TextAsset(byte[] bytes) { data = bytes; }
         public byte[] bytes { get { return data; } }
         public string text { get { return new StreamReader(new MemoryStream(data), Encoding.UTF8, true).ReadToEnd(); } }
-        public override string ToString() { return text; }
     }
 
     public static class Resources
@@ -28,7 +24,7 @@ namespace UnityEngine
         public static Object Load(string path) { return Load(path, typeof(Object)); }
         public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 
-        public static Object Load(string path, Type type)
+        static Object Load(string path, Type type)
         {
             GameObject prefab;
             lock (EngineHost.sync) EngineHost.prefabs.TryGetValue(path, out prefab);
@@ -58,7 +54,7 @@ namespace UnityEngine
                 : new string[0];
             bool wantsClip = type == typeof(AudioClip) || type == typeof(Object);
             string wav = files.FirstOrDefault(f => Path.GetExtension(f).ToLowerInvariant() == ".wav");
-            if (wav != null && wantsClip) return LoadWav(name, wav);
+            if (wav != null && wantsClip) return AudioClip.FromBytes(name, File.ReadAllBytes(wav));
             string textFile = files.FirstOrDefault(f => !binaryExtensions.Contains(Path.GetExtension(f).ToLowerInvariant()));
             if (textFile != null && type.IsAssignableFrom(typeof(TextAsset))) return new TextAsset(File.ReadAllBytes(textFile)) { name = name };
             return placeholderTypes.Contains(type) ? Placeholder(type, name) : null;
@@ -66,42 +62,9 @@ namespace UnityEngine
 
         static Object Placeholder(Type type, string name)
         {
-            if (type == typeof(AudioClip)) return AudioClip.Create(name, 0, 1, 44100, false);
-            Object o = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
-                ? (Object)Activator.CreateInstance(type, true) : (Object)RuntimeHelpers.GetUninitializedObject(type);
+            var o = (Object)Activator.CreateInstance(type, true);
             o.name = name;
             return o;
-        }
-
-        // Reads the RIFF header: channels, sample rate, block size and the data chunk's length.
-        static Object LoadWav(string name, string file)
-        {
-            using (var r = new BinaryReader(File.OpenRead(file)))
-            {
-                int channels = 1, frequency = 44100, blockAlign = 2, samples = 0;
-                r.ReadBytes(12);
-                while (r.BaseStream.Position + 8 <= r.BaseStream.Length)
-                {
-                    string id = Encoding.ASCII.GetString(r.ReadBytes(4));
-                    int size = r.ReadInt32();
-                    long next = r.BaseStream.Position + size + (size & 1);
-                    if (id == "fmt ")
-                    {
-                        r.ReadInt16();
-                        channels = r.ReadInt16();
-                        frequency = r.ReadInt32();
-                        r.ReadInt32();
-                        blockAlign = Math.Max((int)r.ReadInt16(), 1);
-                    }
-                    else if (id == "data")
-                    {
-                        samples = (int)(Math.Min(size, r.BaseStream.Length - r.BaseStream.Position) / blockAlign);
-                        break;
-                    }
-                    r.BaseStream.Position = next;
-                }
-                return AudioClip.Create(name, samples, channels, frequency, false);
-            }
         }
     }
 }

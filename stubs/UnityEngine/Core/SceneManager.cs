@@ -6,10 +6,7 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         internal EngineHost.SceneData data;
-        public string name { get { return data?.name; } }
-        public string path { get { return data?.path; } }
         public bool isLoaded { get { return data != null && data.loaded; } }
-        public bool IsValid() { return data != null; }
     }
 
     public static class SceneManager

@@ -31,9 +31,6 @@ namespace UnityEngine
         }
         public Vector3 eulerAngles { get { return Normalize(rotation.eulerAngles); } set { rotation = Quaternion.Euler(value); } }
         public Vector3 lossyScale { get { return parentRaw != null ? Vector3.Scale(parentRaw.lossyScale, localScl) : localScl; } }
-        public Vector3 up { get { return rotation * Vector3.up; } }
-        public Vector3 right { get { return rotation * Vector3.right; } }
-        public Vector3 forward { get { return rotation * Vector3.forward; } }
 
         static float Norm(float a) { a %= 360f; if (a < 0) a += 360f; return a >= 360f ? 0f : a; }
         static Vector3 Normalize(Vector3 e) { return new Vector3(Norm(e.x), Norm(e.y), Norm(e.z)); }
@@ -146,7 +143,7 @@ namespace UnityEngine
         public Vector2 sizeDelta { get; set; } = new Vector2(100f, 100f);
         public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
         public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
-        public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
+        internal Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
 
         Rect parentRect { get { return parent is RectTransform p ? p.rect : new Rect(0, 0, 0, 0); } }
         public Rect rect
@@ -158,7 +155,7 @@ namespace UnityEngine
                 return new Rect(-pivot.x * w, -pivot.y * h, w, h);
             }
         }
-        public Vector2 anchoredPosition
+        internal Vector2 anchoredPosition
         {
             get
             {

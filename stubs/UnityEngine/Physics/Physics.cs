@@ -7,43 +7,38 @@ namespace UnityEngine
     public class Collider : Component
     {
         public bool isTrigger;
-        public bool enabled = true;
         public Collider() { Physics.Touch(); }
 
         // World volume: a box (axes and half sizes) or, when radius >= 0, a sphere.
         internal virtual void World(out Vector3 c, out Quaternion q, out Vector3 h, out float radius) { c = transform.position; q = transform.rotation; h = Vector3.zero; radius = -1; }
-
-        public Bounds bounds => new Vol(this).box;
     }
 
+    // A unit cube about the object's origin.
     public class BoxCollider : Collider
     {
-        public Vector3 center = Vector3.zero, size = Vector3.one;
         internal override void World(out Vector3 c, out Quaternion q, out Vector3 h, out float radius)
         {
             Vector3 s = transform.lossyScale;
-            c = transform.TransformPoint(center); q = transform.rotation; radius = -1;
-            h = new Vector3(Math.Abs(s.x * size.x), Math.Abs(s.y * size.y), Math.Abs(s.z * size.z)) * 0.5f;
+            c = transform.position; q = transform.rotation; radius = -1;
+            h = new Vector3(Math.Abs(s.x), Math.Abs(s.y), Math.Abs(s.z)) * 0.5f;
         }
     }
 
     public class SphereCollider : Collider
     {
-        public Vector3 center = Vector3.zero;
         public float radius = 0.5f;
         internal override void World(out Vector3 c, out Quaternion q, out Vector3 h, out float r)
         {
             Vector3 s = transform.lossyScale;
-            c = transform.TransformPoint(center); q = transform.rotation; h = Vector3.zero;
+            c = transform.position; q = transform.rotation; h = Vector3.zero;
             r = radius * Math.Max(Math.Abs(s.x), Math.Max(Math.Abs(s.y), Math.Abs(s.z)));
         }
     }
 
     public struct RaycastHit
     {
-        public Vector3 point, normal;
-        public float distance;
-        public Collider collider;
+        internal float distance;
+        internal Collider collider;
         public Transform transform => collider != null ? collider.transform : null;
     }
 
@@ -68,12 +63,12 @@ namespace UnityEngine
         {
             var list = new List<Vol>();
             foreach (Collider c in Object.FindObjectsOfType<Collider>())
-                if (c.enabled && c.gameObject.activeInHierarchy) list.Add(new Vol(c));
+                list.Add(new Vol(c));
             return list;
         }
 
         // Rays starting inside a volume don't hit it, as in Unity.
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity)
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance)
         {
             hitInfo = default;
             bool any = false;
@@ -82,7 +77,7 @@ namespace UnityEngine
             return any;
         }
 
-        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity)
+        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance)
         {
             var hits = new List<RaycastHit>();
             Vector3 d = direction.normalized;
@@ -92,38 +87,32 @@ namespace UnityEngine
                 Vector3 c = v.c, h = v.h;
                 Quaternion q = v.q;
                 float r = v.r, t;
-                Vector3 n;
                 if (r >= 0)
                 {
                     Vector3 m = origin - c;
                     float b = Vector3.Dot(m, d), cc = m.sqrMagnitude - r * r, disc = b * b - cc;
                     if (cc <= 0 || b > 0 || disc < 0) continue;
                     t = -b - (float)Math.Sqrt(disc);
-                    n = (origin + d * t - c).normalized;
                 }
                 else
                 {
                     Quaternion inv = Quaternion.Inverse(q);
                     Vector3 o = inv * (origin - c), ld = inv * d;
                     float tin = float.NegativeInfinity, tout = float.PositiveInfinity;
-                    int axis = 0;
                     bool miss = false;
                     for (int i = 0; i < 3 && !miss; i++)
                     {
                         if (Math.Abs(ld[i]) < 1e-8f) { miss = Math.Abs(o[i]) > h[i]; continue; }
                         float t1 = (-h[i] - o[i]) / ld[i], t2 = (h[i] - o[i]) / ld[i];
                         if (t1 > t2) (t1, t2) = (t2, t1);
-                        if (t1 > tin) { tin = t1; axis = i; }
+                        tin = Math.Max(tin, t1);
                         tout = Math.Min(tout, t2);
                         miss = tin > tout;
                     }
                     if (miss || tin < 0) continue;
                     t = tin;
-                    Vector3 ln = Vector3.zero;
-                    ln[axis] = ld[axis] > 0 ? -1 : 1;
-                    n = q * ln;
                 }
-                if (t <= maxDistance) hits.Add(new RaycastHit { point = origin + d * t, normal = n, distance = t, collider = v.col });
+                if (t <= maxDistance) hits.Add(new RaycastHit { distance = t, collider = v.col });
             }
             return hits.ToArray();
         }

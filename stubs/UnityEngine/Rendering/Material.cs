@@ -6,23 +6,18 @@ using System.IO.Compression;
 
 namespace UnityEngine
 {
-    public class Shader : Object
-    {
-        public static Shader Find(string name) => new Shader { name = name };
-    }
+    public class Shader : Object { }
 
     public class Material : Object
     {
         internal Renderer owner;
         Dictionary<string, Color> colors = new Dictionary<string, Color> { ["_Color"] = Color.white };
-        public Shader shader;
-        public Texture mainTexture;
         public Material() { }
-        public Material(Shader shader) { this.shader = shader; }
-        public Material(Material source)
+        public Material(Shader shader) { }
+        internal Material(Material source)
         {
             if (source == null) return;
-            shader = source.shader; colors = new Dictionary<string, Color>(source.colors); mainTexture = source.mainTexture; name = source.name + " (Instance)";
+            colors = new Dictionary<string, Color>(source.colors); name = source.name + " (Instance)";
         }
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
         public void SetColor(string name, Color value) { colors[name] = value; }
@@ -45,8 +40,8 @@ namespace UnityEngine
     public class Texture2D : Texture
     {
         internal byte[] png;
-        public Texture2D() : this(8, 8) { }
-        public Texture2D(int width, int height) { this.width = width; this.height = height; }
+        internal Texture2D() : this(8, 8) { }
+        internal Texture2D(int width, int height) { this.width = width; this.height = height; }
 
         // A texture read from PNG bytes keeps them; any other is encoded blank (transparent) at its size.
         public byte[] EncodeToPNG() => png ?? Png(width, height);
@@ -97,9 +92,7 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public Texture2D texture;
-        public Rect rect = new Rect(0, 0, 100, 100);
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture, rect = rect };
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { name = texture.name };
     }
 
     public static class ScreenCapture

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Networking.UnityWebRequest and its handlers (engine not available here): real HTTP over WebFetch; results land in the loop's thread.
+// Stand-in for Unity's UnityEngine.Networking.UnityWebRequest and its upload and download handlers (engine not available here): real HTTP over WebFetch; results land in the loop's thread.
 using System;
 using System.Collections.Generic;
 using System.Net;
@@ -11,13 +11,12 @@ namespace UnityEngine.Networking
     {
         readonly string url;
         readonly Dictionary<string, string> headers = new Dictionary<string, string>();
-        public UploadHandler uploadHandler;
-        public DownloadHandler downloadHandler = new DownloadHandlerBuffer();
-        public long responseCode { get; private set; }
+        long responseCode;
+        public UploadHandlerRaw uploadHandler;
+        public readonly DownloadHandler downloadHandler = new DownloadHandler();
         public string error { get; private set; }
         public bool isNetworkError { get; private set; }
         public bool isHttpError => responseCode >= 400;
-        public bool isDone { get; private set; }
 
         UnityWebRequest(string url, string form)
         {
@@ -36,9 +35,9 @@ namespace UnityEngine.Networking
 
         public void SetRequestHeader(string name, string value) { headers[name] = value; }
 
-        public UnityWebRequestAsyncOperation SendWebRequest()
+        public AsyncOperation SendWebRequest()
         {
-            var op = new UnityWebRequestAsyncOperation { webRequest = this };
+            var op = new AsyncOperation();
             WebFetch.Start(url, uploadHandler != null ? uploadHandler.data : new byte[0], uploadHandler?.contentType, headers, null, CancellationToken.None,
                 r => WebFetch.OnMainThread(() =>
                 {
@@ -46,34 +45,22 @@ namespace UnityEngine.Networking
                     isNetworkError = r.network;
                     error = r.network ? r.error : r.code >= 400 ? "HTTP/1.1 " + r.code + " " + r.reason : null;
                     downloadHandler.data = r.data;
-                    isDone = true;
                     op.isDone = true;
                 }));
             return op;
         }
     }
 
-    public class UnityWebRequestAsyncOperation : AsyncOperation
+    public class UploadHandlerRaw
     {
-        public UnityWebRequest webRequest { get; internal set; }
-    }
-
-    public class UploadHandler
-    {
-        public byte[] data { get; protected set; }
+        internal readonly byte[] data;
         public string contentType;
-    }
-
-    public class UploadHandlerRaw : UploadHandler
-    {
         public UploadHandlerRaw(byte[] data) { this.data = data; }
     }
 
     public class DownloadHandler
     {
-        public byte[] data { get; internal set; }
+        internal byte[] data;
         public string text => WebFetch.Text(data);
     }
-
-    public class DownloadHandlerBuffer : DownloadHandler { }
 }

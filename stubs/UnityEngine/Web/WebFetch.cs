@@ -1,4 +1,4 @@
-// Stand-in for Unity's web transport under WWW and UnityWebRequest (engine not available here): real HTTP through one shared HttpClient, file:// and local paths from disk, on a background task.
+// Stand-in for Unity's web transport under WWW and UnityWebRequest (engine not available here): real HTTP through one shared HttpClient to this machine only (nothing leaves it), file:// and local paths from disk, on a background task.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -69,6 +69,7 @@ namespace UnityEngine
                 string path = LocalPath(url);
                 if (path != null) return new WebResult { data = File.ReadAllBytes(path) };
                 var req = new HttpRequestMessage(body == null ? HttpMethod.Get : HttpMethod.Post, url);
+                if (!req.RequestUri.IsLoopback) return new WebResult { error = "Cannot resolve destination host: only this machine is reachable here", network = true };
                 if (body != null)
                 {
                     req.Content = new ByteArrayContent(body);

@@ -62,7 +62,7 @@ namespace QuaroNor
             long now = (long)TimeSpan.FromTicks(DateTime.Now.Ticks).TotalMilliseconds;
             long last;
             long.TryParse(PlayerPrefs.GetString(Constant.KEY_LAST_TIME_SHOW_CHARTBOOST, "0"), out last);
-            return now - last >= Config.TIME_TO_SHOW_CHART_BOOST;
+            return !IAPNoAds.noAdsIsActive() && now - last >= Config.TIME_TO_SHOW_CHART_BOOST;
         }
     }
 }

@@ -7,7 +7,7 @@ namespace QuaroNor.UI
     /// </summary>
     public class Item : MonoBehaviour
     {
-        public const string BALL_NAME = "Sphere";
+        const string BALL_NAME = "Sphere";
 
         void Awake()
         {

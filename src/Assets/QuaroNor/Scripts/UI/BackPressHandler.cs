@@ -29,7 +29,6 @@ namespace QuaroNor
         {
             if (Input.GetKeyDown(KeyCode.Escape))
             {
-                listeners.RemoveAll(listener => (listener as Object) == null);
                 if (listeners.Count > 0)
                 {
                     listeners[listeners.Count - 1].onBackPress();
