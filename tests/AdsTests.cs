@@ -34,7 +34,7 @@ namespace Tests
             int[] shownAfterSong = new int[4];
             for (int song = 0; song < shownAfterSong.Length; song++)
             {
-                if (song > 0) Play.click("Button Restart");
+                if (song > 0) click("Button Restart");
                 fallAndReachTheResult();
                 shownAfterSong[song] = IronSource.standInShown.Count;
             }
@@ -50,12 +50,12 @@ namespace Tests
         {
             PlayerPrefs.SetInt("user_diamonds", 10);
             boot();
-            Play.click("Button Free Shop");
+            click("Button Free Shop");
             runUntil(() => find<FreeShop>() != null);
             IronSource.standInFill = fill;
             IronSource.standInVideoCompletes = completes;
 
-            Play.click("Button Get");
+            click("Button Get");
             EngineHost.Run(5f);
             Assert.Equal(10, User.main.diamonds);
             Assert.Equal(fill ? 1 : 0, IronSource.standInShown.Count);
@@ -68,9 +68,9 @@ namespace Tests
         {
             PlayerPrefs.SetInt("user_diamonds", 10);
             boot();
-            Play.click("Button Free Shop");
+            click("Button Free Shop");
             runUntil(() => find<FreeShop>() != null);
-            Play.click("Button Get");
+            click("Button Get");
             Assert.Equal(15, User.main.diamonds);
 
             // a later video not asked for by the free-diamond item gives it nothing

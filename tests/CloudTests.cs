@@ -12,29 +12,6 @@ namespace Tests
 {
     public class CloudTests : GameTest
     {
-        // an account on the server as a former sign-up left it (a fresh e-mail each time: the server lives across tests)
-        internal static ServerUser serverUser(int diamonds, string email = null)
-        {
-            email = email ?? Guid.NewGuid().ToString("N") + "@mail.example";
-            var answer = GameHost.server.call("signup", new JObject
-            {
-                ["username"] = Utils.Md5Sum("ruby_u_" + email), ["password"] = Utils.Md5Sum("ruby_p_" + email), ["email"] = email,
-                ["providerId"] = "Facebook", ["providerUid"] = email.GetHashCode().ToString(), ["displayName"] = "Server Player", ["diamonds"] = diamonds
-            });
-            return GameHost.server.getUser((string)answer["user"]["objectId"]);
-        }
-
-        // this device signed in to that account before
-        static ServerUser signedIn(int serverDiamonds, int localDiamonds)
-        {
-            var user = serverUser(serverDiamonds);
-            PlayerPrefs.SetString("user_uid", user.objectId);
-            PlayerPrefs.SetString("user_providerId", user.providerId);
-            PlayerPrefs.SetString("user_providerUid", user.providerUid);
-            PlayerPrefs.SetInt("user_diamonds", localDiamonds);
-            return user;
-        }
-
         [Fact]
         public void cloudCallsReachTheServerAndTheirAnswersAreKept()
         {

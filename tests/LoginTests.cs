@@ -14,11 +14,6 @@ namespace Tests
 {
     public class LoginTests : GameTest
     {
-        static Button button(string name)
-        {
-            return UnityEngine.Object.FindObjectsOfType<Button>().Single(b => b.name == name);
-        }
-
         // the song book's login item opens the login dialog, then the player picks a provider
         static void signInWith(string provider)
         {
@@ -63,7 +58,7 @@ namespace Tests
         public void existingGoogleUserReplacesLocalDataOnlyWhenThePlayerAgrees(int localDiamonds, string answer, int diamondsAfter)
         {
             string email = newEmail();
-            var existing = CloudTests.serverUser(70, email);
+            var existing = serverUser(70, email);
             GameHost.server.call("updateNewSongRecord", new Newtonsoft.Json.Linq.JObject { ["uid"] = existing.objectId, ["songId"] = "encrypted/Make Them Move", ["score"] = 800, ["stars"] = 2 });
             GoogleSignIn.configuredAccount = new GoogleSignInUser("g" + email.GetHashCode(), "Gus Gle", email);
             PlayerPrefs.SetInt("user_diamonds", localDiamonds);

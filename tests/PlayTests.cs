@@ -59,8 +59,6 @@ namespace Tests
 
         static Summary summary => find<Summary>();
 
-        static void click(GameObject button) => button.GetComponent<Button>().onClick.Invoke();
-
         [Fact]
         public void autoplayedSongBuildsPlatformsScoresCombosAndCheckpointsThenSavesStarsAndBest()
         {

@@ -13,12 +13,6 @@ namespace Tests
     {
         const float SETTLE = 2f;
 
-        static Button button(string name)
-        {
-            runUntil(() => Object.FindObjectsOfType<Button>().Any(b => b.name == name));
-            return Object.FindObjectsOfType<Button>().Single(b => b.name == name);
-        }
-
         // the confirm dialog that the last tap opened: its text, then its only button closes it
         static string confirmDialog()
         {

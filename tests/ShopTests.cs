@@ -16,28 +16,22 @@ namespace Tests
             return Object.FindObjectsOfType<ItemBallSingleScript>().Single(i => i.ballName.text == ballName);
         }
 
-        static void press(GameObject button)
-        {
-            Assert.True(button.activeInHierarchy, button.name + " is hidden");
-            button.GetComponent<Button>().onClick.Invoke();
-        }
-
         [Fact]
         public void aBallIsBoughtWithDiamondsThenSelected()
         {
-            var user = Play.signedIn(150);
+            var user = signedIn(150, 150);
             boot();
-            Play.click("Button Shop");
+            click("Button Shop");
             runUntil(() => find<ShopScript>() != null);
             EngineHost.Run(1f);
 
-            press(item("Basketball").btnBuy);
+            click(item("Basketball").btnBuy);
             Assert.Equal(50, User.main.diamonds);
             Assert.Equal(1, PlayerPrefs.GetInt("ball_active_1"));
             runUntil(() => user.purchasedBalls.Contains(1) && user.diamonds == 50);
             Assert.True(item("Basketball").btnSelect.activeSelf);
 
-            press(item("Basketball").btnSelect);
+            click(item("Basketball").btnSelect);
             Assert.Equal(1, BallHelper.getCurrentBallId());
             Assert.False(item("Basketball").btnSelect.GetComponent<Button>().interactable);
             Assert.True(item("Default").btnSelect.GetComponent<Button>().interactable);
@@ -48,11 +42,11 @@ namespace Tests
         {
             PlayerPrefs.SetInt("user_diamonds", 120);
             boot();
-            Play.click("Button Shop");
+            click("Button Shop");
             runUntil(() => find<ShopScript>() != null);
             EngineHost.Run(1f);
 
-            press(item("Football").btnTry);
+            click(item("Football").btnTry);
             runUntil(() => find<GameManager>() != null);
             EngineHost.Run(1f);
             EngineHost.Tap(new Vector2(Screen.width / 2, Screen.height / 2));
@@ -61,7 +55,7 @@ namespace Tests
             Assert.Equal("Football", find<DialogConfirmBuy>().ballName.text);
             Assert.Equal(0, PlayerPrefs.GetInt("ball_active_2"));
 
-            Play.click("Button Buy");
+            click("Button Buy");
             runUntil(() => find<DialogConfirmBuy>() == null);
             Assert.Equal(20, User.main.diamonds);
             Assert.Equal(1, PlayerPrefs.GetInt("ball_active_2"));
@@ -74,18 +68,18 @@ namespace Tests
             PlayerPrefs.SetInt("user_diamonds", 200);
             boot();
             EasterEggDirector.isEnabled = true;
-            Play.click("Button Shop");
+            click("Button Shop");
             runUntil(() => find<ShopScript>() != null);
             EngineHost.Run(1f);
 
-            press(item("Orange").btnGetFree);
+            click(item("Orange").btnGetFree);
             Assert.Equal(1, PlayerPrefs.GetInt("ball_active_11"));
             Assert.Equal(new[] { IronSource.REWARDED_VIDEO }, IronSource.standInShown);
             Assert.True(item("Orange").btnSelect.activeSelf);
 
             Assert.True(find<ShopScript>().itemCategoryEgg.activeSelf);
             Assert.Equal(BallHelper.eggList.Count, find<ShopScript>().gridViewItemEggs.childCount);
-            press(item("Blue Egg").btnBuy);
+            click(item("Blue Egg").btnBuy);
             Assert.Equal(0, User.main.diamonds);
             Assert.Equal(1, PlayerPrefs.GetInt("ball_active_102"));
         }
@@ -93,9 +87,9 @@ namespace Tests
         [Fact]
         public void theFreeShopListsFreeBallsAndAdSongsAndGivesDiamondsForAVideo()
         {
-            var user = Play.signedIn(10);
+            var user = signedIn(10, 10);
             boot();
-            Play.click("Button Free Shop");
+            click("Button Free Shop");
             runUntil(() => find<FreeShop>() != null);
             EngineHost.Run(1f);
 
@@ -105,10 +99,10 @@ namespace Tests
             Assert.NotEmpty(adSongs);
             Assert.Equal(adSongs, Object.FindObjectsOfType<SongHolder>().Where(h => h.transform.parent == find<FreeShop>().verticleGroup).Select(h => h.title.text).OrderBy(t => t));
 
-            Play.click("Button Get");
+            click("Button Get");
             Assert.Equal(15, User.main.diamonds);
             runUntil(() => user.diamonds == 15);
-            press(item("Pizza").btnGetFree);
+            click(item("Pizza").btnGetFree);
             Assert.Equal(1, PlayerPrefs.GetInt("ball_active_12"));
             Assert.Equal(2, IronSource.standInShown.Count);
             runUntil(() => user.purchasedBalls.Contains(12));

@@ -43,11 +43,6 @@ namespace Tests
             return UnityEngine.Object.FindObjectsOfType<SongHolder>().Single(h => h.title.text == title);
         }
 
-        static void click(GameObject go)
-        {
-            go.GetComponent<Button>().onClick.Invoke();
-        }
-
         [Fact]
         public void songBookLocksSongsByStarsOrAdsAndAWatchedVideoUnlocksOne()
         {

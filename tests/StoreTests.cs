@@ -25,10 +25,10 @@ namespace Tests
             StandInStore.setPrice(PACK + "100", 0.99m, "$0.99");
             StandInStore.setPrice(PACK + "500", 3.99m, "$3.99");
             StandInStore.setPrice(PACK + "1000", 6.99m, "$6.99");
-            var user = Play.signedIn(10);
+            var user = signedIn(10, 10);
             boot();
             runUntil(() => IAPDiaMondManager.products.Count == 3 && IAPDiaMondManager.products[1].value == 500);
-            Play.click("Diamonds");
+            click("Diamonds");
             runUntil(() => packs().Length == 3);
             Assert.Equal(new[] { "X100/$0.99", "X500/$3.99", "X1000/$6.99" }, packs().Select(p => p.textValue.text + "/" + p.textPrice.text));
 
@@ -44,7 +44,7 @@ namespace Tests
             runUntil(() => User.main.diamonds == 510);
             runUntil(() => user.diamonds == 510);
 
-            Play.click("Button Get");
+            click("Button Get");
             Assert.Equal(515, User.main.diamonds);
             Assert.Equal(new[] { IronSource.REWARDED_VIDEO }, IronSource.standInShown);
         }
@@ -58,7 +58,7 @@ namespace Tests
             runUntil(() => IronSource.Agent.isInterstitialReady());
             ads.increCounterInterstitial();
             Assert.True(ads.canShowInterstitial());
-            Play.click("Button Shop");
+            click("Button Shop");
             runUntil(() => find<ItemRemoveAdsScript>() != null && find<ItemRemoveAdsScript>().textPrice.text == "$1.99");
             var buy = find<ItemRemoveAdsScript>().GetComponentInChildren<Button>();
 
