@@ -34,8 +34,6 @@ namespace Host
                 server.start(ParseServerStandIn.freePort());
             }
             FirebaseRemoteConfig.setServerValue("server_url", server.baseUrl + "/parse");
-
-            EngineHost.RegisterScene(BootScene.NAME, BootScene.build);
             Registrations.registerAll();
         }
 

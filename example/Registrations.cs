@@ -7,6 +7,7 @@ namespace Host
     {
         public static void registerAll()
         {
+            EngineHost.RegisterScene(BootScene.NAME, BootScene.build);
             EngineHost.RegisterScene(SongbookScene.NAME, SongbookScene.build);
             EngineHost.RegisterScene(PlayScene.NAME, PlayScene.build);
             EngineHost.RegisterScene(SummaryScene.NAME, SummaryScene.build);
