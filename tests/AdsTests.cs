@@ -15,7 +15,7 @@ namespace Tests
         static void fallAndReachTheResult()
         {
             EngineHost.Run(1f);
-            EngineHost.Tap(new Vector2(Screen.width / 2, Screen.height / 2));
+            EngineHost.Tap(CENTER);
             Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<Summary>() != null, 60), "no fall");
             Assert.True(EngineHost.RunUntil(() => Object.FindObjectOfType<Summary>().buttonHome.gameObject.activeInHierarchy, 10));
             EngineHost.Run(1f);

@@ -24,7 +24,7 @@ namespace Tests
                 boot();
                 Assert.True(EasterEggDirector.isEnabled);
                 Assert.True(find<QuaroNor.UI.Songbook>().eggBasket.activeSelf);
-                PlayTests.playFeaturedSong(true);
+                playFeaturedSong(true);
                 runUntil(() => find<ItemEasterEgg3D>() != null, 20f);
                 runUntil(() => collected == 1, 25f);
                 var letters = find<QuaroNor.UI.CanvasManager>().easterEggGroup.GetComponentsInChildren<ItemEasterEgg>();

@@ -17,6 +17,8 @@ namespace Tests
 {
     public abstract class GameTest : IDisposable
     {
+        protected static readonly Vector2 CENTER = new Vector2(Screen.width / 2, Screen.height / 2);
+
         protected GameTest()
         {
             GameHost.setUp();
@@ -84,15 +86,28 @@ namespace Tests
             button.GetComponent<Button>().onClick.Invoke();
         }
 
+        // the featured song's play button, then the tap that starts the ball
+        protected static GameManager playFeaturedSong(bool autoplay, float diamondRatio = 0f)
+        {
+            GameSystem.isAutoplay = autoplay;
+            find<ItemNextSong>().buttonPlay.GetComponent<Button>().onClick.Invoke();
+            return startPlay(diamondRatio);
+        }
+
+        // diamonds on the platforms come by chance: the test sets the chance before the first platform
+        protected static GameManager startPlay(float diamondRatio = 0f)
+        {
+            runUntil(() => find<GameManager>() != null);
+            find<GameManager>().RATIO_DIAMOND = diamondRatio;
+            EngineHost.Run(1f);
+            EngineHost.Tap(CENTER);
+            return find<GameManager>();
+        }
+
         // the featured song from the song book, started by one tap; the game's autoplay plays it, or the ball stops jumping after the first checkpoint (a fall)
         protected static GameManager featuredSong(bool fallAfterFirstCheckpoint = false)
         {
-            GameSystem.isAutoplay = true;
-            click(find<ItemNextSong>().buttonPlay.gameObject);
-            runUntil(() => find<GameManager>() != null);
-            EngineHost.Run(1f);
-            EngineHost.Tap(new Vector2(Screen.width / 2, Screen.height / 2));
-            var game = find<GameManager>();
+            var game = playFeaturedSong(true);
             if (fallAfterFirstCheckpoint)
             {
                 runUntil(() => game.getCheckpoint() == 1, 120);

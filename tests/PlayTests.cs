@@ -14,28 +14,9 @@ namespace Tests
     public class PlayTests : GameTest
     {
         const string SONG = "encrypted/Emotional EDM";
-        static readonly Vector2 CENTER = new Vector2(Screen.width / 2, Screen.height / 2);
 
         static GameManager gameManager => find<GameManager>();
         static int score => find<CanvasManager>().getPoint();
-
-        // the featured song's play button, then the tap that starts the ball
-        internal static GameManager playFeaturedSong(bool autoplay, float diamondRatio = 0f)
-        {
-            GameSystem.isAutoplay = autoplay;
-            find<ItemNextSong>().buttonPlay.GetComponent<Button>().onClick.Invoke();
-            return startPlay(diamondRatio);
-        }
-
-        // diamonds on the platforms come by chance: the test sets the chance before the first platform
-        static GameManager startPlay(float diamondRatio = 0f)
-        {
-            runUntil(() => gameManager != null);
-            gameManager.RATIO_DIAMOND = diamondRatio;
-            EngineHost.Run(1f);
-            EngineHost.Tap(CENTER);
-            return gameManager;
-        }
 
         // a player's thumb: one tap per platform, when the ground just ahead of the ball ends
         internal static bool tapUntil(Func<bool> until, float seconds)

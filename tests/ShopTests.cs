@@ -49,7 +49,7 @@ namespace Tests
             click(item("Football").btnTry);
             runUntil(() => find<GameManager>() != null);
             EngineHost.Run(1f);
-            EngineHost.Tap(new Vector2(Screen.width / 2, Screen.height / 2));
+            EngineHost.Tap(CENTER);
             runUntil(() => find<DialogConfirmBuy>() != null, 60);
             EngineHost.Run(1f);
             Assert.Equal("Football", find<DialogConfirmBuy>().ballName.text);

@@ -55,7 +55,7 @@ namespace Tests
             Assert.Equal(1, game.timeContinue);
             runUntil(() => user.diamonds == diamonds - 10);
             EngineHost.Run(3f);
-            EngineHost.Tap(new Vector2(Screen.width / 2, Screen.height / 2));
+            EngineHost.Tap(CENTER);
             runUntil(() => GameManager.isPlaying, 5);
         }
 
