@@ -117,6 +117,12 @@ namespace Tests
             Assert.True(message.activeSelf);
             Assert.Equal("Error -2,Request Ads Time out", text("txtInfo"));
             Assert.Equal("10", text("txtDiamondReward"));
+
+            // after the time-out, the next video plays once there is fill again
+            IronSource.standInFill = true;
+            sample.ShowRewardedVideoAds();
+            EngineHost.Run(1f);
+            Assert.Equal("20", text("txtDiamondReward"));
         }
     }
 }

@@ -21,6 +21,24 @@ namespace Tests
             runUntil(() => (holder = Object.FindObjectsOfType<SongHolder>().FirstOrDefault(h => h.title.text == "Server Song")) != null);
             Assert.True(holder.buttonPlay.activeSelf);
 
+            // with the server stopped, the download fails: the network-error dialog, no revision kept, no play
+            int port = new System.Uri(GameHost.server.baseUrl).Port;
+            GameHost.server.stop();
+            try
+            {
+                holder.buttonPlay.GetComponent<Button>().onClick.Invoke();
+                runUntil(() => find<DialogSampleScript>() != null && find<LoadingProgress>() == null);
+            }
+            finally
+            {
+                GameHost.server.start(port);
+            }
+            Assert.Equal(Lean.Localization.LeanLocalization.GetTranslationText("network_error_msg"), find<DialogSampleScript>().dialogBody.text);
+            Assert.Equal(0, PlayerPrefs.GetInt("revision_encrypted/server_song_1"));
+            Assert.Null(find<GameManager>());
+            find<DialogSampleScript>().group1Button.GetComponentInChildren<Button>().onClick.Invoke();
+            runUntil(() => find<DialogSampleScript>() == null);
+
             holder.buttonPlay.GetComponent<Button>().onClick.Invoke();
             runUntil(() => find<LoadingProgress>() != null && find<LoadingProgress>().songTitle.text == "Server Song");
             runUntil(() => find<GameManager>() != null && find<GameManager>().mainTrack != null);

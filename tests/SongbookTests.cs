@@ -75,6 +75,8 @@ namespace Tests
             earned(4);
             songbook();
             Assert.True(holder("Make Them Move").buttonPlay.activeSelf);
+            // the next-song card passes over the ad song that no video unlocked
+            Assert.Equal("Make Them Move", find<ItemNextSong>().title.text);
         }
 
         [Fact]

@@ -30,6 +30,8 @@ namespace Tests
             Assert.Equal(score.ToString(), find<Summary>().score.text);
             // 3 stars, a new best score and a new star
             Assert.Equal(diamondsBefore + 5, User.main.diamonds);
+            EngineHost.Run(5f);
+            Assert.Equal("+5", find<Summary>().transformDiamondReward.GetComponentInChildren<Text>().text);
             runUntil(() => user.diamonds == User.main.diamonds && GameHost.server.records(user.objectId).Count == 1);
             Assert.Equal((score, 3), (GameHost.server.records(user.objectId)[0].score, GameHost.server.records(user.objectId)[0].stars));
 
@@ -64,10 +66,16 @@ namespace Tests
         {
             NativeShare.shares.Clear();
             boot();
+            // a replay of a song with 3 stars and a best score of 10: the bonus is the 3 stars and the new best, shown as given
+            Score.saveBestStars("encrypted/Emotional EDM", 3);
+            Score.checkToSaveScore("encrypted/Emotional EDM", 10);
             var game = featuredSong();
             int before = User.main.diamonds;
             runUntil(() => User.main.diamonds > before && find<Summary>().btnDoubleBonus.activeInHierarchy);
             int bonus = User.main.diamonds - before;
+            Assert.Equal(4, bonus);
+            EngineHost.Run(5f);
+            Assert.Equal("+4", find<Summary>().transformDiamondReward.GetComponentInChildren<Text>().text);
 
             click("Button Double Bonus");
             runUntil(() => !find<Summary>().btnDoubleBonus.activeSelf);

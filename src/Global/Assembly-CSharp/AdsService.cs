@@ -240,6 +240,7 @@ namespace Evvezo.Utils
 
             if (isClicked)
             {
+                isClicked = false;
                 if (requestLoadingUIAction != null)
                 {
                     requestLoadingUIAction(false);

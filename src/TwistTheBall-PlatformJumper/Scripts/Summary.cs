@@ -952,7 +952,7 @@ namespace QuaroNor.TwistTheBall
                     }
                 });
 
-                if (isNewStar)
+                if (gameManager.getCheckpoint() > 0)
                 {
                     rewardDiamonds(1);
                 }

@@ -62,6 +62,11 @@ public class DownloadHelper
     {
         WWW www = new WWW(url);
         yield return www;
+        if (www.error != null)
+        {
+            if (onComplete != null) onComplete(false);
+            yield break;
+        }
         try
         {
             File.WriteAllBytes(filePath, www.bytes);

@@ -379,7 +379,7 @@ namespace QuaroNor.UI
 					continue;
 				}
 
-				if (songData.starsToUnlock <= User.main.stars)
+				if (songData.starsToUnlock <= User.main.stars && (!songData.type.Equals("ads") || SongHelper.isUnlockedByWatchingAds(songData.songId)))
 				{
 					if (Score.loadBestScore(songData.file) == 0)
 					{
