@@ -45,11 +45,13 @@ namespace Tests
         {
             boot();
             var manager = playFeaturedSong(true, 100f);
-            int topCombo = 0, diamondsInPlay = 0;
+            int topCombo = 0, diamondsInPlay = 0, cubesAhead = 0;
+            Transform cubes = GameObject.Find("BgCubeGroup").transform, ball = find<Player>().transform;
             runUntil(() =>
             {
                 topCombo = Math.Max(topCombo, manager.comboLevel);
                 diamondsInPlay = User.main.diamonds;
+                cubesAhead = Enumerable.Range(0, cubes.childCount).Select(cubes.GetChild).Count(cube => cube.gameObject.activeSelf && cube.position.z > ball.position.z);
                 return summary != null;
             }, 60f);
             int final = score;
@@ -66,6 +68,8 @@ namespace Tests
             Assert.Equal(3, User.main.stars);
             Assert.Equal(diamondsInPlay + 3 + 1 + 1, User.main.diamonds);
             Assert.Equal(summary.score.text, final.ToString());
+            Assert.True(cubesAhead > 0, "galaxy cubes keep coming ahead of the ball to the song's end");
+            Assert.True(cubes.childCount <= GameManager.bgCubeNumber + 1, "passed cubes are reused: " + cubes.childCount);
         }
 
         [Fact]
@@ -174,7 +178,7 @@ namespace Tests
             var cubes = GameObject.Find("BgCubeGroup").transform;
             Assert.True(cubes.childCount > GameManager.bgCubeNumber, "galaxy cubes");
             var parent = find<Player>().transform.parent;
-            Assert.All(Enumerable.Range(0, cubes.childCount).Select(cubes.GetChild), cube => Assert.InRange(cube.position.z - parent.position.z, 15f, 60f));
+            Assert.All(Enumerable.Range(0, cubes.childCount).Select(cubes.GetChild).Where(cube => cube.gameObject.activeSelf), cube => Assert.InRange(cube.position.z - parent.position.z, 0f, 60f));
             float z = parent.position.z;
             EngineHost.Run(2f);
             Assert.True(parent.position.z > z + 5f, "the ball runs through them");

@@ -58,7 +58,7 @@ namespace Host
             player.shadow.SetActive(false);
             Kit.set(player, "ballTrailPrefab", Prefabs.make("BallTrail", typeof(TrailRenderer)));
             var galaxy = parent.GetComponent<GalaxyBackGround2>();
-            Kit.set(galaxy, "platformPrefab", Prefabs.make("bgCube", typeof(MeshRenderer)));
+            Kit.set(galaxy, "platformPrefab", Prefabs.make("bgCube", typeof(MeshRenderer), typeof(GalaxyCube)));
             Kit.set(galaxy, "PlayerParent", parent);
             Kit.make("BgCubeGroup");
         }
