@@ -45,6 +45,7 @@ namespace Tests
         {
             boot();
             var manager = playFeaturedSong(true, 100f);
+            Assert.Equal((Vector3)CENTER, Kit.get(find<CanvasManager>(), "worldSize"));   // half the screen's world size: the canvas camera shows one world unit a pixel
             int topCombo = 0, diamondsInPlay = 0;
             runUntil(() =>
             {

@@ -6,6 +6,7 @@ using DailyRewardScene = QuaroNor.UI.DailyRewardScene;
 using QuaroNor;
 using QuaroNor.UI;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -90,12 +91,23 @@ namespace Tests
             Assert.True(song.previewProgress.activeSelf && song.discRotateOverTime.enabled);
             Assert.InRange(progress.fillAmount, 0.02f, 0.05f);
 
-            var seek = song.previewProgress.GetComponentInChildren<PreviewProgressDirector>().onSeek;
-            seek("began", 0);
-            seek("ended", 0.5f);
-            EngineHost.Run(0.5f);
-            Assert.InRange(progress.fillAmount, 0.5f, 0.55f);
-            Assert.Contains(find<SoundManager>().gameObject.GetComponents<AudioSource>(), a => a.isPlaying && a.time >= 15f);
+            // the finger drags the ring's handle to the right, the top and the left of the ring's centre (the screen's centre); the song's audio
+            // follows (up to its placeholder clip's end, shorter than the 30 s preview)
+            var handle = song.previewProgress.GetComponentInChildren<PreviewProgressDirector>();
+            Vector2[] fingers = { CENTER + new Vector2(100, 0), CENTER + new Vector2(0, 100), CENTER - new Vector2(100, 0) };
+            float[] percents = { 0.75f, 0f, 0.25f };
+            for (int i = 0; i < fingers.Length; i++)
+            {
+                var finger = new PointerEventData { position = fingers[i] };
+                handle.OnBeginDrag(finger);
+                handle.OnDrag(finger);
+                Assert.Equal(percents[i], progress.fillAmount, 3);
+                handle.OnEndDrag(finger);
+                float time = percents[i] * SongPreviewer.instance.previewData.duration;
+                Assert.Contains(find<SoundManager>().gameObject.GetComponents<AudioSource>(), a => a.isPlaying && a.time == Mathf.Min(time, a.clip.length));
+                EngineHost.Run(0.5f);
+                Assert.InRange(progress.fillAmount, percents[i], percents[i] + 0.05f);
+            }
 
             click(song.discRotateOverTime.gameObject);
             EngineHost.Frame();

@@ -18,7 +18,7 @@ namespace Host
         public static void build()
         {
             var material = new Material();
-            var cameraMenu = Kit.make("Camera Menu", null, typeof(Camera));
+            var cameraMenu = Kit.uiCamera("Camera Menu").gameObject;
             ui(cameraMenu.transform);
 
             var manager = Kit.make("GameManager", null, typeof(GameManager), typeof(ItemManager), typeof(InputTouch)).GetComponent<GameManager>();

@@ -15,7 +15,7 @@ namespace Host
 
         public static void build()
         {
-            Kit.make<Camera>("Songbook Camera");
+            Kit.uiCamera("Songbook Camera");
             var book = ui("Songbook", null).AddComponent<Songbook>();
 
             var list = book.verticleGroup = ui("Verticle Group", ui("Scroll View", book.transform, typeof(ScrollRect), typeof(CanvasGroup)).transform, typeof(VerticalLayoutGroup), typeof(CanvasGroup)).transform;

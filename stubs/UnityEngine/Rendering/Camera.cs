@@ -7,7 +7,8 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        public float fieldOfView = 60f, depth;
+        public float fieldOfView = 60f, depth, orthographicSize = 5f;
+        public bool orthographic;
         public int cullingMask = -1;
         public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
 
@@ -21,10 +22,11 @@ namespace UnityEngine
             }
         }
 
-        // Perspective projection over the 1080x1920 screen; z is the distance in front of the camera.
+        // Perspective or orthographic projection over the 1080x1920 screen; z is the distance in front of the camera.
+        // Orthographic: half the view's height is orthographicSize whatever z, the width follows the screen's aspect.
         public Vector3 ScreenToWorldPoint(Vector3 p)
         {
-            float h = p.z * Mathf.Tan(fieldOfView * Mathf.Deg2Rad / 2), w = h * Screen.width / Screen.height;
+            float h = orthographic ? orthographicSize : p.z * Mathf.Tan(fieldOfView * Mathf.Deg2Rad / 2), w = h * Screen.width / Screen.height;
             Vector3 local = new Vector3((p.x / Screen.width * 2 - 1) * w, (p.y / Screen.height * 2 - 1) * h, p.z);
             return transform.position + transform.rotation * local;
         }
