@@ -1,6 +1,10 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using Firebase.RemoteConfig;
 using Lean.Localization;
+using Newtonsoft.Json.Linq;
+using ParseServer;
 using QuaroNor;
 using QuaroNor.UI;
 using UnityEngine;
@@ -34,8 +38,11 @@ namespace Tests
             runUntil(() => find<SettingScene>() != null);
             EngineHost.Run(SETTLE);
             var settings = find<SettingScene>();
+            var lockText = starsToUnlockText();
+            Assert.StartsWith("Collect ", lockText.text);
 
             Object.FindObjectsOfType<LanguageItem>().Single(i => i.data.languageCode == "VI").GetComponent<Button>().onClick.Invoke();
+            Assert.StartsWith("Thu thập ", lockText.text);
             Assert.Equal("VI", PlayerPrefs.GetString("LeanLocalization.CurrentLanguage"));
             Assert.True(Object.FindObjectsOfType<LanguageItem>().Single(i => i.data.languageCode == "VI").selectedMark.activeSelf);
             Assert.False(Object.FindObjectsOfType<LanguageItem>().Single(i => i.data.languageCode == "EN").selectedMark.activeSelf);
@@ -62,10 +69,42 @@ namespace Tests
             EngineHost.PressBack();
             runUntil(() => settings.sceneTitle.text == "Cài đặt" && !settings.creditGroup.gameObject.activeSelf);
             EngineHost.Run(SETTLE);
+            Object.FindObjectsOfType<LanguageItem>().Single(i => i.data.languageCode == "EN").GetComponent<Button>().onClick.Invoke();
+            Assert.StartsWith("Collect ", lockText.text);
             settings.buttonBack.GetComponent<Button>().onClick.Invoke();
             runUntil(() => find<SettingScene>() == null);
             Assert.DoesNotContain(EngineHost.loadedScenes, name => name.EndsWith("SettingScene"));
             Assert.NotNull(find<Songbook>());
+        }
+
+        // the song book's first "Collect N stars to unlock" text
+        static Text starsToUnlockText()
+        {
+            return Object.FindObjectsOfType<SongHolder>().Select(h => h.descriptionText).First(t => t.gameObject.activeInHierarchy && t.phraseName == "stars_to_unlock").GetComponent<Text>();
+        }
+
+        [Fact]
+        public void newerServerLanguageFileIsDownloadedAndShownAndWithoutServerTheBuiltInPhrasesShow()
+        {
+            string data = Directory.CreateTempSubdirectory("languages").FullName;
+            var json = JObject.Parse(File.ReadAllText(Path.Combine(Path.GetDirectoryName(Host.GameHost.server.filesDir), "server.json")));
+            json["languages"][0]["revision"] = 2;
+            File.WriteAllText(Path.Combine(data, "server.json"), json.ToString());
+            Directory.CreateDirectory(Path.Combine(data, "files"));
+            File.WriteAllText(Path.Combine(data, "files", "language_EN.json"), "{ \"stars_to_unlock\": \"Gather {0} stars\" }");
+            var server = new ParseServerStandIn(data) { appId = Constant.ANDROID_APP_ID };
+            server.start(ParseServerStandIn.freePort());
+            FirebaseRemoteConfig.setServerValue("server_url", server.baseUrl + "/parse");
+            boot();
+            runUntil(() => starsToUnlockText().text.StartsWith("Gather "));
+            Assert.Equal(2, PlayerPrefs.GetInt("language_revision_EN"));
+
+            server.stop();
+            Host.GameHost.setUp();
+            FirebaseRemoteConfig.setServerValue("server_url", server.baseUrl + "/parse");
+            boot();
+            EngineHost.Run(SETTLE);
+            Assert.StartsWith("Collect ", starsToUnlockText().text);
         }
 
         [Fact]

@@ -1,4 +1,4 @@
-// Stand-in for Lean Localization (Lean.Localization.LeanLocalization): the current language (kept in PlayerPrefs), the culture (logged), and phrases by name per language, filled through AddPhrase by the game's LeanLocalizationLoader; a missing phrase gives the fallback, else its name.
+// Stand-in for Lean Localization (Lean.Localization.LeanLocalization): the current language (kept in PlayerPrefs), the culture (logged), and phrases by name per language, filled through AddPhrase by the game's LeanLocalizationLoader; a missing phrase gives the fallback, else its name; OnLocalizationChanged tells the localized components when the language changes or UpdateTranslations is called.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -11,14 +11,23 @@ namespace Lean.Localization
         private const string DEFAULT_LANGUAGE = "EN";
         private static readonly Dictionary<string, Dictionary<string, string>> phrases = new Dictionary<string, Dictionary<string, string>>(StringComparer.OrdinalIgnoreCase);
 
+        public static event Action OnLocalizationChanged;
+
         public static string CurrentLanguage
         {
             get { return PlayerPrefs.GetString(KEY_LANGUAGE, DEFAULT_LANGUAGE); }
             set
             {
+                if (value == CurrentLanguage) return;
                 PlayerPrefs.SetString(KEY_LANGUAGE, value);
                 Debug.Log("LeanLocalization: language " + value);
+                UpdateTranslations();
             }
+        }
+
+        public static void UpdateTranslations()
+        {
+            if (OnLocalizationChanged != null) OnLocalizationChanged();
         }
 
         public void SetCurrentLanguage(string newLanguage)

@@ -1,5 +1,6 @@
 using System.Collections;
 using QuaroNor.EasterEgg;
+using QuaroNor.UI;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -39,6 +40,7 @@ namespace QuaroNor
             EasterEggDirector.checkEventEnabled();
             ParseClient.getSongListFromServer();
             ParseClient.getIAPProducts();
+            FindObjectOfType<LeanLocalizationLoader>().loadFromServer();
             ParseClient.tryToExecuteATTLs();
             SceneManager.LoadSceneAsync(SONGBOOK_SCENE);
         }

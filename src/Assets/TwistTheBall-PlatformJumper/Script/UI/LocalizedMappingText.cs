@@ -4,7 +4,7 @@ using UnityEngine.UI;
 
 namespace QuaroNor.UI
 {
-    // A Text showing the phrase `phraseName`, formatted with the values given
+    // A Text showing the phrase `phraseName`, formatted with the values given, in the current language
     public class LocalizedMappingText : MonoBehaviour
     {
         public string phraseName;
@@ -12,7 +12,13 @@ namespace QuaroNor.UI
 
         void OnEnable()
         {
+            LeanLocalization.OnLocalizationChanged += updateUI;
             updateUI();
+        }
+
+        void OnDisable()
+        {
+            LeanLocalization.OnLocalizationChanged -= updateUI;
         }
 
         public void updateValues(string[] values)
