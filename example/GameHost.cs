@@ -2,7 +2,9 @@
 using System;
 using System.IO;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
+using System.Reflection.Emit;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using Firebase.RemoteConfig;
@@ -19,14 +21,34 @@ namespace Host
 
         public static ParseServerStandIn server;
 
-        // a clean engine, a fresh persistent-data folder and the game's scenes and prefabs registered
+        static string dataFolder;
+
+        // a clean engine, a fresh persistent-data folder (the previous session's goes, the last one when the process ends),
+        // the stand-ins at their first state and the game's scenes and prefabs registered
         public static void setUp()
         {
             EngineHost.Reset();
-            EngineHost.persistentDataPath = Directory.CreateTempSubdirectory("twisttheball").FullName;
+            if (dataFolder == null) AppDomain.CurrentDomain.ProcessExit += (sender, e) => Directory.Delete(dataFolder, true);
+            else Directory.Delete(dataFolder, true);
+            EngineHost.persistentDataPath = dataFolder = Directory.CreateTempSubdirectory("twisttheball").FullName;
             resetGameStatics();
             IronSource.standInReset();
             ChartboostSDK.Chartboost.standInReset();
+            UnityEngine.Purchasing.StandInStore.standInReset();
+            Facebook.Unity.FB.standInReset();
+            Google.GoogleSignIn.standInReset();
+            CloudOnce.Cloud.standInReset();
+            NativeShare.standInReset();
+            MNAndroidNative.standInReset();
+            MNIOSNative.standInReset();
+            Firebase.Analytics.FirebaseAnalytics.standInReset();
+            UnityEngine.Analytics.Analytics.standInReset();
+            AppsFlyer.standInReset();
+            Tapstream.standInReset();
+            Fabric.Answers.Answers.standInReset();
+            GoogleAnalyticsV3.standInReset();
+            FirebaseRemoteConfig.standInReset();
+            Lean.Localization.LeanLocalization.standInReset();
             if (server == null)
             {
                 server = new ParseServerStandIn();
@@ -37,8 +59,45 @@ namespace Host
             Registrations.registerAll();
         }
 
-        // each Unity play session starts in a fresh domain: the game's static fields go back to their first values
+        // each Unity play session starts in a fresh domain: the game's static fields go back to their first values,
+        // and the type initialisers run again at boot, reading the PlayerPrefs present then
         static Dictionary<FieldInfo, object> firstStatics;
+        static readonly List<Action> typeInitialisers = new List<Action>();
+        static readonly HashSet<Type> initialisedTypes = new HashSet<Type>();
+        static readonly Dictionary<short, OpCode> OPCODES = typeof(OpCodes).GetFields().Select(f => (OpCode)f.GetValue(null)).ToDictionary(op => op.Value);
+
+        // a type initialiser goes after those of the game types whose statics, constructors or methods it uses, as their first use
+        // from it runs them first in Unity; it is called through IL, as reflection's TypeInitializer.Invoke runs none a second time
+        static void addTypeInitialiser(Type type)
+        {
+            if (type == null || type.Assembly != typeof(GameSystem).Assembly || type.ContainsGenericParameters || type.TypeInitializer == null || !initialisedTypes.Add(type)) return;
+            byte[] il = type.TypeInitializer.GetMethodBody().GetILAsByteArray();
+            for (int i = 0; i < il.Length; )
+            {
+                OpCode op = OPCODES[il[i] == 0xFE ? (short)(0xFE00 | il[i + 1]) : il[i]];
+                i += op.Size;
+                if (op.OperandType == OperandType.InlineField || op.OperandType == OperandType.InlineMethod)
+                    addTypeInitialiser(type.Module.ResolveMember(BitConverter.ToInt32(il, i)).DeclaringType);
+                i += operandSize(op.OperandType, il, i);
+            }
+            var initialiser = new DynamicMethod(type.Name + ".cctor", null, null, type, true);
+            initialiser.GetILGenerator().Emit(OpCodes.Call, type.TypeInitializer);
+            initialiser.GetILGenerator().Emit(OpCodes.Ret);
+            typeInitialisers.Add((Action)initialiser.CreateDelegate(typeof(Action)));
+        }
+
+        static int operandSize(OperandType operand, byte[] il, int at)
+        {
+            switch (operand)
+            {
+                case OperandType.InlineNone: return 0;
+                case OperandType.ShortInlineBrTarget: case OperandType.ShortInlineI: case OperandType.ShortInlineVar: return 1;
+                case OperandType.InlineVar: return 2;
+                case OperandType.InlineI8: case OperandType.InlineR: return 8;
+                case OperandType.InlineSwitch: return 4 + 4 * BitConverter.ToInt32(il, at);
+                default: return 4;
+            }
+        }
 
         static void resetGameStatics()
         {
@@ -50,6 +109,7 @@ namespace Host
                 {
                     if (type.ContainsGenericParameters) continue;
                     RuntimeHelpers.RunClassConstructor(type.TypeHandle);
+                    addTypeInitialiser(type);
                     foreach (var field in type.GetFields(STATICS))
                         if (!field.IsLiteral && !field.IsInitOnly) firstStatics[field] = copy(field.GetValue(null), new Dictionary<object, object>(ReferenceEqualityComparer.Instance));
                 }
@@ -85,6 +145,7 @@ namespace Host
         // that simulated time can outrun on a busy machine, so each boot frame gives it a millisecond
         public static bool boot()
         {
+            foreach (var initialiser in typeInitialisers) initialiser();
             SceneManager.LoadScene(BootScene.NAME);
             return EngineHost.RunUntil(() => { Thread.Sleep(1); return UnityEngine.Object.FindObjectOfType<QuaroNor.UI.Songbook>() != null; }, BOOT_TIMEOUT);
         }

@@ -79,6 +79,17 @@ namespace Tests
         }
 
         [Fact]
+        public void aDiamondChangeLeftPendingIsSentAtTheNextStart()
+        {
+            var user = signedIn(5, 17);
+            PlayerPrefs.SetInt("ATTL_update_diamond", 12);
+            boot();
+            runUntil(() => PlayerPrefs.GetInt("ATTL_update_diamond", -1) == 0);
+            Assert.Equal(17, user.diamonds);
+            Assert.Equal(17, User.main.diamonds);
+        }
+
+        [Fact]
         public void serverSongsReplaceOlderServerSongsAndTheListIsSortedByStars()
         {
             PlayerPrefs.SetString("song_list_from_server", "{\"result\":[{\"songId\":\"old_song\",\"title\":\"Old\",\"urlTrack\":\"old.mid\",\"urlAudio\":\"old.wav\",\"starsToUnlock\":1,\"type\":\"stars\",\"revision\":1}]}");

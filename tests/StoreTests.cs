@@ -52,6 +52,9 @@ namespace Tests
         [Fact]
         public void removeAdsIsDeclinedByDefaultAndOnceApprovedInterstitialsStop()
         {
+            // an approval left by an earlier session pays nothing in this one
+            StandInStore.approve(NO_ADS);
+            GameHost.setUp();
             StandInStore.setPrice(NO_ADS, 1.99m, "$1.99");
             boot();
             var ads = find<AdsManager>();

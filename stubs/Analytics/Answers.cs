@@ -7,6 +7,12 @@ namespace Fabric.Answers
     {
         public static readonly List<KeyValuePair<string, IDictionary<string, object>>> loggedEvents = new List<KeyValuePair<string, IDictionary<string, object>>>();
 
+        // Stand-in only: no events recorded.
+        public static void standInReset()
+        {
+            lock (loggedEvents) loggedEvents.Clear();
+        }
+
         public static void LogCustom(string eventName, Dictionary<string, object> customAttributes = null)
         {
             SdkStandIn.record(loggedEvents, "Answers", eventName, customAttributes);

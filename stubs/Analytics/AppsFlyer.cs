@@ -8,6 +8,13 @@ public static class AppsFlyer
     public static readonly List<KeyValuePair<string, IDictionary<string, object>>> loggedEvents = new List<KeyValuePair<string, IDictionary<string, object>>>();
     static string appID;
 
+    // Stand-in only: no app id, no events recorded.
+    public static void standInReset()
+    {
+        appID = null;
+        lock (loggedEvents) loggedEvents.Clear();
+    }
+
     public static void setIsDebug(bool shouldEnable)
     {
         Debug.Log("AppsFlyer: debug " + shouldEnable);

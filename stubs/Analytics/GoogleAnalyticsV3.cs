@@ -38,6 +38,12 @@ public class GoogleAnalyticsV3 : MonoBehaviour
 {
     public static readonly List<KeyValuePair<string, IDictionary<string, object>>> loggedEvents = new List<KeyValuePair<string, IDictionary<string, object>>>();
 
+    // Stand-in only: no events recorded.
+    public static void standInReset()
+    {
+        lock (loggedEvents) loggedEvents.Clear();
+    }
+
     public void LogEvent(EventHitBuilder builder)
     {
         SdkStandIn.record(loggedEvents, "GoogleAnalytics", builder.category, new Dictionary<string, object> { { "action", builder.action }, { "label", builder.label }, { "value", builder.value } });

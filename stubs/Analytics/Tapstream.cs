@@ -5,6 +5,12 @@ public static class Tapstream
 {
     public static readonly List<KeyValuePair<string, IDictionary<string, object>>> loggedEvents = new List<KeyValuePair<string, IDictionary<string, object>>>();
 
+    // Stand-in only: no events recorded.
+    public static void standInReset()
+    {
+        lock (loggedEvents) loggedEvents.Clear();
+    }
+
     public class Event
     {
         internal readonly string name;

@@ -12,6 +12,14 @@ namespace CloudOnce
         public static readonly HashSet<string> unlockedAchievements = new HashSet<string>();
         private static bool signedIn;
 
+        // Stand-in only: no account, signed out, no achievement unlocked on the service.
+        public static void standInReset()
+        {
+            configuredAccount = null;
+            signedIn = false;
+            unlockedAchievements.Clear();
+        }
+
         public static bool IsSignedIn
         {
             get { return signedIn && configuredAccount != null; }

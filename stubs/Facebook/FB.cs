@@ -46,6 +46,14 @@ namespace Facebook.Unity
         public static readonly List<KeyValuePair<string, IDictionary<string, object>>> loggedEvents = new List<KeyValuePair<string, IDictionary<string, object>>>();
         private static bool loggedIn;
 
+        // Stand-in only: no account, logged out, no events recorded.
+        public static void standInReset()
+        {
+            configuredAccount = null;
+            loggedIn = false;
+            loggedEvents.Clear();
+        }
+
         private static bool IsLoggedIn
         {
             get { return loggedIn && configuredAccount != null; }

@@ -26,6 +26,12 @@ namespace Firebase.Analytics
     {
         public static readonly List<KeyValuePair<string, IDictionary<string, object>>> loggedEvents = new List<KeyValuePair<string, IDictionary<string, object>>>();
 
+        // Stand-in only: no events recorded.
+        public static void standInReset()
+        {
+            lock (loggedEvents) loggedEvents.Clear();
+        }
+
         public static void SetUserProperty(string name, string property)
         {
             Debug.Log("FirebaseAnalytics: user property " + name + "=" + property);

@@ -15,6 +15,18 @@ namespace Firebase.RemoteConfig
         private static Dictionary<string, string> fetched;
         private static Dictionary<string, string> active = new Dictionary<string, string>();
 
+        // Stand-in only: no server values, no defaults, nothing fetched or active.
+        public static void standInReset()
+        {
+            lock (sync)
+            {
+                server.Clear();
+                defaults = new Dictionary<string, string>();
+                fetched = null;
+                active = new Dictionary<string, string>();
+            }
+        }
+
         // The stand-in's own (not Firebase's): a value on the "server"; null removes it.
         public static void setServerValue(string key, object value)
         {

@@ -28,6 +28,12 @@ namespace Google
         public static GoogleSignInUser configuredAccount;
         public static GoogleSignIn DefaultInstance { get; } = new GoogleSignIn();
 
+        // Stand-in only: no account.
+        public static void standInReset()
+        {
+            configuredAccount = null;
+        }
+
         public Task<GoogleSignInUser> SignIn()
         {
             var answer = new TaskCompletionSource<GoogleSignInUser>();

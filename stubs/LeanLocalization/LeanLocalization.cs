@@ -11,6 +11,12 @@ namespace Lean.Localization
         private const string DEFAULT_LANGUAGE = "EN";
         private static readonly Dictionary<string, Dictionary<string, string>> phrases = new Dictionary<string, Dictionary<string, string>>(StringComparer.OrdinalIgnoreCase);
 
+        // Stand-in only: no phrases until the game's loader adds them.
+        public static void standInReset()
+        {
+            phrases.Clear();
+        }
+
         public static string CurrentLanguage
         {
             get { return PlayerPrefs.GetString(KEY_LANGUAGE, DEFAULT_LANGUAGE); }

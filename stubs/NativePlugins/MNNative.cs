@@ -6,6 +6,12 @@ public static class MNAndroidNative
 {
     public static readonly List<string> openedPages = new List<string>();
 
+    // Stand-in only: no page opened.
+    public static void standInReset()
+    {
+        openedPages.Clear();
+    }
+
     public static void RedirectStoreRatingPage(string url)
     {
         openedPages.Add(url);
@@ -16,6 +22,12 @@ public static class MNAndroidNative
 public static class MNIOSNative
 {
     public static readonly List<string> openedPages = new List<string>();
+
+    // Stand-in only: no page opened.
+    public static void standInReset()
+    {
+        openedPages.Clear();
+    }
 
     public static void RedirectToAppStoreRatingPage(string appleId)
     {

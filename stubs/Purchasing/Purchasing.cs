@@ -42,6 +42,13 @@ namespace UnityEngine.Purchasing
         private static readonly Dictionary<string, KeyValuePair<decimal, string>> prices = new Dictionary<string, KeyValuePair<decimal, string>>();
         private static readonly List<string> approved = new List<string>();
 
+        // Stand-in only: no prices set, no approvals left by an earlier session.
+        public static void standInReset()
+        {
+            prices.Clear();
+            approved.Clear();
+        }
+
         public static void setPrice(string productId, decimal price, string priceString)
         {
             prices[productId] = new KeyValuePair<decimal, string>(price, priceString);
