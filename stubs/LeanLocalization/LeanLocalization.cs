@@ -13,6 +13,13 @@ namespace Lean.Localization
 
         public static event Action OnLocalizationChanged;
 
+        // Stand-in only: no phrases until the game's loader adds them, no one told of a change.
+        public static void standInReset()
+        {
+            phrases.Clear();
+            OnLocalizationChanged = null;
+        }
+
         public static string CurrentLanguage
         {
             get { return PlayerPrefs.GetString(KEY_LANGUAGE, DEFAULT_LANGUAGE); }
