@@ -2,7 +2,6 @@
 using System;
 using System.IO;
 using System.Collections.Generic;
-using System.Linq;
 using System.Reflection;
 using System.Reflection.Emit;
 using System.Runtime.CompilerServices;
@@ -63,40 +62,15 @@ namespace Host
         // and the type initialisers run again at boot, reading the PlayerPrefs present then
         static Dictionary<FieldInfo, object> firstStatics;
         static readonly List<Action> typeInitialisers = new List<Action>();
-        static readonly HashSet<Type> initialisedTypes = new HashSet<Type>();
-        static readonly Dictionary<short, OpCode> OPCODES = typeof(OpCodes).GetFields().Select(f => (OpCode)f.GetValue(null)).ToDictionary(op => op.Value);
 
-        // a type initialiser goes after those of the game types whose statics, constructors or methods it uses, as their first use
-        // from it runs them first in Unity; it is called through IL, as reflection's TypeInitializer.Invoke runs none a second time
+        // the initialisers run in the assembly's order, each called through IL, as reflection's TypeInitializer.Invoke runs none a second time
         static void addTypeInitialiser(Type type)
         {
-            if (type == null || type.Assembly != typeof(GameSystem).Assembly || type.ContainsGenericParameters || type.TypeInitializer == null || !initialisedTypes.Add(type)) return;
-            byte[] il = type.TypeInitializer.GetMethodBody().GetILAsByteArray();
-            for (int i = 0; i < il.Length; )
-            {
-                OpCode op = OPCODES[il[i] == 0xFE ? (short)(0xFE00 | il[i + 1]) : il[i]];
-                i += op.Size;
-                if (op.OperandType == OperandType.InlineField || op.OperandType == OperandType.InlineMethod)
-                    addTypeInitialiser(type.Module.ResolveMember(BitConverter.ToInt32(il, i)).DeclaringType);
-                i += operandSize(op.OperandType, il, i);
-            }
+            if (type.TypeInitializer == null) return;
             var initialiser = new DynamicMethod(type.Name + ".cctor", null, null, type, true);
             initialiser.GetILGenerator().Emit(OpCodes.Call, type.TypeInitializer);
             initialiser.GetILGenerator().Emit(OpCodes.Ret);
             typeInitialisers.Add((Action)initialiser.CreateDelegate(typeof(Action)));
-        }
-
-        static int operandSize(OperandType operand, byte[] il, int at)
-        {
-            switch (operand)
-            {
-                case OperandType.InlineNone: return 0;
-                case OperandType.ShortInlineBrTarget: case OperandType.ShortInlineI: case OperandType.ShortInlineVar: return 1;
-                case OperandType.InlineVar: return 2;
-                case OperandType.InlineI8: case OperandType.InlineR: return 8;
-                case OperandType.InlineSwitch: return 4 + 4 * BitConverter.ToInt32(il, at);
-                default: return 4;
-            }
         }
 
         static void resetGameStatics()

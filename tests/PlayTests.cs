@@ -91,7 +91,9 @@ namespace Tests
         [Fact]
         public void endlessModeRunsOnTheEndlessSongsUntilAFallThenKeepsTheBestScore()
         {
+            Score.checkToSaveScore(SongData.END_LESS, 1);
             boot();
+            Assert.Equal("1", find<SongHolderEndless>().textBestScore.text);
             find<SongHolderEndless>().GetComponentInChildren<Button>().onClick.Invoke();
             var manager = startPlay();
             Assert.False(tapUntil(() => summary != null, 14f), "the ball fell while the player tapped");

@@ -128,15 +128,17 @@ namespace Tests
             Assert.Equal("+10", reward.rewardText.text);
             Assert.Equal("1", find<DailyRewardNotification>().GetComponentInChildren<Text>().text);
             int diamonds = User.main.diamonds;
-            reward.claimReward();
+            click("Button Claim");
             runUntil(() => find<DailyRewardScene>() == null);
             Assert.Equal(diamonds + 10, User.main.diamonds);
             Assert.False(DailyRewardScene.hasDailyReward());
 
-            find<Songbook>().openDailyReward();
+            // opened again the same day from the footer: nothing to claim, and Claim gives nothing
+            click("Button Daily Reward");
             runUntil(() => find<DailyRewardScene>() != null);
             EngineHost.Run(1f);
-            find<DailyRewardScene>().claimReward();
+            Assert.Equal("", find<DailyRewardScene>().rewardText.text);
+            click("Button Claim");
             runUntil(() => find<DailyRewardScene>() == null);
             Assert.Equal(diamonds + 10, User.main.diamonds);
             Assert.Equal(0, DailyRewardScene.countUnclaimedReward());
@@ -145,13 +147,16 @@ namespace Tests
         [Fact]
         public void starsRisingPastASongShowItInTheNewSongsPopupAfterTheDailyReward()
         {
-            Songbook.lastStars = 2;
-            earned(4, false);
+            // the stars stored at the start unlocked nothing new; the three that EDM Party earns unlock "Make Them Move"
+            earned(3, false);
             boot();
             runUntil(() => find<DailyRewardScene>() != null);
             EngineHost.Run(2f);
+            click("Button Claim");
+            EngineHost.Run(2f);
             Assert.Null(find<UnlockedSongScene>());
-            find<DailyRewardScene>().claimReward();
+            featuredSong();
+            click("Button Home");
             runUntil(() => find<UnlockedSongHolder>() != null);
             Assert.Equal("Make Them Move", Assert.Single(UnityEngine.Object.FindObjectsOfType<UnlockedSongHolder>()).textSongTitle.text);
             Assert.Equal("Make Them Move", SongPreviewer.instance.previewData.songData.title);

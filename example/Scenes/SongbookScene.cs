@@ -28,7 +28,6 @@ namespace Host
             var endless = ui("Item Endless Mode", list).AddComponent<SongHolderEndless>();
             endless.textBestScore = label("Best Score", endless.transform);
             button("Button Play", endless.transform, endless.onClickButtonPlay);
-            endless.setSongData(new SongData { file = SongData.END_LESS });
             book.itemEndlessModeAbove = endless.gameObject;
             var rate = ui("Item Rate", list).AddComponent<ItemRate>();
             button("Button Rate", rate.transform, rate.onClickButtonRate);

@@ -26,6 +26,7 @@ namespace QuaroNor
         {
             Device.initialize();
             User.initializeMainUser();
+            Songbook.lastStars = User.main.stars;
             SongData.buildSongList();
             IAPDiaMondManager.loadProductsFromLocal();
             GradientController.createGradientBackground();

@@ -35,7 +35,7 @@ namespace QuaroNor.UI
         protected override void Start()
         {
             base.Start();
-            rewardText.text = "+" + getTodayReward();
+            rewardText.text = countUnclaimedReward() > 0 ? "+" + getTodayReward() : string.Empty;
             FindObjectOfType<SoundManager>().playDailyRewardPopupSound();
         }
 

@@ -455,6 +455,10 @@ namespace QuaroNor.UI
             {
                 itemLogin.SetActive(false);
             }
+
+            SongData endlessSongData = new SongData();
+            endlessSongData.file = SongData.END_LESS;
+            itemEndlessModeAbove.GetComponentInChildren<SongHolderEndless>().setSongData(endlessSongData);
         }
 
 		void addItemSong()
