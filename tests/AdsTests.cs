@@ -64,23 +64,6 @@ namespace Tests
         }
 
         [Fact]
-        public void aRewardIsGivenOnceForTheVideoThatAskedForIt()
-        {
-            PlayerPrefs.SetInt("user_diamonds", 10);
-            boot();
-            click("Button Free Shop");
-            runUntil(() => find<FreeShop>() != null);
-            click("Button Get");
-            Assert.Equal(15, User.main.diamonds);
-
-            // a later video not asked for by the free-diamond item gives it nothing
-            AdsService.Instance.ShowRewardedVideoAds();
-            EngineHost.Run(5f);
-            Assert.Equal(2, IronSource.standInShown.Count);
-            Assert.Equal(15, User.main.diamonds);
-        }
-
-        [Fact]
         public void theAdsSampleUiShowsTheRewardTheCappingTimeAndTheTimeOut()
         {
             boot();

@@ -83,7 +83,7 @@ namespace Tests
             Assert.DoesNotContain("Application.Quit", EngineHost.log);
             Assert.NotNull(find<Songbook>());
 
-            find<Songbook>().openSettingScene();
+            click("Button Settings");
             runUntil(() => EngineHost.loadedScenes.Contains("SettingScene"));
             EngineHost.Run(2f);
             EngineHost.PressBack();

@@ -41,7 +41,7 @@ namespace Tests
         static Summary summary => find<Summary>();
 
         [Fact]
-        public void autoplayedSongBuildsPlatformsScoresCombosAndCheckpointsThenSavesStarsAndBest()
+        public void autoplayedSongBuildsPlatformsJumpsScoresCombosAndCheckpointsToItsCompletion()
         {
             boot();
             var manager = playFeaturedSong(true, 100f);
@@ -56,7 +56,6 @@ namespace Tests
                 return summary != null;
             }, 60f);
             int final = score;
-            EngineHost.Run(5f);
 
             int notes = manager.mainTrack.notes.Count;
             Assert.Equal(Enumerable.Range(0, notes), manager.platformNoteMapping.Values.Where(note => note < notes).Distinct().OrderBy(note => note));
@@ -64,11 +63,6 @@ namespace Tests
             Assert.Equal(3, topCombo);
             Assert.True(final > notes * 2, "perfect landings score more than one point a jump: " + final);
             Assert.True(diamondsInPlay > 0, "diamonds collected in play");
-            Assert.Equal(3, Score.loadBestStars(SONG));
-            Assert.Equal(final, Score.loadBestScore(SONG));
-            Assert.Equal(3, User.main.stars);
-            Assert.Equal(diamondsInPlay + 3 + 1 + 1, User.main.diamonds);
-            Assert.Equal(summary.score.text, final.ToString());
             Assert.True(cubesAhead > 0, "galaxy cubes keep coming ahead of the ball to the song's end");
             Assert.True(cubes.childCount <= GameManager.bgCubeNumber + 1, "passed cubes are reused: " + cubes.childCount);
         }
@@ -196,37 +190,35 @@ namespace Tests
             EngineHost.Run(1f);
         }
 
-        [Theory]
-        [InlineData(0, 0)]
-        [InlineData(2, 100000)]
-        public void starsAndBestScoreRiseOnlyWhenBeatenAndBonusDiamondsFollow(int bestStars, int bestScore)
+        // one star and a score under the best of a song with 2 stars: nothing is lowered, and the bonus shown and given is the one star
+        [Fact]
+        public void starsAndBestScoreRiseOnlyWhenBeatenAndBonusDiamondsFollow()
         {
-            Score.saveBestStars(SONG, bestStars);
-            PlayerPrefs.SetInt(Score.PREFS_BEST_SCORE + SONG, bestScore);
+            Score.saveBestStars(SONG, 2);
+            PlayerPrefs.SetInt(Score.PREFS_BEST_SCORE + SONG, 100000);
             boot();
             int diamonds = User.main.diamonds;
             fallAfterTheFirstCheckpoint();
             click(summary.btnNoThanks);
             EngineHost.Run(5f);
 
-            int final = score;
-            Assert.True(final > 0);
-            Assert.Equal(Math.Max(bestStars, 1), Score.loadBestStars(SONG));
-            Assert.Equal(Math.Max(bestScore, final), Score.loadBestScore(SONG));
-            Assert.Equal(Math.Max(bestStars, 1), User.main.stars);
-            Assert.Equal(diamonds + 1 + (final > bestScore ? 1 : 0) + (bestStars < 1 ? 1 : 0), User.main.diamonds);
+            Assert.True(score > 0);
+            Assert.Equal((2, 100000, 2), (Score.loadBestStars(SONG), Score.loadBestScore(SONG), User.main.stars));
+            Assert.Equal(diamonds + 1, User.main.diamonds);
+            Assert.Equal("+1", summary.transformDiamondReward.GetComponentInChildren<Text>().text);
         }
 
         [Fact]
         public void aContinueCostsDiamondsAndDoublesItsPriceUntilARestart()
         {
-            PlayerPrefs.SetInt("user_diamonds", 100);
+            var user = signedIn(100, 100);
             boot();
             fallAfterTheFirstCheckpoint();
             Assert.EndsWith("10", summary.btnContinueDiamond.GetComponentsInChildren<Text>().Last().text);
             click(summary.btnContinueDiamond);
             runUntil(() => summary == null, 10f);
-            Assert.Equal((90, 20), (User.main.diamonds, Diamond.diamondNeedToContinue));
+            Assert.Equal((90, 20, 1), (User.main.diamonds, Diamond.diamondNeedToContinue, gameManager.timeContinue));
+            runUntil(() => user.diamonds == 90);
 
             EngineHost.Run(2f);
             EngineHost.Tap(CENTER);

@@ -1,4 +1,5 @@
 using System.Linq;
+using Evvezo.Utils;
 using Host;
 using QuaroNor;
 using QuaroNor.EasterEgg;
@@ -102,9 +103,13 @@ namespace Tests
             click("Button Get");
             Assert.Equal(15, User.main.diamonds);
             runUntil(() => user.diamonds == 15);
+            // a later video not asked for by the free-diamond item gives it nothing
+            AdsService.Instance.ShowRewardedVideoAds();
+            EngineHost.Run(5f);
+            Assert.Equal(15, User.main.diamonds);
             click(item("Pizza").btnGetFree);
             Assert.Equal(1, PlayerPrefs.GetInt("ball_active_12"));
-            Assert.Equal(2, IronSource.standInShown.Count);
+            Assert.Equal(3, IronSource.standInShown.Count);
             runUntil(() => user.purchasedBalls.Contains(12));
         }
     }

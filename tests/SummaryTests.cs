@@ -19,13 +19,13 @@ namespace Tests
         {
             var user = signedIn(0, 0);
             boot();
-            var game = featuredSong();
+            featuredSong();
             var file = GameManager.songData.file;
             int diamondsBefore = User.main.diamonds, score = find<CanvasManager>().getPoint();
             runUntil(() => find<Summary>().score.text == score.ToString() && find<Summary>().buttonHome.gameObject.activeInHierarchy);
 
-            Assert.Equal(3, game.getCheckpoint());
             Assert.Equal(3, User.main.stars);
+            Assert.Equal(3, Score.loadBestStars(file));
             Assert.Equal(score, Score.loadBestScore(file));
             Assert.Equal(score.ToString(), find<Summary>().score.text);
             // 3 stars, a new best score and a new star
@@ -37,28 +37,6 @@ namespace Tests
 
             click("Button Home");
             runUntil(() => find<Songbook>() != null && find<Summary>() == null && find<GameManager>() == null);
-        }
-
-        [Fact]
-        public void aFallAfterACheckpointContinuesWithDiamondsAndThePlayResumes()
-        {
-            var user = signedIn(30, 30);
-            boot();
-            var game = featuredSong(fallAfterFirstCheckpoint: true);
-            Assert.Equal(1, game.getCheckpoint());
-            runUntil(() => find<Summary>().uiState1.activeSelf && find<Summary>().btnContinueDiamond.activeInHierarchy);
-            int diamonds = User.main.diamonds;
-            Assert.Equal("-" + Diamond.diamondNeedToContinue, find<Summary>().btnContinueDiamond.transform.Find("Price/Text").GetComponent<Text>().text);
-
-            click("Button Continue Diamond");
-            runUntil(() => find<Summary>() == null);
-            Assert.Equal(diamonds - 10, User.main.diamonds);
-            Assert.Equal(20, Diamond.diamondNeedToContinue);
-            Assert.Equal(1, game.timeContinue);
-            runUntil(() => user.diamonds == diamonds - 10);
-            EngineHost.Run(3f);
-            EngineHost.Tap(CENTER);
-            runUntil(() => GameManager.isPlaying, 5);
         }
 
         [Fact]
