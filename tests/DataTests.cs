@@ -21,7 +21,6 @@ namespace Tests
         public void playingASongIsRecordedByEveryAnalyticsService()
         {
             var services = new[] { FirebaseAnalytics.loggedEvents, FB.loggedEvents, GoogleAnalyticsV3.loggedEvents, Tapstream.loggedEvents, Fabric.Answers.Answers.loggedEvents, UnityEngine.Analytics.Analytics.loggedEvents };
-            foreach (var events in services) lock (events) events.Clear();
             boot();
             runUntil(() => UnityEngine.Object.FindObjectsOfType<SongHolder>().Any(h => h.title.text == "EDM Party"));
             UnityEngine.Object.FindObjectsOfType<SongHolder>().Single(h => h.title.text == "EDM Party").buttonPlay.GetComponent<Button>().onClick.Invoke();

@@ -19,22 +19,15 @@ namespace Tests
         public void withTheEventOnAnEggLiesOnTheWayAndCollectingItSavesIt()
         {
             FirebaseRemoteConfig.setServerValue(EVENT, true);
-            try
-            {
-                boot();
-                Assert.True(EasterEggDirector.isEnabled);
-                Assert.True(find<QuaroNor.UI.Songbook>().eggBasket.activeSelf);
-                playFeaturedSong(true);
-                runUntil(() => find<ItemEasterEgg3D>() != null, 20f);
-                runUntil(() => collected == 1, 25f);
-                var letters = find<QuaroNor.UI.CanvasManager>().easterEggGroup.GetComponentsInChildren<ItemEasterEgg>();
-                Assert.Equal(EasterEggDirector.listEgg.Count, letters.Length);
-                Assert.Single(letters, letter => letter.GetComponent<CanvasGroup>().alpha == 1f);
-            }
-            finally
-            {
-                FirebaseRemoteConfig.setServerValue(EVENT, null);
-            }
+            boot();
+            Assert.True(EasterEggDirector.isEnabled);
+            Assert.True(find<QuaroNor.UI.Songbook>().eggBasket.activeSelf);
+            playFeaturedSong(true);
+            runUntil(() => find<ItemEasterEgg3D>() != null, 20f);
+            runUntil(() => collected == 1, 25f);
+            var letters = find<QuaroNor.UI.CanvasManager>().easterEggGroup.GetComponentsInChildren<ItemEasterEgg>();
+            Assert.Equal(EasterEggDirector.listEgg.Count, letters.Length);
+            Assert.Single(letters, letter => letter.GetComponent<CanvasGroup>().alpha == 1f);
         }
 
         [Fact]

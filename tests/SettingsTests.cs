@@ -31,7 +31,6 @@ namespace Tests
         [Fact]
         public void settingsSwitchLanguageSoundTutorialAndOpenTheirPages()
         {
-            MNAndroidNative.openedPages.Clear();
             TutorialController.setLaunchedTutorial();
             boot();
             button("Button Settings").onClick.Invoke();
@@ -111,7 +110,6 @@ namespace Tests
         public void achievementsShowProgressPayTheirRewardOnceAndReachGameServicesAfterSignIn()
         {
             CloudOnce.Cloud.configuredAccount = "player@games.example";
-            CloudOnce.Cloud.unlockedAchievements.Clear();
             boot();
             AchievementHelper.increaseAchievementProgress(new Dictionary<string, int> { { "booster_5", 2 } });
             AchievementHelper.unlockAchievement("first_sharing");

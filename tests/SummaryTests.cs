@@ -42,7 +42,6 @@ namespace Tests
         [Fact]
         public void theResultScreenDoublesTheBonusByAVideoOnceSharesAndRestarts()
         {
-            NativeShare.shares.Clear();
             boot();
             // a replay of a song with 3 stars and a best score of 10: the bonus is the 3 stars and the new best, shown as given
             Score.saveBestStars("encrypted/Emotional EDM", 3);

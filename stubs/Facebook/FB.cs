@@ -51,7 +51,7 @@ namespace Facebook.Unity
         {
             configuredAccount = null;
             loggedIn = false;
-            loggedEvents.Clear();
+            lock (loggedEvents) loggedEvents.Clear();
         }
 
         private static bool IsLoggedIn
