@@ -76,6 +76,8 @@ namespace Host
         static void resetGameStatics()
         {
             const BindingFlags STATICS = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+            // one copy per object across all the fields, so fields that share an object still share its copy
+            var copies = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
             if (firstStatics == null)
             {
                 firstStatics = new Dictionary<FieldInfo, object>();
@@ -85,12 +87,12 @@ namespace Host
                     RuntimeHelpers.RunClassConstructor(type.TypeHandle);
                     addTypeInitialiser(type);
                     foreach (var field in type.GetFields(STATICS))
-                        if (!field.IsLiteral && !field.IsInitOnly) firstStatics[field] = copy(field.GetValue(null), new Dictionary<object, object>(ReferenceEqualityComparer.Instance));
+                        if (!field.IsLiteral && !field.IsInitOnly) firstStatics[field] = copy(field.GetValue(null), copies);
                 }
                 return;
             }
             foreach (var entry in firstStatics)
-                entry.Key.SetValue(null, copy(entry.Value, new Dictionary<object, object>(ReferenceEqualityComparer.Instance)));
+                entry.Key.SetValue(null, copy(entry.Value, copies));
         }
 
         static readonly MethodInfo MEMBERWISE_CLONE = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);

@@ -156,6 +156,7 @@ public class SongData
 				songList.AddRange(parseSongListFromServer(songListFromServer));
                 songList.Sort(adr);
 			} catch(Exception ex) {
+				Debug.LogError("song list from server: " + ex.Message);
 			}
 		}
 	}

@@ -64,6 +64,7 @@ namespace SongModel
             float duration = 0;
             foreach (SongModel.Track track in song.tracks)
             {
+                if (track.notes.Count == 0) continue;
                 SongModel.Note lastNote = track.notes[track.notes.Count - 1];
                 duration = Mathf.Max(duration, lastNote.time + lastNote.duration);
             }

@@ -6,6 +6,7 @@ using Evvezo.Data;
 using Facebook.Unity;
 using Firebase.Analytics;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using QuaroNor.UI;
 using UnityEngine;
 using UnityEngine.UI;
@@ -41,6 +42,27 @@ namespace Tests
             Assert.True(notes.Count > 10);
             Assert.All(notes, n => Assert.InRange(n.nodeID, 0, 127));
             Assert.Equal(notes.OrderBy(n => n.timeAppear).Select(n => n.timeAppear), notes.Select(n => n.timeAppear));
+        }
+
+        // a JSON song with a track that has no notes loads, its length taken from the tracks that have notes
+        [Fact]
+        public void jsonSongWithATrackWithoutNotesLoadsWithTheOtherTracksLength()
+        {
+            var json = JObject.Parse(File.ReadAllText(Path.Combine(EngineHost.resourcesPath, "songs", "endless", "Twinkle.json")));
+            ((JArray)json["tracks"]).Add(new JObject { ["notes"] = new JArray() });
+            string resources = EngineHost.resourcesPath, data = Directory.CreateTempSubdirectory("resources").FullName;
+            File.WriteAllText(Path.Combine(data, "Twinkle.json"), json.ToString());
+            float duration = SongModel.Song.fromFile("songs/endless/Twinkle").duration;
+            EngineHost.resourcesPath = data;
+            try
+            {
+                Assert.Equal(duration, SongModel.Song.fromFile("Twinkle").duration);
+            }
+            finally
+            {
+                EngineHost.resourcesPath = resources;
+                Directory.Delete(data, true);
+            }
         }
 
         static (List<NoteData> notes, string error) read(byte[] bytes, Difficulty difficulty)

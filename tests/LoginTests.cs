@@ -50,6 +50,25 @@ namespace Tests
             Assert.Equal(email, PlayerPrefs.GetString("user_email"));
         }
 
+        // a cancelled Facebook login shows the error; an account without an email signs in by its Facebook id
+        [Fact]
+        public void cancelledFacebookLoginShowsTheErrorAndAnAccountWithoutEmailSignsInByItsId()
+        {
+            boot();
+            signInWith("Facebook");
+            runUntil(() => find<DialogSampleScript>() != null);
+            Assert.Equal(Lean.Localization.LeanLocalization.GetTranslationText("network_error_msg"), find<DialogSampleScript>().dialogBody.text);
+            find<DialogSampleScript>().group1Button.GetComponentInChildren<Button>().onClick.Invoke();
+            runUntil(() => find<DialogSampleScript>() == null);
+            Assert.False(User.main.isSignedIn());
+
+            string id = "fb" + Guid.NewGuid().ToString("N");
+            FB.configuredAccount = new Dictionary<string, object> { { "id", id }, { "name", "No Mail" } };
+            button("Button Facebook").onClick.Invoke();
+            runUntil(() => User.main.isSignedIn() && find<DialogLoginScript>() == null);
+            Assert.Equal(Utils.Md5Sum("ruby_u_Facebook" + id), GameHost.server.getUser(User.main.id).username);
+        }
+
         // 202: an account that exists; with local data the player is asked before the local data is replaced
         [Theory]
         [InlineData(25, "Yes", 70)]

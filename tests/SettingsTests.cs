@@ -90,9 +90,18 @@ namespace Tests
             json["languages"][0]["revision"] = 2;
             File.WriteAllText(Path.Combine(data, "server.json"), json.ToString());
             Directory.CreateDirectory(Path.Combine(data, "files"));
-            File.WriteAllText(Path.Combine(data, "files", "language_EN.json"), "{ \"stars_to_unlock\": \"Gather {0} stars\" }");
             var server = new ParseServerStandIn(data) { appId = Constant.ANDROID_APP_ID };
             server.start(ParseServerStandIn.freePort());
+            FirebaseRemoteConfig.setServerValue("server_url", server.baseUrl + "/parse");
+            // the newer file is not there yet: its failed download keeps nothing
+            boot();
+            runUntil(() => server.calls.Contains("getLanguageRevision"));
+            EngineHost.Run(SETTLE);
+            Assert.Equal(0, PlayerPrefs.GetInt("language_revision_EN"));
+            Assert.False(File.Exists(Path.Combine(Application.persistentDataPath, "languages", "EN.json")));
+
+            File.WriteAllText(Path.Combine(data, "files", "language_EN.json"), "{ \"stars_to_unlock\": \"Gather {0} stars\" }");
+            Host.GameHost.setUp();
             FirebaseRemoteConfig.setServerValue("server_url", server.baseUrl + "/parse");
             boot();
             runUntil(() => starsToUnlockText().text.StartsWith("Gather "));

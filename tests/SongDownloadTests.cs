@@ -53,6 +53,33 @@ namespace Tests
             Assert.True(find<GameManager>().mainTrack.notes.Count > 10);
         }
 
+        // a server song whose audio the server lacks: its track still downloads, but the song neither keeps its revision nor plays
+        [Fact]
+        public void serverSongWithOneFileMissingShowsTheNetworkErrorAndDoesNotPlay()
+        {
+            string data = Directory.CreateTempSubdirectory("songs").FullName;
+            File.Copy(Path.Combine(Path.GetDirectoryName(GameHost.server.filesDir), "server.json"), Path.Combine(data, "server.json"));
+            Directory.CreateDirectory(Path.Combine(data, "files"));
+            File.Copy(Path.Combine(GameHost.server.filesDir, "server_song_1.mid.encrypted"), Path.Combine(data, "files", "server_song_1.mid.encrypted"));
+            var server = new ParseServer.ParseServerStandIn(data) { appId = Constant.ANDROID_APP_ID };
+            server.start(ParseServer.ParseServerStandIn.freePort());
+            Firebase.RemoteConfig.FirebaseRemoteConfig.setServerValue("server_url", server.baseUrl + "/parse");
+            PlayerPrefs.SetInt("user_stars", 3);
+            boot();
+            SongHolder holder = null;
+            runUntil(() => (holder = Object.FindObjectsOfType<SongHolder>().FirstOrDefault(h => h.title.text == "Server Song")) != null);
+            holder.buttonPlay.GetComponent<Button>().onClick.Invoke();
+            runUntil(() => find<DialogSampleScript>() != null && find<LoadingProgress>() == null);
+            server.stop();
+            Directory.Delete(data, true);
+
+            Assert.Equal(Lean.Localization.LeanLocalization.GetTranslationText("network_error_msg"), find<DialogSampleScript>().dialogBody.text);
+            Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "encrypted", "server_song_1")));
+            Assert.Equal(0, PlayerPrefs.GetInt("revision_encrypted/server_song_1"));
+            EngineHost.Run(2);
+            Assert.Null(find<GameManager>());
+        }
+
         // a song file already downloaded is used as is while its revision is the server's; an older one is downloaded again
         [Theory]
         [InlineData(1, false)]

@@ -17,7 +17,7 @@ namespace Host
 
         public static void build()
         {
-            var material = new Material();
+            var material = new Material(Shader.Find("Standard"));
             var cameraMenu = Kit.uiCamera("Camera Menu").gameObject;
             ui(cameraMenu.transform);
 

@@ -97,7 +97,7 @@ public class ParseClient
             }
         }
 
-        string name = userParams.ContainsKey("email") ? userParams["email"] : userParams["providerId"] + userParams["providerUid"];
+        string name = userParams.ContainsKey("email") && userParams["email"] != null ? userParams["email"] : userParams["providerId"] + userParams["providerUid"];
         string username = Utils.Md5Sum("ruby_u_" + name);
         string password = Utils.Md5Sum("ruby_p_" + name);
 
@@ -282,14 +282,14 @@ public class ParseClient
         ParseConnection.sendRequest("updateUserDiamond", "uid", User.main.id, "amount", amountToSend)
             .OnSuccess(response =>
             {
+                PlayerPrefs.SetInt("ATTL_update_diamond", unupdatedDiamonds);
+                PlayerPrefs.Save();
                 try
                 {
                     var res = JsonReader.Deserialize<Dictionary<string, ParseUser>>(response);
                     var diamondsFromServer = res["result"].diamonds;
                     Debug.Log("updateUserDiamond: diamond from server = " + diamondsFromServer);
                     if (diamondsFromServer != User.main.diamonds) User.main.diamonds = diamondsFromServer;
-                    PlayerPrefs.SetInt("ATTL_update_diamond", unupdatedDiamonds);
-                    PlayerPrefs.Save();
                 }
                 catch
                 {
@@ -305,6 +305,12 @@ public class ParseClient
                     {
                         Debug.Log("message = " + errorRes.error.message + ", diamondsFromServer = " + errorRes.error.current);
                         User.main.diamonds = 0; //set local diamond = 0
+                    }
+                    else
+                    {
+                        unupdatedDiamonds = unupdatedDiamonds + amountToSend;
+                        PlayerPrefs.SetInt("ATTL_update_diamond", unupdatedDiamonds);
+                        PlayerPrefs.Save();
                     }
                 }
                 catch

@@ -13,6 +13,8 @@ namespace Facebook.Unity
     public interface IResult
     {
         IDictionary<string, object> ResultDictionary { get; }
+        string Error { get; }
+        bool Cancelled { get; }
     }
 
     public interface ILoginResult : IResult
@@ -27,6 +29,8 @@ namespace Facebook.Unity
     internal class Result : ILoginResult, IGraphResult
     {
         public IDictionary<string, object> ResultDictionary { get; private set; }
+        public string Error { get { return ResultDictionary.ContainsKey("error") ? (string)ResultDictionary["error"] : null; } }
+        public bool Cancelled { get { return ResultDictionary.ContainsKey("cancelled"); } }
 
         internal Result(IDictionary<string, object> values)
         {

@@ -73,7 +73,7 @@ namespace Evvezo.Utils
         }
         public void Initialize()
         {
-            if (isCanShowAds)
+            if (isCanShowLog)
                 Debug.Log("Ads Service Initialize");
             ironSourceManager.Initialize();
             StartCoroutine(DelayCacheIronSrcAds());
@@ -105,7 +105,7 @@ namespace Evvezo.Utils
                     ShowFullScreenQueue();
 
                     StopCoroutine("OnShowFullScreenAdsRoutine");
-                    StartCoroutine(OnShowFullScreenAdsRoutine());
+                    StartCoroutine("OnShowFullScreenAdsRoutine");
                 }
                 LogEvent("intersitial_ads", "status", "client_call_show");
             }
@@ -130,7 +130,7 @@ namespace Evvezo.Utils
 
                 indexTimeout++;
                 StopCoroutine("TimeOutVideoReward");
-                StartCoroutine(TimeOutVideoReward(indexTimeout));
+                StartCoroutine("TimeOutVideoReward", indexTimeout);
 
                 Dictionary<string, string> param = new Dictionary<string, string>();
                 param["client_call_ads"] = "1";

@@ -40,7 +40,7 @@ namespace QuaroNor.Parse
             }
             else
             {
-                if (response.onSuccess != null)
+                if (response != null && response.onSuccess != null)
                 {
                     response.onSuccess(request.downloadHandler.text);
                 }
@@ -72,7 +72,7 @@ namespace QuaroNor.Parse
             }
             else
             {
-                if (response.onSuccess != null && response.onSuccess != null)
+                if (response != null && response.onSuccess != null)
                 {
                     try
                     {

@@ -39,8 +39,14 @@ namespace UnityEngine
     {
         public Coroutine StartCoroutine(IEnumerator routine) { return Coroutines.Start(this, routine); }
         public void StopCoroutine(Coroutine routine) { Coroutines.Stop(this, r => r.handle == routine); }
-        // Only coroutines started by name stop by name, as in Unity; nothing here starts one by name.
-        public void StopCoroutine(string methodName) { }
+        // Only coroutines started by name stop by name, as in Unity.
+        public Coroutine StartCoroutine(string methodName, object value = null)
+        {
+            Coroutine c = Coroutines.Start(this, Messages.Call(this, methodName, value) as IEnumerator);
+            if (c != null) c.routine.name = methodName;
+            return c;
+        }
+        public void StopCoroutine(string methodName) { Coroutines.Stop(this, r => r.name == methodName); }
         public void StopAllCoroutines() { Coroutines.Stop(this, r => !r.isInvoke); }
         public void InvokeRepeating(string methodName, float time, float repeatRate)
         {

@@ -56,6 +56,7 @@ namespace UnityEngine
         internal sealed class Routine
         {
             public MonoBehaviour owner;
+            public string name;
             public Coroutine handle;
             public bool isInvoke, done;
             public readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();

@@ -6,13 +6,16 @@ using System.IO.Compression;
 
 namespace UnityEngine
 {
-    public class Shader : Object { }
+    public class Shader : Object
+    {
+        public static Shader Find(string name) { return new Shader { name = name }; }
+    }
 
     public class Material : Object
     {
         internal Renderer owner;
         Dictionary<string, Color> colors = new Dictionary<string, Color> { ["_Color"] = Color.white };
-        public Material() { }
+        internal Material() { }
         public Material(Shader shader) { }
         internal Material(Material source)
         {

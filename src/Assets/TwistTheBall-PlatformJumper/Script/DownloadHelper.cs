@@ -13,7 +13,7 @@ public class DownloadHelper
 
         WWW www = new WWW(url);
         yield return www;
-        string s = www.text;
+        string s = www.error == null ? www.text : null;
         if (s != null)
         {
             File.WriteAllText(filePath, s);
@@ -40,7 +40,7 @@ public class DownloadHelper
         Texture2D texture = null;
         try
         {
-             texture = www.texture;
+             texture = www.error == null ? www.texture : null;
             if (onComplete != null) onComplete(texture);
         }
         catch

@@ -40,6 +40,7 @@ namespace QuaroNor
                     print("download file");
                     bool completeFileTrack = false;
                     bool completeFileAudio = false;
+                    bool failedFile = false;
                     //run coroutine
                     GameSystem.instance.StartCoroutine(showDialogDownloadProgress(songData.title));
                     GameSystem.instance.StartCoroutine(DownloadHelper.download(songData.urlAudio, pathDataSong, (www) =>
@@ -48,13 +49,15 @@ namespace QuaroNor
                     }, (isSuccess) =>
                     {
                         completeFileAudio = true;
-                        onDownloadComplete(songData, isSuccess, completeFileTrack, completeFileAudio);
+                        failedFile = failedFile || !isSuccess;
+                        onDownloadComplete(songData, !failedFile, completeFileTrack, completeFileAudio);
                     }));
                     Debug.Log(songData.urlTrack);
                     GameSystem.instance.StartCoroutine(DownloadHelper.download(songData.urlTrack, pathDataTrack, (isSuccess) =>
                     {
                         completeFileTrack = true;
-                        onDownloadComplete(songData, isSuccess, completeFileTrack, completeFileAudio);
+                        failedFile = failedFile || !isSuccess;
+                        onDownloadComplete(songData, !failedFile, completeFileTrack, completeFileAudio);
                     }));
                 }
             }

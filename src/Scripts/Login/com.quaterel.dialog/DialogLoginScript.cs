@@ -31,7 +31,12 @@ namespace QuaroNor.UI {
         }
 
         private void facebookLoginCallback(ILoginResult result) {
-            FetchFBProfile();
+            if (result.Cancelled || !string.IsNullOrEmpty(result.Error)) {
+                onSignInFault(string.Empty);
+            }
+            else {
+                FetchFBProfile();
+            }
         }
 
         void FetchFBProfile() {
@@ -39,12 +44,16 @@ namespace QuaroNor.UI {
         }
 
         void FetchProfileCallback(IGraphResult result) {
+            if (!string.IsNullOrEmpty(result.Error)) {
+                onSignInFault(string.Empty);
+                return;
+            }
             var dict = result.ResultDictionary;
             Debug.Log("Profile: name:  xxx " + dict["name"]);
-            Debug.Log("Profile: email:xxx " + dict["email"]);
+            Debug.Log("Profile: email:xxx " + (dict.ContainsKey("email") ? dict["email"] : null));
             Debug.Log("Profile: id:xxx " + dict["id"]);
             var name = dict["name"].ToString();
-            var email = dict["email"].ToString();
+            var email = dict.ContainsKey("email") ? dict["email"].ToString() : null;
             var id = dict["id"].ToString();
             syncDataToParse(email, name, "Facebook", id);
         }
