@@ -72,6 +72,37 @@ namespace Tests
             Assert.Equal(new[] { "a", "b", "c", "d" }, shownPopups);
         }
 
+        // a queue cleared while its first item is on: that item's end leaves the item queued after the clear on, and the next one waits for it
+        [Fact]
+        public void aQueueClearedWhileItsFirstItemIsOnGoesOnWithWhatIsQueuedAfter()
+        {
+            var shown = new List<string>();
+            var dismiss = new List<UnityEngine.Events.UnityAction>();
+            System.Func<string, Popup> popup = name => new DelegatePopup().delegateShow(onDismiss => { shown.Add(name); dismiss.Add(onDismiss); });
+            PopupQueue.enqueue(popup("a"));
+            PopupQueue.clear();
+            PopupQueue.enqueue(popup("b"));
+            dismiss[0]();
+            PopupQueue.enqueue(popup("c"));
+            Assert.Equal(new[] { "a", "b" }, shown);
+            dismiss[1]();
+            Assert.Equal(new[] { "a", "b", "c" }, shown);
+
+            // the cloud calls' queue of actions
+            var started = new List<string>();
+            var complete = new List<System.Action>();
+            System.Func<string, GeneralAction> action = name => new DelegateAction().delegateStart(onComplete => { started.Add(name); complete.Add(onComplete); });
+            var actions = new ActionQueue();
+            actions.enqueue(action("a"));
+            actions.clear();
+            actions.enqueue(action("b"));
+            complete[0]();
+            actions.enqueue(action("c"));
+            Assert.Equal(new[] { "a", "b" }, started);
+            complete[1]();
+            Assert.Equal(new[] { "a", "b", "c" }, started);
+        }
+
         [Fact]
         public void backClosesTheTopMostDialogThenTheSettings()
         {

@@ -7,14 +7,18 @@ public class PopupQueue {
     public static void enqueue(Popup popup) {
         popups.Insert(0, popup);
         if (popups.Count == 1) {
-            popup.show(() => onPopupDismiss());
+            popup.show(() => onPopupDismiss(popup));
         }
     }
 
-    private static void onPopupDismiss() {
+    private static void onPopupDismiss(Popup popup) {
+        if (popups.Count == 0 || popups[popups.Count - 1] != popup) {
+            return;
+        }
         popups.RemoveAt(popups.Count - 1);
         if (popups.Count > 0) {
-            popups[popups.Count - 1].show(() => onPopupDismiss());
+            Popup next = popups[popups.Count - 1];
+            next.show(() => onPopupDismiss(next));
         }
     }
 

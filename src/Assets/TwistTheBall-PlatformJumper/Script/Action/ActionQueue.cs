@@ -18,19 +18,24 @@ namespace QuaroNor
             {
                 action.start(() =>
                 {
-                    onActionCompleted();
+                    onActionCompleted(action);
                 });
             }
         }
 
-        private void onActionCompleted()
+        private void onActionCompleted(GeneralAction action)
         {
+            if (actions.Count == 0 || actions[actions.Count - 1] != action)
+            {
+                return;
+            }
             actions.RemoveAt(actions.Count - 1);
             if (actions.Count > 0)
             {
-                actions[actions.Count - 1].start(() =>
+                GeneralAction next = actions[actions.Count - 1];
+                next.start(() =>
                 {
-                    onActionCompleted();
+                    onActionCompleted(next);
                 });
             }
         }
