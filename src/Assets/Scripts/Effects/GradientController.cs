@@ -106,8 +106,8 @@ namespace QuaroNor
             if (colorInGameZeroCombo != null)
             {
                 changeBackgroundColor(colorInGameZeroCombo.top, colorInGameZeroCombo.bottom);
+                currentColor = colorInGameZeroCombo;
             }
-            currentColor = colorInGameZeroCombo;
         }
 
         void createStarlights()
