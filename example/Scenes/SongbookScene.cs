@@ -53,6 +53,7 @@ namespace Host
             button("Button Free Shop", footer, book.openFreeShop);
             badge<AchievementNotification>(button("Button Achievement", footer, book.openAchievementScene).transform);
             badge<DailyRewardNotification>(button("Button Daily Reward", footer, book.openDailyReward).transform);
+            button("Button Leaderboard", footer, book.openLeaderboard);
             button("Button Settings", footer, book.openSettingScene);
         }
 

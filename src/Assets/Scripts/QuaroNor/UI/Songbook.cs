@@ -636,6 +636,10 @@ namespace QuaroNor.UI
 				return;
 			}
 			isAnimating = true;
+			DOVirtual.DelayedCall(0.5f, () =>
+			{
+				isAnimating = false;
+			});
 
 			RubyAnalytics.logEventCount("leaderboard_open");
 			SoundManager.playDefaultSoundOnClick();
