@@ -32,8 +32,14 @@ namespace Tests
             runUntil(() => user.purchasedBalls.Contains(1) && user.diamonds == 50);
             Assert.True(item("Basketball").btnSelect.activeSelf);
 
+            item("Basketball").transform.localPosition = new Vector3(300, -400, 0);   // where the grid puts it (no layout pass here)
             click(item("Basketball").btnSelect);
             Assert.Equal(1, BallHelper.getCurrentBallId());
+            // the selected ball's light emits its seeds where it is, at their own scale
+            var light = item("Basketball").transform.GetChild(0).Find("LightRotate");
+            EngineHost.Run(2f);
+            var seed = light.GetChild(0);
+            Assert.Equal((light.position, Vector3.one), (seed.position, seed.localScale));
             Assert.False(item("Basketball").btnSelect.GetComponent<Button>().interactable);
             Assert.True(item("Default").btnSelect.GetComponent<Button>().interactable);
         }

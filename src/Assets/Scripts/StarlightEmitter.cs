@@ -31,7 +31,7 @@ public class StarlightEmitter : MonoBehaviour {
 	{
 		yield return new WaitForSeconds(Random.Range(0f, 1f));
 
-		GameObject seed = Instantiate (prefab, transform, true);
+		GameObject seed = Instantiate (prefab, transform, false);
 		Image img = seed.GetComponentInChildren<Image> ();
 		Color color = Color.Lerp (color1, color2, Random.Range(0f, 1f));
 		color.a = Random.Range (0.3f, 1f);
