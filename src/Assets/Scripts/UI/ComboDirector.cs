@@ -60,7 +60,7 @@ namespace QuaroNor.UI
         {
             comboGreeting.text = message;
             comboGreeting.gameObject.SetActive(true);
-            DOTween.Kill(comboGreeting.transform);
+            DOTween.Kill(comboGreeting.GetComponent<CanvasGroup>());
             comboGreeting.GetComponent<CanvasGroup>().alpha = 0;
             comboGreeting.GetComponent<CanvasGroup>().DOFade(1, 0.3f).OnComplete(() =>
             {
