@@ -94,6 +94,7 @@ namespace QuaroNor
             for (int i = 0; i < previewData.tracks.Count; i++)
             {
                 List<Note> notes = previewData.tracks[i].notes;
+                previewData.playedNoteIndexes[i] = notes.Count - 1;
 
                 for (int j = 0; j < notes.Count; j++)
                 {

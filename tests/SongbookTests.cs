@@ -117,6 +117,19 @@ namespace Tests
             Assert.False(song.previewProgress.activeSelf || song.discRotateOverTime.enabled);
         }
 
+        // a preview of a song's notes (not an encrypted song) dragged past its last note's start ends there, replaying no note before it
+        [Fact]
+        public void aNotesPreviewSeekedPastItsLastNoteEndsAtOnce()
+        {
+            songbook();
+            var previewer = SongPreviewer.instance;
+            previewer.play(SongPreviewer.createPreviewData(new SongData { file = "songs/endless/Twinkle" }));
+            EngineHost.Run(2f);
+            previewer.seekTo(1f);
+            EngineHost.Frame();
+            Assert.Null(previewer.previewData);
+        }
+
         [Fact]
         public void theDailyRewardPopupGivesTheDaysDiamondsOnce()
         {
@@ -133,7 +146,9 @@ namespace Tests
             Assert.Equal(diamonds + 10, User.main.diamonds);
             Assert.False(DailyRewardScene.hasDailyReward());
 
-            // opened again the same day from the footer: nothing to claim, and Claim gives nothing
+            // opened again the same day from the footer, after a look at the leaderboard: nothing to claim, and Claim gives nothing
+            click("Button Leaderboard");
+            EngineHost.Run(1f);
             click("Button Daily Reward");
             runUntil(() => find<DailyRewardScene>() != null);
             EngineHost.Run(1f);
