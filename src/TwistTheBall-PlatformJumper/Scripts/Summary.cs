@@ -544,6 +544,7 @@ namespace QuaroNor.TwistTheBall
 
             if (Diamond.canContinueWithDiamond())
             {
+                locked = true;
                 logEventContinueGame("diamond", Diamond.diamondNeedToContinue);
                 logEventEndgameAction("continue");
 
