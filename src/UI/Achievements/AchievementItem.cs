@@ -45,7 +45,7 @@ namespace QuaroNor.UI
                 buttonClaim.SetActive(false);
                 iconDiamondReward.transform.parent.gameObject.SetActive(false);
                 claimedIcon.SetActive(true);
-                buttonClaim.GetComponentInChildren<Text>().text = LeanLocalization.GetTranslationText("claimed");
+                buttonClaim.GetComponentInChildren<Text>(true).text = LeanLocalization.GetTranslationText("claimed");
                 UppercaseHelper.updateAllObjects();
             }
             else
