@@ -168,7 +168,12 @@ namespace Tests
             Assert.NotEqual(blinkerScale, blinker.localScale);
             Assert.NotEqual(discAngles, disc.eulerAngles);
 
+            // a reset before any play's colour, then the timed change to an out-of-game colour: the colour it is at follows the background
+            gradient.resetBackgroundColor();
+            gradient.setColorOutGame(1f);
+            EngineHost.Run(1.5f);
             var top = gradient.gameBackground.material.GetColor("_TopColor");
+            Assert.Equal(top, gradient.getCurrentColor().top);
             playFeaturedSong(false);
             EngineHost.Run(1f);
             Assert.NotEqual(top, gradient.gameBackground.material.GetColor("_TopColor"));
@@ -179,6 +184,21 @@ namespace Tests
             float z = parent.position.z;
             EngineHost.Run(2f);
             Assert.True(parent.position.z > z + 5f, "the ball runs through them");
+        }
+
+        // a second combo greeting within the first one's time stays its own full time
+        [Fact]
+        public void aSecondComboGreetingStaysItsFullTime()
+        {
+            boot();
+            find<ItemNextSong>().buttonPlay.GetComponent<Button>().onClick.Invoke();
+            runUntil(() => find<ComboDirector>() != null);
+            var canvas = find<CanvasManager>();
+            canvas.onComboChange(2);
+            EngineHost.Run(1f);
+            canvas.onComboChange(3);
+            EngineHost.Run(1.5f);
+            Assert.True(find<ComboDirector>().comboGreeting.gameObject.activeSelf);
         }
 
         // taps until the first checkpoint, then none: the ball falls and the result screen offers to continue
@@ -216,6 +236,7 @@ namespace Tests
             fallAfterTheFirstCheckpoint();
             Assert.EndsWith("10", summary.btnContinueDiamond.GetComponentsInChildren<Text>().Last().text);
             click(summary.btnContinueDiamond);
+            click(summary.btnContinueDiamond);   // a quick second tap pays nothing more
             runUntil(() => summary == null, 10f);
             Assert.Equal((90, 20, 1), (User.main.diamonds, Diamond.diamondNeedToContinue, gameManager.timeContinue));
             runUntil(() => user.diamonds == 90);
