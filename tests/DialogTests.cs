@@ -39,7 +39,7 @@ namespace Tests
         }
 
         [Theory]
-        [InlineData(1, 0, "")]
+        [InlineData(1, 0, "1")]
         [InlineData(2, 1, "2")]
         [InlineData(3, 2, "3")]
         public void aDialogShowsItsButtonsCallsTheTappedOnesActionAndUnloads(int buttons, int index, string called)

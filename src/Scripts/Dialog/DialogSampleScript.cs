@@ -36,6 +36,9 @@ namespace QuaroNor.UI {
             group1Button.transform.GetChild(0).GetComponent<Button>().onClick.AddListener(() => {
                 SoundManager.playDefaultSoundOnClick();
                 closeDialog();
+                if (listener.button1Action != null) {
+                    listener.button1Action();
+                }
             });
 
             updateDialogHeight(0);
