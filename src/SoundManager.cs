@@ -305,6 +305,7 @@ namespace QuaroNor
         public void unloadSoundMp3() {
             try {
                 mp3AudioSource.clip.UnloadAudioData();
+                Destroy(mp3AudioSource);
                 mp3AudioSource = null;
             }
             catch (Exception ex)
