@@ -8,7 +8,7 @@ namespace QuaroNor.UI
 {
 public class Player : MonoBehaviorHelper {
     public const string FIRE_EFFECT = "FIRE_EFFECT";
-    public const string MAGIC_EFFECT = "FIRE_EFFECT";
+    public const string MAGIC_EFFECT = "MAGIC_EFFECT";
     public const string NO_EFFECT = "NO_EFFECT";
     public const float startupPosY = 2f;
     public const float rollingPosY = -3f;
@@ -231,10 +231,10 @@ public class Player : MonoBehaviorHelper {
         if (magicEffectPrefab == null)
             return;
 
-        if (needCreateEffect(FIRE_EFFECT)) {
+        if (needCreateEffect(MAGIC_EFFECT)) {
             currentEffect = Instantiate(magicEffectPrefab, sphere, false);
-            currentEffect.name = FIRE_EFFECT;
-            Debug.Log("create new effect " + FIRE_EFFECT);
+            currentEffect.name = MAGIC_EFFECT;
+            Debug.Log("create new effect " + MAGIC_EFFECT);
 
         }
     }
