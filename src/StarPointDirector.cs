@@ -14,7 +14,7 @@ namespace QuaroNor.UI
                 LayoutRebuilder.ForceRebuildLayoutImmediate(GetComponent<RectTransform>());
                 if (GetComponentInParent<HorizontalLayoutGroup>() != null)
                 {
-                    LayoutRebuilder.ForceRebuildLayoutImmediate(GetComponentInParent<RectTransform>());
+                    LayoutRebuilder.ForceRebuildLayoutImmediate(GetComponentInParent<HorizontalLayoutGroup>().GetComponent<RectTransform>());
                 }
             }
             catch (Exception ex) {
