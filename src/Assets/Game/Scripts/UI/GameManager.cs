@@ -567,7 +567,7 @@ namespace QuaroNor.UI
 			string songPath;
 			int trackIndex;
 
-			int randIndex = rand.Next(0, endlessSongData.Count - 1);
+			int randIndex = rand.Next(0, endlessSongData.Count);
 			songPath = "songs/endless/" + endlessSongData[randIndex][0];
 			trackIndex = (int)endlessSongData[randIndex][1];
 			endlessSongData.RemoveAt(randIndex);
@@ -1067,7 +1067,7 @@ namespace QuaroNor.UI
 				float averageDistance = timeOfAllEMPlatforms / EMPlatformLength;
 
 				float ratio = 0.8f;
-				if (averageDistance >= 0.25)
+				if (averageDistance >= 0.25 && averageDistance < 2)
 				{
 					ratio = 0.6f;
 				}
@@ -1077,7 +1077,7 @@ namespace QuaroNor.UI
 				}
 
 				player.animationTime = averageDistance * ratio;
-				restoreJumpingSpeedAt = endIndex - 2;
+				restoreJumpingSpeedAt = EMPlatformIndexes[endIndex - 2];
 			}
 			else
 			{
@@ -1183,8 +1183,7 @@ namespace QuaroNor.UI
                 {
                     soundManager.playComboSound((comboSoundIndex - 5) / 5);
                 }
-
-                if (comboSoundIndex > comboLevels[0] && comboLevels.IndexOf(comboSoundIndex) < 0)
+                else if (comboSoundIndex > comboLevels[0] && comboLevels.IndexOf(comboSoundIndex) < 0)
                 {
                 	soundManager.playComboSound(comboLevel - 1);
                 }
