@@ -47,8 +47,8 @@ namespace QuaroNor.UI
 
             if (rangePosX >= -5 && rangePosX <= 5 && rangePosY >= -5 && rangePosY <= 5)
             {
-                rangePosY += 5;
-                rangePosX += 5;
+                rangePosY += rangePosY < 0 ? -5 : 5;
+                rangePosX += rangePosX < 0 ? -5 : 5;
             }
             cubeTransform.position = new Vector3(rangePosX, rangePosY,
             PlayerParent.transform.position.z + Random.Range(20, 60));
