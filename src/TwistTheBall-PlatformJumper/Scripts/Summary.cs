@@ -321,7 +321,7 @@ namespace QuaroNor.TwistTheBall
             float heightLow = bottomLine.GetComponent<RectTransform>().sizeDelta.y;
             Transform backgrounds = bottomBackgrounds.transform;
             RectTransform line = btnBg.GetComponent<RectTransform>();
-            bottomBackgrounds.GetComponent<CanvasGroup>().DOFade(1, 0.1f).SetDelay(0.1f);
+            bottomBackgrounds.GetComponent<CanvasGroup>().DOFade(0, 0.1f).SetDelay(0.1f);
             
             line.DOSizeDelta(new Vector2(line.sizeDelta.x, heightLow), 0.2f)
             .SetEase(Ease.InQuad)
