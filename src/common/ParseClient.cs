@@ -62,7 +62,7 @@ public class ParseClient
         public String uid;
     }
 
-    private class AchievementRequest2
+    private class AchievementProgressRequest
     {
         public String uid;
         public List<Achievement> achievements;
@@ -482,12 +482,12 @@ public class ParseClient
         if (!User.main.isSignedIn() || sendingAchievements.Keys.Count == 0) return;
         var action = new DelegateAction().delegateStart(onComplete =>
         {
-            var req = new AchievementRequest2();
+            var req = new AchievementProgressRequest();
             req.uid = User.main.id;
-            req.achievements = new List<AchievementRequest2.Achievement>();
+            req.achievements = new List<AchievementProgressRequest.Achievement>();
             foreach (string id in sendingAchievements.Keys)
             {
-                AchievementRequest2.Achievement achievement = new AchievementRequest2.Achievement();
+                AchievementProgressRequest.Achievement achievement = new AchievementProgressRequest.Achievement();
                 achievement.id = id;
                 achievement.progress = sendingAchievements[id];
                 req.achievements.Add(achievement);
