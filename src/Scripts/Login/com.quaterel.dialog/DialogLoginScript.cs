@@ -117,32 +117,32 @@ namespace QuaroNor.UI {
                 { "email", email}
             }, code => {
                 switch (code) {
-                    case 202:
+                    case ParseClient.CODE_USER_EXISTED:
                         indicator.SetActive(false);
                         closeDialog();
                         break;
-                    case 140:
+                    case ParseClient.CODE_DENIED_LOGIN:
                         if (@"Google".Equals(providerId)) {
                             GoogleSignInManager.getInstance().signOut();
                         } else if (@"Facebook".Equals(providerId)) {
                             FB.LogOut();
                         }
                         break;
-                    case 250:
+                    case ParseClient.CODE_ACCEPTED_LOGIN:
                         Songbook.reloadSongList();
                         break;
-                    case 200:
+                    case ParseClient.CODE_PARSE_CLOUD_SUCCESS:
                         indicator.SetActive(false);
                         closeDialog();
                         Songbook.reloadSongList();
                         break;
-                    case 201:
+                    case ParseClient.CODE_PARSE_FIRST_LOGIN:
                         indicator.SetActive(false);
                         closeDialog();
                         Songbook.reloadSongList();
                         StartCoroutine(showRewardForFirstLogin());
                         break;
-                    case 141:
+                    case ParseClient.CODE_PARSE_CLOUD_ERROR:
                         indicator.SetActive(false);
                         closeDialog();
                         break;
