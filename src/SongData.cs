@@ -30,7 +30,7 @@ public class SongData
 	public string urlTrack;
 	public string songId;
 
-	static Comparison<SongData> adr=delegate(SongData a, SongData b) {
+	static Comparison<SongData> byStarsToUnlock=delegate(SongData a, SongData b) {
 		return a.starsToUnlock.CompareTo(b.starsToUnlock);
 	};
 
@@ -154,7 +154,7 @@ public class SongData
 		if (songListFromServer != null) {
 			try {
 				songList.AddRange(parseSongListFromServer(songListFromServer));
-                songList.Sort(adr);
+                songList.Sort(byStarsToUnlock);
 			} catch(Exception ex) {
 				Debug.LogError("song list from server: " + ex.Message);
 			}
