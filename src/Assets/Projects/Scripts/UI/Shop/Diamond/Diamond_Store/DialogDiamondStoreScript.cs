@@ -144,8 +144,8 @@ namespace QuaroNor.UI
             target.SetParent(parentTransform);
             target.localScale = Vector3.one;
             var targetLocalPos = summary.root.InverseTransformPoint(summary.transformTotalDiamonds.position);
-            var targetlocalPos = summary.root.InverseTransformPoint(summary.transformTotalDiamonds.Find("Icon").position);
-            print("localPos = " + targetlocalPos);
+            var targetIconLocalPos = summary.root.InverseTransformPoint(summary.transformTotalDiamonds.Find("Icon").position);
+            print("localPos = " + targetIconLocalPos);
             target.localPosition = targetLocalPos;
 
             Transform clonedDiamondIconGroup = Instantiate(diamondIconGroup, parentTransform, true).transform;
@@ -162,8 +162,8 @@ namespace QuaroNor.UI
                     Transform diamondIcon = clonedDiamondIconGroup.GetChild(i);
                     delayTime+=.2f;
                     diamondIcon.DOScale(.4f, animTime).SetDelay(delayTime).SetEase(Ease.InExpo);
-                    diamondIcon.DOLocalMoveX(targetlocalPos.x/2f, animTime).SetDelay(delayTime).SetEase(Ease.Linear);
-                    diamondIcon.DOLocalMoveY(targetlocalPos.y/2f, animTime).SetDelay(delayTime).OnComplete(() =>
+                    diamondIcon.DOLocalMoveX(targetIconLocalPos.x/2f, animTime).SetDelay(delayTime).SetEase(Ease.Linear);
+                    diamondIcon.DOLocalMoveY(targetIconLocalPos.y/2f, animTime).SetDelay(delayTime).OnComplete(() =>
                     {
                         diamondIcon.GetComponent<Image>().DOFade(0,.2f);
                         if(_i == 0){
