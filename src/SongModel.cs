@@ -81,7 +81,7 @@ namespace SongModel
 
             if (!loadFromDevice)
             {
-                TextAsset encryptedContent = (TextAsset)Resources.Load(filePath) as TextAsset;
+                TextAsset encryptedContent = (TextAsset)Resources.Load(filePath);
 
                 parseNotesToTrack(track, encryptedContent.bytes);
             }
