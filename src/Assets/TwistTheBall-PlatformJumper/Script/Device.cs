@@ -19,8 +19,8 @@ public class Device : MonoBehaviour {
 
     public static void initialize()
     {
-        scaleWidth = ((float)Screen.width) / ((float)Screen.height) / ((float)refWidth / (float)refHeight);
-        scaleHeight = ((float)Screen.height) / ((float)Screen.width) / ((float)refHeight / (float)refWidth);
+        scaleWidth = ((float)Screen.width) / ((float)Screen.height) / (refWidth / refHeight);
+        scaleHeight = ((float)Screen.height) / ((float)Screen.width) / (refHeight / refWidth);
 
         expandedWidth = refWidth;
         expandedHeight = refHeight;
