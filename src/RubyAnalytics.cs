@@ -100,7 +100,7 @@ public class RubyAnalytics {
 
 		category = category.Replace(' ', '_');
 		var parameters = new Dictionary<string, object>();
-		var parameters2 = new Dictionary<string, string>();
+		var stringParameters = new Dictionary<string, string>();
 		EventHitBuilder eb = new EventHitBuilder ()
 		.SetEventCategory(category);
 
@@ -111,7 +111,7 @@ public class RubyAnalytics {
 		if(keyAction != null)
 		{
 			parameters.Add(keyAction, valueAction);
-			parameters2.Add(keyAction, valueAction);
+			stringParameters.Add(keyAction, valueAction);
 			eb.SetEventAction(valueAction);
             fireparameters.Add(new Parameter(keyAction, valueAction));
 
@@ -120,7 +120,7 @@ public class RubyAnalytics {
 		if(keyLabel != null)
 		{
 			parameters.Add(keyLabel, valueLabel);
-			parameters2.Add(keyLabel, valueLabel);
+			stringParameters.Add(keyLabel, valueLabel);
 			eb.SetEventLabel(valueLabel);
             fireparameters.Add(new Parameter(keyLabel, valueLabel));
 
@@ -129,7 +129,7 @@ public class RubyAnalytics {
 		if(keyNumber != null)
 		{
 			parameters.Add(keyNumber, valueNumber);
-			parameters2.Add(keyNumber, valueNumber + "");
+			stringParameters.Add(keyNumber, valueNumber + "");
             fireparameters.Add(new Parameter(keyNumber, valueNumber));
 
 			tapstreamEvent.AddPair(keyNumber,valueNumber);
