@@ -43,7 +43,7 @@ public class Testing: MonoBehaviour
             {"providerUid", "100000000000000000001"},
             {"email", "tester@mail.example"}
         };
-        ParseClient.signup(options, (int isSuccess) =>
+        ParseClient.signup(options, (int code) =>
         {
         });
     }
