@@ -167,7 +167,7 @@ namespace QuaroNor
         {
             delay = UnityEngine.Random.Range(0, timeToAppear);
             scale = UnityEngine.Random.Range(0.2f, 0.9f);
-            rotation = UnityEngine.Random.Range(timeToAppear, 45f);
+            rotation = UnityEngine.Random.Range(20f, 45f);
             position = new Vector3(Device.expandedWidth * 0.51f, UnityEngine.Random.Range(-0.2f, 0.75f) * Device.expandedHeight, 0);
         }
     }

@@ -915,7 +915,7 @@ namespace QuaroNor.UI
 		void onPlayerJumpNomalMode(int direction)
 		{
 			Vector3 forward = player.transform.TransformDirection(Vector3.down);
-			RaycastHit[] hitinfos = Physics.RaycastAll(player.transform.position, forward, BG_CUBE_DEFAULT_NUMBER);
+			RaycastHit[] hitinfos = Physics.RaycastAll(player.transform.position, forward, 10);
 
 			for (int i = 0; i < hitinfos.Length; i++)
 			{
@@ -1109,7 +1109,7 @@ namespace QuaroNor.UI
 		void onPlayerJumpDone()
 		{
 			Vector3 forward = player.transform.TransformDirection(Vector3.down);
-			RaycastHit[] hitinfos = Physics.RaycastAll(player.transform.position, forward, BG_CUBE_DEFAULT_NUMBER);
+			RaycastHit[] hitinfos = Physics.RaycastAll(player.transform.position, forward, 10);
 
 			for (int i = 0; i < hitinfos.Length; i++)
 			{
@@ -1161,7 +1161,7 @@ namespace QuaroNor.UI
 
 			RaycastHit hitinfo;
 			Vector3 forward = player.transform.TransformDirection(Vector3.down);
-			Physics.Raycast(player.transform.position, forward, out hitinfo, BG_CUBE_DEFAULT_NUMBER);
+			Physics.Raycast(player.transform.position, forward, out hitinfo, 10);
 
 			Transform platform = hitinfo.transform.parent;
 			checkCombox(platform);
@@ -1574,7 +1574,7 @@ namespace QuaroNor.UI
                 if (isLastNote)
                 {
                     var timeLastNote = Mathf.Max(1f, song.duration - mainTrack.notes[mainTrack.notes.Count - 1].time);
-                    distance = timeToDistance(timeLastNote) + BG_CUBE_DEFAULT_NUMBER;
+                    distance = timeToDistance(timeLastNote) + 10;
                 }
                 else
                 {
@@ -1973,7 +1973,7 @@ namespace QuaroNor.UI
 
 			while (true)
             {
-				yield return new WaitForSeconds(BG_CUBE_DEFAULT_NUMBER);
+				yield return new WaitForSeconds(10);
 
 				changeBackgroundColor();
 			}
