@@ -48,9 +48,9 @@ namespace QuaroNor.UI
 
 		public static float gameSpeed = DEFAUL_GAME_SPEED;
 
-		public static float bgCubeSpeed = 2f;
+		public static float bgCubeSpeed = BG_CUBE_DEFAULT_SPEED;
 
-		public static float bgCubeNumber = 10f;
+		public static float bgCubeNumber = BG_CUBE_DEFAULT_NUMBER;
 
 		public static float endLessModeDistanceExtendDefault = 1f;
 
@@ -410,7 +410,7 @@ namespace QuaroNor.UI
 			{
 				if (songData.isEncrypted)
 				{
-					if (songData.revision == -99)
+					if (songData.revision == SongData.LOCAL_SONG_REVISION)
 					{
 						song = SongModel.Song.fromEncryptedFile(songPath, songData.isLoadFromDivece);
 						soundManager.setupMp3Song(songData);
@@ -652,7 +652,7 @@ namespace QuaroNor.UI
 
 			player.transformParent.position = player.parentOriginalPos;
 			player.transformParent.eulerAngles = new Vector3(0f, 0f, 0f);
-			player.transform.DOLocalMoveY(2f, 0f);
+			player.transform.DOLocalMoveY(Player.startupPosY, 0f);
             spawnCount = 1;
             positionCube = 0;
             renderedNoteIndex = -1;
@@ -673,7 +673,7 @@ namespace QuaroNor.UI
 		{
 			player.transformParent.position = player.parentOriginalPos;
 			player.transformParent.eulerAngles = new Vector3(0f, 0f, 0f);
-			player.transform.DOLocalMoveY(2f, 0f);
+			player.transform.DOLocalMoveY(Player.startupPosY, 0f);
 			this.firstPlatform.gameObject.SetActive(true);
 			endLessModeDistanceExtend = endLessModeDistanceExtendDefault;
 
@@ -775,7 +775,7 @@ namespace QuaroNor.UI
 			player.transformParent.eulerAngles = new Vector3(0f, 0f, 0f);
 
 			player.transformParent.GetComponent<GalaxyBackGround2>().onRestart();
-			player.transform.DOLocalMoveY(2f, 0f);
+			player.transform.DOLocalMoveY(Player.startupPosY, 0f);
             GameManager.OnGameContinue();
 			canvasManager.setPoint(checkpointScore);
 			float value = mainTrack.notes[index].time / mainTrack.notes[mainTrack.notes.Count - 1].time;
@@ -1225,7 +1225,7 @@ namespace QuaroNor.UI
 				soundManager.playSoundComboLevelIncrease();
 				FindObjectOfType<GradientController>().changeBackgroundColor(backgroundComboColors[comboLevel - 1].top, backgroundComboColors[comboLevel - 1].bottom);
 			}
-            GameManager.bgCubeSpeed = 2 * (comboLevel + 1);
+            GameManager.bgCubeSpeed = BG_CUBE_DEFAULT_SPEED * (comboLevel + 1);
 
             changeColorCubeOnCombo();
 
@@ -1343,7 +1343,7 @@ namespace QuaroNor.UI
 
         public void updatePlatformPosY()
         {
-			platformCubePosY = -3f - platformHeight / 2 - player.getBallSize() / 2 - .025f;
+			platformCubePosY = Player.rollingPosY - platformHeight / 2 - player.getBallSize() / 2 - .025f;
         }
 
 		internal void startRenderPlatforms()

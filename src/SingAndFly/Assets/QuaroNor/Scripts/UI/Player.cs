@@ -81,7 +81,7 @@ public class Player : MonoBehaviorHelper {
         float screenHeight = Mathf.Tan(Mathf.Deg2Rad * fov / 2) * distanceFromCamToPlayer;
 
         float d = (vscreeHeight / screenHeight - 0.18f);
-        relativeBallPosition = new Vector3(0, -d * 1920 / 2, 0);
+        relativeBallPosition = new Vector3(0, -d * Device.refHeight / 2, 0);
     }
 
 
@@ -90,7 +90,7 @@ public class Player : MonoBehaviorHelper {
         if (isMovingDown) return;
         releaseBallTrail();
         isMovingDown = true;
-        transform.DOLocalMoveY(-3f, 0.5f).SetEase(Ease.InQuad).OnComplete(() =>
+        transform.DOLocalMoveY(rollingPosY, 0.5f).SetEase(Ease.InQuad).OnComplete(() =>
         {
             shadow.SetActive(true);
             if(gameManager!=null)
@@ -109,7 +109,7 @@ public class Player : MonoBehaviorHelper {
         if (isMovingDown) return;
         releaseBallTrail();
         isMovingDown = true;
-        transform.DOLocalMoveY(-3f, 0.5f).SetEase(Ease.InQuad).OnComplete(() =>
+        transform.DOLocalMoveY(rollingPosY, 0.5f).SetEase(Ease.InQuad).OnComplete(() =>
         {
             shadow.SetActive(true);
             StopCoroutine(rotateCoroutine);
