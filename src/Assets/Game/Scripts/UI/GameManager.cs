@@ -1483,8 +1483,7 @@ namespace QuaroNor.UI
 					if (endOfLastPlatform > player.transform.position.z + GameManagerSetting.platformsSize
 						|| listPlatform.FindAll(o =>
 							{
-								bool e = true;
-								return o.activeInHierarchy == e;
+								return o.activeInHierarchy;
 							}).Count > GameManagerSetting.platformsNumber || renderedNoteIndex == mainTrack.notes.Count - 1)
 					{
 						playerVisibled = true;
@@ -1496,8 +1495,7 @@ namespace QuaroNor.UI
                 while (endOfLastPlatform > player.transform.position.z + GameManagerSetting.platformsSize
                        || listPlatform.FindAll(o =>
                        {
-                           bool e = true;
-                           return o.activeInHierarchy == e;
+                           return o.activeInHierarchy;
                        }).Count > GameManagerSetting.platformsNumber)
                 {
                     yield return new WaitForSeconds(0.2f);
@@ -1537,8 +1535,8 @@ namespace QuaroNor.UI
 			else
 			{
 				renderedNoteIndex = renderedNoteIndex + 1;
-				var background_notes = renderedNoteIndex;
-                bool needReverse = EMPlatformIndexes.IndexOf(background_notes) >= 0;
+				var noteIndex = renderedNoteIndex;
+                bool needReverse = EMPlatformIndexes.IndexOf(noteIndex) >= 0;
 
                 if (needReverse && nextDirection == 0)
                 {
@@ -1568,9 +1566,9 @@ namespace QuaroNor.UI
                 }
 
                 //Calculate length
-                var note = mainTrack.notes[background_notes];
+                var note = mainTrack.notes[noteIndex];
                 float distance;
-                bool isLastNote = background_notes + 1 >= mainTrack.notes.Count;
+                bool isLastNote = noteIndex + 1 >= mainTrack.notes.Count;
                 if (isLastNote)
                 {
                     var timeLastNote = Mathf.Max(1f, song.duration - mainTrack.notes[mainTrack.notes.Count - 1].time);
@@ -1578,11 +1576,11 @@ namespace QuaroNor.UI
                 }
                 else
                 {
-                    var timeDistance = mainTrack.notes[background_notes + 1].time - note.time;
+                    var timeDistance = mainTrack.notes[noteIndex + 1].time - note.time;
                     distance = timeToDistance(timeDistance);
                 }
 
-                platform = SpawnPlatform(distance, background_notes + 1);
+                platform = SpawnPlatform(distance, noteIndex + 1);
 				if (isLastNote)
 				{
 					Transform cb = platform.Find("ComboHolder");
@@ -1616,14 +1614,14 @@ namespace QuaroNor.UI
 
                 if (itemManager != null)
                 {
-                    if (isCheckPoint(background_notes))
+                    if (isCheckPoint(noteIndex))
                     {
 						float fixedPosY = 0;
 						if (platform.GetChild(0).localScale.z > 4)
 						{
 							fixedPosY = -platform.GetChild(0).localScale.z / 2 + 2;
 						}
-						itemManager.addNewItemCheckPoint(platform.gameObject, background_notes, fixedPosY);
+						itemManager.addNewItemCheckPoint(platform.gameObject, noteIndex, fixedPosY);
                     }
                 }
 
@@ -1768,16 +1766,16 @@ namespace QuaroNor.UI
 			else
 			{
 				renderedNoteIndex++;
-				var background_notes = renderedNoteIndex;
+				var noteIndex = renderedNoteIndex;
 				
-				if (background_notes == endLessGenTrack.notes.Count - 10)
+				if (noteIndex == endLessGenTrack.notes.Count - 10)
 				{
 					genNewEndlessSong();
 				}
 
 				//Calculate length
 				float timeDistance;
-				if (background_notes + 1 >= endLessGenTrack.notes.Count)
+				if (noteIndex + 1 >= endLessGenTrack.notes.Count)
 				{
 					timeDistance = 0.5f;
 					renderedNoteIndex = -1;
@@ -1788,7 +1786,7 @@ namespace QuaroNor.UI
 				}
 				else
 				{
-					timeDistance = endLessGenTrack.notes[background_notes + 1].time - endLessGenTrack.notes[background_notes].time;
+					timeDistance = endLessGenTrack.notes[noteIndex + 1].time - endLessGenTrack.notes[noteIndex].time;
 				}
 				float distance = getDistanceEndllessMode(timeDistance);
 
