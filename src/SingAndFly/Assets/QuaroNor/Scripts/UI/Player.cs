@@ -374,8 +374,8 @@ public class Player : MonoBehaviorHelper {
                 hits = Physics.RaycastAll(player.transform.position, down, 10);
                 foreach (RaycastHit hit in hits) {
                     if ((hit.transform).name.Equals("Cube0")) {
-                        var parentName = hit.transform.parent;
-                        var name = parentName.name.Equals("CubeStart") ? "2" : parentName.name;
+                        var platform = hit.transform.parent;
+                        var name = platform.name.Equals("CubeStart") ? "2" : platform.name;
                         var cubeId = int.Parse(name);
 
                         var indexNote = gameManager.platformNoteMapping[cubeId];
@@ -511,11 +511,11 @@ public class Player : MonoBehaviorHelper {
         try {
             Vector3 down = transform.TransformDirection(Vector3.down);
             Physics.Raycast(transform.position, down, out hit, 10);
-            var name = hit.transform.parent.gameObject;
-            if (name.name.Equals("CubeStart")) {
+            var platform = hit.transform.parent.gameObject;
+            if (platform.name.Equals("CubeStart")) {
                 return 1;
             } else {
-                return int.Parse(name.name);
+                return int.Parse(platform.name);
             }
         } catch {
             return 1;
@@ -528,10 +528,10 @@ public class Player : MonoBehaviorHelper {
         GameManager.gameSpeed *= speedMultipleOnJump;
         isJumping = true;
 
-        var degree = 1.5f;
+        var jumpHeight = 1.5f;
         //tween the sphere up/down
         var startY = sphere.localPosition.y;
-        sphere.DOLocalMoveY(degree, animationTime / 2).SetRelative().SetEase(Ease.OutQuad).OnComplete(() => {
+        sphere.DOLocalMoveY(jumpHeight, animationTime / 2).SetRelative().SetEase(Ease.OutQuad).OnComplete(() => {
             sphere.DOLocalMoveY(startY, animationTime / 2).SetEase(Ease.InQuad).OnComplete(() => {
                 isJumping = false;
                 GameManager.gameSpeed = GameManager.DEFAUL_GAME_SPEED;
