@@ -34,7 +34,7 @@ namespace QuaroNor.UI
                 {
                     yield return new WaitForSeconds(0.5f);
                 }
-                Transform cubeTransform = SpawnCube();
+                SpawnCube();
             }
         }
 
@@ -67,19 +67,19 @@ namespace QuaroNor.UI
 
         Transform GetPooledCube()
         {
-            GameObject unactiveOFO = listCube.Find(o => o.activeInHierarchy == false);
-            if (unactiveOFO == null)
+            GameObject cube = listCube.Find(o => o.activeInHierarchy == false);
+            if (cube == null)
             {
-                GameObject ea = Instantiate(platformPrefab);
-                Transform trans = ea.transform;
+                GameObject newCube = Instantiate(platformPrefab);
+                Transform trans = newCube.transform;
                 trans.SetParent(GameObject.Find("BgCubeGroup").transform, true);
-                ea.SetActive(false);
-                listCube.Add(ea);
-                unactiveOFO = ea;
+                newCube.SetActive(false);
+                listCube.Add(newCube);
+                cube = newCube;
             }
-            unactiveOFO.SetActive(true);
-            unactiveOFO.name = "bgCube";
-            return unactiveOFO.transform;
+            cube.SetActive(true);
+            cube.name = "bgCube";
+            return cube.transform;
         }
     }
 
