@@ -85,18 +85,18 @@ namespace QuaroNor.UI
 
             checkPointProgress.transform.DOLocalMoveX(songProgressXIn, 0.3f);
             diamond.transform.DOLocalMoveX(diamondGroupXIn, 0.3f);
-            (comboGroup.transform.DOLocalMoveX(comboGroupXIn, 0.3f).OnStart(() =>
+            comboGroup.transform.DOLocalMoveX(comboGroupXIn, 0.3f).OnStart(() =>
             {
                 comboGroup.SetActive(true);
-            }) as Tweener).SetDelay(0.2f);
+            }).SetDelay(0.2f);
         }
 
         public void moveOut()
         {
             checkPointProgress.transform.DOLocalMoveX(songProgressXIn + 0.7f * Device.expandedWidth, 0.3f);
             comboGroup.transform.DOLocalMoveX(comboGroupXIn - 0.5f * Device.expandedWidth, 0.3f);
-            (diamond.transform.DOLocalMoveX(diamondGroupXIn - 0.5f * Device.expandedWidth, 0.3f)
-                as Tweener).SetDelay(0.2f).OnComplete(() =>
+            diamond.transform.DOLocalMoveX(diamondGroupXIn - 0.5f * Device.expandedWidth, 0.3f)
+                .SetDelay(0.2f).OnComplete(() =>
                 {
                     setDisappeared();
                 });
