@@ -15,7 +15,7 @@ public class TransformEffect
 
     public static iTransform zoomAndFadeIn(params Transform[] transforms)
     {
-        float scaleDuration = 0.4f;
+        float scale = 0.4f;
         float fadeDuration = 0.3f;
 
         iTransform proxy = new iTransform();
@@ -23,7 +23,7 @@ public class TransformEffect
         {
             int lastElementIndex = i;
             transforms[i].GetComponent<CanvasGroup>().DOFade(0, fadeDuration).From().SetEase(Ease.Linear);
-            var t = transforms[i].DOScale(scaleDuration, fadeDuration).From().SetEase(Ease.OutBack);
+            var t = transforms[i].DOScale(scale, fadeDuration).From().SetEase(Ease.OutBack);
             if (lastElementIndex == transforms.Length - 1)
                 t.onComplete = () =>
                 {
@@ -36,7 +36,7 @@ public class TransformEffect
 
     public static iTransform zoomAndFadeOut(params Transform[] transforms)
     {
-        float scaleDuration = 0.4f;
+        float scale = 0.4f;
         float fadeDuration = 0.3f;
 
         iTransform proxy = new iTransform();
@@ -44,7 +44,7 @@ public class TransformEffect
         {
             int lastElementIndex = i;
             transforms[i].GetComponent<CanvasGroup>().DOFade(0, fadeDuration).SetEase(Ease.Linear);
-            var t =  transforms[i].DOScale(scaleDuration, fadeDuration).SetEase(Ease.InBack);
+            var t =  transforms[i].DOScale(scale, fadeDuration).SetEase(Ease.InBack);
             if (lastElementIndex == transforms.Length - 1)
                 t.onComplete = () =>
                 {
