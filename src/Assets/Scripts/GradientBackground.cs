@@ -24,8 +24,8 @@ public class GradientBackground : MonoBehaviour {
 
 	// Use this for initialization
 	void Awake () {
-		int randomLeftRight = UnityEngine.Random.Range(0, colorsNomal.Length);
-		colorNomal = colorsNomal[randomLeftRight];
+		int randomIndex = UnityEngine.Random.Range(0, colorsNomal.Length);
+		colorNomal = colorsNomal[randomIndex];
 		camera = GetComponent<Camera>();
 		gradientLayer = Mathf.Clamp (gradientLayer, 0, 31);//0->31First-last Int 32 layer in unity
 		
