@@ -48,9 +48,9 @@ namespace QuaroNor.UI
 
 		public static float gameSpeed = DEFAUL_GAME_SPEED;
 
-		public static float bgCubeSpeed = 2f;
+		public static float bgCubeSpeed = BG_CUBE_DEFAULT_SPEED;
 
-		public static float bgCubeNumber = 10f;
+		public static float bgCubeNumber = BG_CUBE_DEFAULT_NUMBER;
 
 		public static float endLessModeDistanceExtendDefault = 1f;
 
@@ -410,7 +410,7 @@ namespace QuaroNor.UI
 			{
 				if (songData.isEncrypted)
 				{
-					if (songData.revision == -99)
+					if (songData.revision == SongData.LOCAL_SONG_REVISION)
 					{
 						song = SongModel.Song.fromEncryptedFile(songPath, songData.isLoadFromDivece);
 						soundManager.setupMp3Song(songData);
@@ -652,7 +652,7 @@ namespace QuaroNor.UI
 
 			player.transformParent.position = player.parentOriginalPos;
 			player.transformParent.eulerAngles = new Vector3(0f, 0f, 0f);
-			player.transform.DOLocalMoveY(2f, 0f);
+			player.transform.DOLocalMoveY(Player.startupPosY, 0f);
             spawnCount = 1;
             positionCube = 0;
             renderedNoteIndex = -1;
@@ -673,7 +673,7 @@ namespace QuaroNor.UI
 		{
 			player.transformParent.position = player.parentOriginalPos;
 			player.transformParent.eulerAngles = new Vector3(0f, 0f, 0f);
-			player.transform.DOLocalMoveY(2f, 0f);
+			player.transform.DOLocalMoveY(Player.startupPosY, 0f);
 			this.firstPlatform.gameObject.SetActive(true);
 			endLessModeDistanceExtend = endLessModeDistanceExtendDefault;
 
@@ -775,7 +775,7 @@ namespace QuaroNor.UI
 			player.transformParent.eulerAngles = new Vector3(0f, 0f, 0f);
 
 			player.transformParent.GetComponent<GalaxyBackGround2>().onRestart();
-			player.transform.DOLocalMoveY(2f, 0f);
+			player.transform.DOLocalMoveY(Player.startupPosY, 0f);
             GameManager.OnGameContinue();
 			canvasManager.setPoint(checkpointScore);
 			float value = mainTrack.notes[index].time / mainTrack.notes[mainTrack.notes.Count - 1].time;
@@ -915,7 +915,7 @@ namespace QuaroNor.UI
 		void onPlayerJumpNomalMode(int direction)
 		{
 			Vector3 forward = player.transform.TransformDirection(Vector3.down);
-			RaycastHit[] hitinfos = Physics.RaycastAll(player.transform.position, forward, BG_CUBE_DEFAULT_NUMBER);
+			RaycastHit[] hitinfos = Physics.RaycastAll(player.transform.position, forward, 10);
 
 			for (int i = 0; i < hitinfos.Length; i++)
 			{
@@ -1109,7 +1109,7 @@ namespace QuaroNor.UI
 		void onPlayerJumpDone()
 		{
 			Vector3 forward = player.transform.TransformDirection(Vector3.down);
-			RaycastHit[] hitinfos = Physics.RaycastAll(player.transform.position, forward, BG_CUBE_DEFAULT_NUMBER);
+			RaycastHit[] hitinfos = Physics.RaycastAll(player.transform.position, forward, 10);
 
 			for (int i = 0; i < hitinfos.Length; i++)
 			{
@@ -1161,7 +1161,7 @@ namespace QuaroNor.UI
 
 			RaycastHit hitinfo;
 			Vector3 forward = player.transform.TransformDirection(Vector3.down);
-			Physics.Raycast(player.transform.position, forward, out hitinfo, BG_CUBE_DEFAULT_NUMBER);
+			Physics.Raycast(player.transform.position, forward, out hitinfo, 10);
 
 			Transform platform = hitinfo.transform.parent;
 			checkCombox(platform);
@@ -1225,7 +1225,7 @@ namespace QuaroNor.UI
 				soundManager.playSoundComboLevelIncrease();
 				FindObjectOfType<GradientController>().changeBackgroundColor(backgroundComboColors[comboLevel - 1].top, backgroundComboColors[comboLevel - 1].bottom);
 			}
-            GameManager.bgCubeSpeed = 2 * (comboLevel + 1);
+            GameManager.bgCubeSpeed = BG_CUBE_DEFAULT_SPEED * (comboLevel + 1);
 
             changeColorCubeOnCombo();
 
@@ -1343,7 +1343,7 @@ namespace QuaroNor.UI
 
         public void updatePlatformPosY()
         {
-			platformCubePosY = -3f - platformHeight / 2 - player.getBallSize() / 2 - .025f;
+			platformCubePosY = Player.rollingPosY - platformHeight / 2 - player.getBallSize() / 2 - .025f;
         }
 
 		internal void startRenderPlatforms()
@@ -1483,8 +1483,7 @@ namespace QuaroNor.UI
 					if (endOfLastPlatform > player.transform.position.z + GameManagerSetting.platformsSize
 						|| listPlatform.FindAll(o =>
 							{
-								bool e = true;
-								return o.activeInHierarchy == e;
+								return o.activeInHierarchy;
 							}).Count > GameManagerSetting.platformsNumber || renderedNoteIndex == mainTrack.notes.Count - 1)
 					{
 						playerVisibled = true;
@@ -1496,8 +1495,7 @@ namespace QuaroNor.UI
                 while (endOfLastPlatform > player.transform.position.z + GameManagerSetting.platformsSize
                        || listPlatform.FindAll(o =>
                        {
-                           bool e = true;
-                           return o.activeInHierarchy == e;
+                           return o.activeInHierarchy;
                        }).Count > GameManagerSetting.platformsNumber)
                 {
                     yield return new WaitForSeconds(0.2f);
@@ -1537,8 +1535,8 @@ namespace QuaroNor.UI
 			else
 			{
 				renderedNoteIndex = renderedNoteIndex + 1;
-				var background_notes = renderedNoteIndex;
-                bool needReverse = EMPlatformIndexes.IndexOf(background_notes) >= 0;
+				var noteIndex = renderedNoteIndex;
+                bool needReverse = EMPlatformIndexes.IndexOf(noteIndex) >= 0;
 
                 if (needReverse && nextDirection == 0)
                 {
@@ -1568,21 +1566,21 @@ namespace QuaroNor.UI
                 }
 
                 //Calculate length
-                var note = mainTrack.notes[background_notes];
+                var note = mainTrack.notes[noteIndex];
                 float distance;
-                bool isLastNote = background_notes + 1 >= mainTrack.notes.Count;
+                bool isLastNote = noteIndex + 1 >= mainTrack.notes.Count;
                 if (isLastNote)
                 {
                     var timeLastNote = Mathf.Max(1f, song.duration - mainTrack.notes[mainTrack.notes.Count - 1].time);
-                    distance = timeToDistance(timeLastNote) + BG_CUBE_DEFAULT_NUMBER;
+                    distance = timeToDistance(timeLastNote) + 10;
                 }
                 else
                 {
-                    var timeDistance = mainTrack.notes[background_notes + 1].time - note.time;
+                    var timeDistance = mainTrack.notes[noteIndex + 1].time - note.time;
                     distance = timeToDistance(timeDistance);
                 }
 
-                platform = SpawnPlatform(distance, background_notes + 1);
+                platform = SpawnPlatform(distance, noteIndex + 1);
 				if (isLastNote)
 				{
 					Transform cb = platform.Find("ComboHolder");
@@ -1616,14 +1614,14 @@ namespace QuaroNor.UI
 
                 if (itemManager != null)
                 {
-                    if (isCheckPoint(background_notes))
+                    if (isCheckPoint(noteIndex))
                     {
 						float fixedPosY = 0;
 						if (platform.GetChild(0).localScale.z > 4)
 						{
 							fixedPosY = -platform.GetChild(0).localScale.z / 2 + 2;
 						}
-						itemManager.addNewItemCheckPoint(platform.gameObject, background_notes, fixedPosY);
+						itemManager.addNewItemCheckPoint(platform.gameObject, noteIndex, fixedPosY);
                     }
                 }
 
@@ -1768,16 +1766,16 @@ namespace QuaroNor.UI
 			else
 			{
 				renderedNoteIndex++;
-				var background_notes = renderedNoteIndex;
+				var noteIndex = renderedNoteIndex;
 				
-				if (background_notes == endLessGenTrack.notes.Count - 10)
+				if (noteIndex == endLessGenTrack.notes.Count - 10)
 				{
 					genNewEndlessSong();
 				}
 
 				//Calculate length
 				float timeDistance;
-				if (background_notes + 1 >= endLessGenTrack.notes.Count)
+				if (noteIndex + 1 >= endLessGenTrack.notes.Count)
 				{
 					timeDistance = 0.5f;
 					renderedNoteIndex = -1;
@@ -1788,7 +1786,7 @@ namespace QuaroNor.UI
 				}
 				else
 				{
-					timeDistance = endLessGenTrack.notes[background_notes + 1].time - endLessGenTrack.notes[background_notes].time;
+					timeDistance = endLessGenTrack.notes[noteIndex + 1].time - endLessGenTrack.notes[noteIndex].time;
 				}
 				float distance = getDistanceEndllessMode(timeDistance);
 
@@ -1973,7 +1971,7 @@ namespace QuaroNor.UI
 
 			while (true)
             {
-				yield return new WaitForSeconds(BG_CUBE_DEFAULT_NUMBER);
+				yield return new WaitForSeconds(10);
 
 				changeBackgroundColor();
 			}
