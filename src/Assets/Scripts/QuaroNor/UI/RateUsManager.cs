@@ -40,8 +40,8 @@ namespace QuaroNor.UI
 
         public void showRate(RateUsManager.OnDone onDone)
         {
-            int num = PlayerPrefs.GetInt(NEED_SHOW_YES_NO_DIALOG, 1);
-            if (num == 1)
+            int needShowYesNoDialog = PlayerPrefs.GetInt(NEED_SHOW_YES_NO_DIALOG, 1);
+            if (needShowYesNoDialog == 1)
             {
                 showDialogAsk(onDone);
             }
@@ -60,8 +60,8 @@ namespace QuaroNor.UI
 
         public bool needShowRateDialog()
         {
-            int num = PlayerPrefs.GetInt(NEED_SHOW_RATE_DIALOG, 1);
-            if (num == 0)
+            int needShowRate = PlayerPrefs.GetInt(NEED_SHOW_RATE_DIALOG, 1);
+            if (needShowRate == 0)
             {
                 return false;
             }
