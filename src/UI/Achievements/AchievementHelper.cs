@@ -113,8 +113,8 @@ namespace QuaroNor
                         item.achievement.Increment(achievements[item.id].p,item.maxLevel);
                     }
 
-                    bool s = achievements[item.id].s;
-                    if (s)
+                    bool claimed = achievements[item.id].s;
+                    if (claimed)
                     {
                         PlayerPrefs.SetInt("achievement_" + item.id, 1);
                     }
