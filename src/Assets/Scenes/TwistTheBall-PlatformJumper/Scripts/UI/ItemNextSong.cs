@@ -131,7 +131,7 @@ namespace QuaroNor.UI
         {
             if (songData.isEncrypted)
             {
-                if(songData.revision == -99)
+                if(songData.revision == SongData.LOCAL_SONG_REVISION)
                 {
                     SongModel.Song song = SongModel.Song.fromEncryptedFile(songData.file, false);
                     StartCoroutine(trackEncryptedSong(song));
