@@ -33,7 +33,7 @@ public class PreviewProgressDirector : MonoBehaviour,  IBeginDragHandler, IDragH
         var arc = Mathf.Atan2(localSpacePosition.y, localSpacePosition.x) * Mathf.Rad2Deg;
         setPositionByAngle(arc);
         if (onSeek != null) {
-            var percent = ((arc - -270f) % 360) / 360f;
+            var percent = ((arc + 270f) % 360) / 360f;
             print("OnEndDrag: percent = " + percent);
 
             onSeek("ended", percent);
