@@ -21,8 +21,7 @@ namespace QuaroNor
 
         internal static PreviewData createPreviewData(SongData songData, OnPreviewProgress onProgress = null, System.Action onStop=null, bool isPlayFullSong=false)
         {
-            PreviewData data = new PreviewData(songData, onProgress, onStop, isPlayFullSong);
-            return data;
+            return new PreviewData(songData, onProgress, onStop, isPlayFullSong);
         }               
 
         internal void play(PreviewData previewData)
