@@ -175,7 +175,7 @@ namespace QuaroNor.UI {
 
 		void setupListLanguageItem() {
 			foreach (LanguageItemData lgItemData in languageItemData) {
-				GameObject languageItemObject = Instantiate (languageItemPrefab) as GameObject;
+				GameObject languageItemObject = Instantiate (languageItemPrefab);
 				languageItemObject.transform.SetParent (languageSettingHorizView);
 				languageItemObject.transform.localScale = Vector3.one;
 

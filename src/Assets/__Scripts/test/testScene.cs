@@ -18,7 +18,7 @@ public class testScene : MonoBehaviour
        Vector3 size = platform.transform.GetChild(0).GetChild(0).GetComponent<Renderer>().bounds.size;
         Debug.LogError(size.x + "," + size.y + "," + size.z);
 
-        GameObject platformClone = Instantiate(platformPrefab) as GameObject;
+        GameObject platformClone = Instantiate(platformPrefab);
         Vector3 size2 =  platformClone.transform.GetChild(0).GetChild(0).GetComponent<Renderer>().bounds.size;
         Debug.LogError(size2.x + "," + size2.y + "," + size2.z);
     }
@@ -46,7 +46,7 @@ public class testScene : MonoBehaviour
         float rot = 0;
         for (int i = 0; i <= 8; i++)
         {
-            GameObject demoRing = Instantiate(platformPrefab) as GameObject;
+            GameObject demoRing = Instantiate(platformPrefab);
             Transform tR = demoRing.transform;
 
             demoRing.transform.SetParent(transform, true);

@@ -116,7 +116,7 @@ namespace QuaroNor.UI
             Transform rewardIconTransform = achievementItem.iconDiamondReward.transform;
             Transform totalTransform = FindObjectOfType<DiamondUIDirector>().transform.Find("Icon");
             Vector3 localPos = rewardIconTransform.parent.InverseTransformPoint(totalTransform.position);
-            GameObject diamondClone = Instantiate(rewardIconTransform.gameObject, rewardIconTransform.parent, true) as GameObject;
+            GameObject diamondClone = Instantiate(rewardIconTransform.gameObject, rewardIconTransform.parent, true);
             Canvas iconCanvas = diamondClone.AddComponent<Canvas>();
             iconCanvas.overrideSorting = true;
             iconCanvas.sortingOrder = 5;
