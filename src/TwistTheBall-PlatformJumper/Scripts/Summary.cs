@@ -654,7 +654,7 @@ namespace QuaroNor.TwistTheBall
             }
         }
 
-        static void processAchievements(int currentStars)
+        static void processAchievements(int lastStars)
         {
             int totalStars = User.main.stars;
 
