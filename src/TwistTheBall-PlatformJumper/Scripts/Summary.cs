@@ -290,7 +290,6 @@ namespace QuaroNor.TwistTheBall
 
         void expandBottomBackgrounds() 
         {
-            Transform bottomLine = bottomBackgrounds.transform;
             RectTransform line = btnBg.GetComponent<RectTransform>();
             bottomBackgrounds.GetComponent<CanvasGroup>().DOFade(1, 0.1f);
             line.DOSizeDelta(new Vector2(line.sizeDelta.x, orginalBgSize), 0.2f)
@@ -319,7 +318,6 @@ namespace QuaroNor.TwistTheBall
         void collapseBottomBackgrounds(TweenCallback callback = null) 
         {
             float heightLow = bottomLine.GetComponent<RectTransform>().sizeDelta.y;
-            Transform backgrounds = bottomBackgrounds.transform;
             RectTransform line = btnBg.GetComponent<RectTransform>();
             bottomBackgrounds.GetComponent<CanvasGroup>().DOFade(0, 0.1f).SetDelay(0.1f);
             
@@ -602,8 +600,6 @@ namespace QuaroNor.TwistTheBall
 
         void calculateBonus()
         {
-            int countStar = User.main.stars;
-            int countDiamond = User.main.diamonds;
             int currentStars = gameManager.getCheckpoint();
             int lastStars = Score.loadBestStars(songData.file);
 
