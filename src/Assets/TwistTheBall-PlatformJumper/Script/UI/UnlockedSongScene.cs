@@ -28,11 +28,11 @@ public class UnlockedSongScene : Dialog {
         List<SongData> unlockedSongs = GameObject.FindObjectOfType<Songbook>().getNewUnlockedSongs();
         for(int i = 0; i < unlockedSongs.Count; i++)
         {
-            GameObject o = Instantiate(prefabSongHolder, listview.GetChild(0), false);
-            o.GetComponentInChildren<UnlockedSongHolder>().setSongData(unlockedSongs[i]);
+            GameObject songHolder = Instantiate(prefabSongHolder, listview.GetChild(0), false);
+            songHolder.GetComponentInChildren<UnlockedSongHolder>().setSongData(unlockedSongs[i]);
             if (i == 0)
             {
-                o.GetComponentInChildren<UnlockedSongHolder>().OnClickButtonPreview();
+                songHolder.GetComponentInChildren<UnlockedSongHolder>().OnClickButtonPreview();
             }
         }
 
