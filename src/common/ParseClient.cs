@@ -580,7 +580,7 @@ public class ParseClient
 
                     for (var i = SongData.songList.Count - 1; i >= 0; i--)
                     {
-                        if (SongData.songList[i].revision != -99)
+                        if (SongData.songList[i].revision != SongData.LOCAL_SONG_REVISION)
                         {
                             SongData.songList.RemoveAt(i);
                         }

@@ -11,8 +11,8 @@ public class GalaxyBackGround : MonoBehaviour
 	// Use this for initialization
 	void Start ()
 	{
-		currentBg = Instantiate (galaxyBgPrefabs) as GameObject;
-		nextBg = Instantiate (galaxyBgPrefabs) as GameObject;
+		currentBg = Instantiate (galaxyBgPrefabs);
+		nextBg = Instantiate (galaxyBgPrefabs);
 		currentBg.transform.parent = this.transform.parent;
 		nextBg.transform.parent = this.transform.parent;
 		posBg = currentBg.transform.position;

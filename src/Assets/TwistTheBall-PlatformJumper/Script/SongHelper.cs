@@ -20,7 +20,7 @@ namespace QuaroNor
         public static void loadSong(SongData songData, System.Action callback)
         {
             print("loadSong: " + songData.file);
-            if(songData.revision == -99)
+            if(songData.revision == SongData.LOCAL_SONG_REVISION)
             {
                 print("load song local");
                 callback();
